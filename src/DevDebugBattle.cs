@@ -1,0 +1,11 @@
+using I2.Loc;
+using strange.extensions.mediation.impl;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Left empty; it has no behaviour.
+/// </summary>
+public class DevDebugBattle : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HudObject {
+
+    public GameObject uiObject;
+	public BattleHudTypeEnum[] availableTypes;
+}
