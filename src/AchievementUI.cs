@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Achievements;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Analytics;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Achievements;
-using DG.Tweening;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 /// <summary>

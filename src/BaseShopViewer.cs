@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Shop;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class BuffController: MonoBehaviour
+public class BuffController: Photon.MonoBehaviour
 {
     private EquipmentController ownerController;
     private Ability[] buffs = new Ability[] { };

@@ -1,5 +1,4 @@
 using I2.Loc;
-using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using MiniJson;
 using Photon;
 using System;
 using System.Linq;
-using UniRx;
 using UnityEngine;
 
 public struct EquipmentRecovery

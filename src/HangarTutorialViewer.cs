@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using System.Linq;
 

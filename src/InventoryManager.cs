@@ -8,7 +8,6 @@ using UnityEngine.UI;
 
 using CodeStage.AntiCheat.ObscuredTypes;
 
-using CheatUtils;
 using BralaVik.SaveCloud;
 
 

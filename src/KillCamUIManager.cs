@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Linq;
 using System.Collections.Generic;
 
-using Scripts.Core.Economics;
 
 /// <summary>
 /// Kill-cam panel for the local player: tracks per-enemy kill counts both ways and gates the

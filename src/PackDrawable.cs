@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Linq;
 using System;
 using I2.Loc;
-using Shop;
 
 /// <summary>
 /// Card for a real-money pack offer: shows its store price, a crossed-out higher price and percent,

@@ -8,7 +8,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using BralaVik.SaveCloud;
 using MiniJson;
 using I2.Loc;
-using GameAnalyticsSDK;
 
 
 public class PlayerInfo : SingletonObject<PlayerInfo>, ISerializableObjectJson

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Achievements;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Level-up popup: shows the new level and rank and grants the rank's level-up reward.

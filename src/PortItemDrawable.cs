@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Shop;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>

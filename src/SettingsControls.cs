@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.NewProgression;
 using UnityEngine;
 using UnityEngine.UI;
 /// <summary>

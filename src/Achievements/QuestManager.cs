@@ -6,7 +6,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using BralaVik;
 using BralaVik.SaveCloud;
 using I2.Loc;
-using IKilledYou.Achievements;
 using UnityEngine;
 
 namespace Achievements {

@@ -1,7 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using BralaVik;
 using BralaVik.SaveCloud;
-using IKilledYou.Achievements;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,0 +1,73 @@
+// The scene builders: for each scene name the code loads, the objects that scene holds, with the
+// game's real components and the references the inspector would set.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Play
+{
+    public static partial class Scenes
+    {
+        public const string Preloader = "Preloader";
+
+        public static void RegisterAll()
+        {
+            EngineLoop.RegisterScene(Preloader, BuildPreloader);
+        }
+
+        /// <summary>Loads the first scene and runs its first frame.</summary>
+        public static void Start()
+        {
+            SceneManager.LoadScene(Preloader);
+            EngineLoop.Frame();
+        }
+
+        static void BuildPreloader()
+        {
+            var canvas = Ui.Canvas("Canvas");
+            var loading = Ui.Child(canvas, "Loading").AddComponent<LoadingViewer>();
+            loading.TimerText = Ui.Text(loading.gameObject, "TimerText", "");
+            Ui.Child(canvas, "Logo").AddComponent<Rotate>();
+        }
+    }
+
+    /// <summary>Blank placeholder UI objects, as a scene's canvas would hold them.</summary>
+    public static class Ui
+    {
+        public static GameObject Canvas(string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.AddComponent<Canvas>();
+            return go;
+        }
+
+        public static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        public static Text Text(GameObject parent, string name, string text = "")
+        {
+            var t = Child(parent, name).AddComponent<Text>();
+            t.text = text;
+            return t;
+        }
+
+        public static Image Image(GameObject parent, string name) => Child(parent, name).AddComponent<Image>();
+
+        public static Button Button(GameObject parent, string name, string label = null)
+        {
+            var b = Child(parent, name).AddComponent<Button>();
+            b.gameObject.AddComponent<Image>();
+            if (label != null) Text(b.gameObject, "Text", label);
+            return b;
+        }
+
+        public static Slider Slider(GameObject parent, string name) => Child(parent, name).AddComponent<Slider>();
+        public static Toggle Toggle(GameObject parent, string name) => Child(parent, name).AddComponent<Toggle>();
+        public static InputField Input(GameObject parent, string name) => Child(parent, name).AddComponent<InputField>();
+    }
+}

@@ -1,0 +1,41 @@
+// Each test starts the game as the start does, on a fresh profile folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public abstract class GameTest : IDisposable
+    {
+        readonly string profile = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            Directory.CreateDirectory(profile);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA", profile);
+            Play.Scenes.RegisterAll();
+            ResetAll();
+        }
+
+        /// <summary>Loads the first scene as the start does.</summary>
+        protected static void StartGame() => Play.Scenes.Start();
+
+        protected static string Run(string line) => Play.Commands.Run(line);
+
+        static void ResetAll()
+        {
+            EngineLoop.Reset();
+            PhotonNetwork.ResetStandIn();
+            I2.Loc.LocalizationManager.Reload();
+        }
+
+        public void Dispose()
+        {
+            ResetAll();
+            try { Directory.Delete(profile, true); } catch (IOException) { }
+        }
+    }
+}
