@@ -1,6 +1,7 @@
 // The scene builders: for each scene name the code loads, the objects that scene holds, with the
 // game's real components and the references the inspector would set.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -9,11 +10,37 @@ namespace Play
     public static partial class Scenes
     {
         public const string Preloader = "Preloader";
+        public const string Hangar = "Hangar";
 
         public static void RegisterAll()
         {
             EngineLoop.RegisterScene(Preloader, BuildPreloader);
+            EngineLoop.RegisterScene(Hangar, BuildHangar);
+            RegisterBattleMaps();
         }
+
+        /// <summary>The battle map scenes, one builder per map name.</summary>
+        static partial void RegisterBattleMaps();
+
+        /// <summary>The hangar (main menu): each part of the game adds its objects to the one canvas.</summary>
+        static void BuildHangar()
+        {
+            var canvas = Ui.Canvas("Canvas");
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            BuildHangarShell(canvas);
+            BuildHangarEconomy(canvas);
+            BuildHangarUpgrades(canvas);
+            BuildHangarPurchases(canvas);
+            BuildHangarRewards(canvas);
+            BuildHangarLobby(canvas);
+        }
+
+        static partial void BuildHangarShell(GameObject canvas);
+        static partial void BuildHangarEconomy(GameObject canvas);
+        static partial void BuildHangarUpgrades(GameObject canvas);
+        static partial void BuildHangarPurchases(GameObject canvas);
+        static partial void BuildHangarRewards(GameObject canvas);
+        static partial void BuildHangarLobby(GameObject canvas);
 
         /// <summary>Loads the first scene and runs its first frame.</summary>
         public static void Start()
