@@ -25,24 +25,47 @@ namespace Play
                 case "call": output = Call(rest); break;
                 case "frames": EngineLoop.RunFrames(rest.Length > 0 ? int.Parse(rest) : 1); output = "t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture); break;
                 case "show": output = Show(rest); break;
+                case "type": output = Type(rest); break;
                 case "quit": Application.Quit(); output = "bye"; break;
-                default: throw new ArgumentException("unknown command: " + parts[0] + " (tap, call, frames, show, quit)");
+                default: throw new ArgumentException("unknown command: " + parts[0] + " (tap, call, type, frames, show, quit)");
             }
             Console.WriteLine(output);
             return output;
         }
 
-        /// <summary>Finds an object by its path from a scene root ("Canvas/Panel/Button"), active or not.</summary>
+        /// <summary>
+        /// Finds an object by its path from a scene root ("Canvas/Panel/Button"), active or not; among
+        /// children of the same name, "Name[1]" is the second.
+        /// </summary>
         public static GameObject Find(string path)
         {
             var names = path.Trim('/').Split('/');
             foreach (var t in Object.FindObjectsOfType<Transform>(true))
             {
                 if (t.parent != null || t.name != names[0]) continue;
-                var found = names.Length == 1 ? t : t.Find(string.Join("/", names.Skip(1)));
+                var found = t;
+                foreach (var name in names.Skip(1))
+                {
+                    found = Child(found, name);
+                    if (found == null) break;
+                }
                 if (found != null) return found.gameObject;
             }
             throw new ArgumentException("no object at " + path);
+        }
+
+        static Transform Child(Transform parent, string name)
+        {
+            var index = 0;
+            var bracket = name.LastIndexOf('[');
+            if (name.EndsWith("]") && bracket > 0)
+            {
+                index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+                name = name.Substring(0, bracket);
+            }
+            foreach (Transform child in parent)
+                if (child.name == name && index-- == 0) return child;
+            return null;
         }
 
         static string Tap(string path)
@@ -65,12 +88,25 @@ namespace Play
                 ?? throw new ArgumentException("no component " + typeName + " in the scene");
             var args = words.Skip(1).ToArray();
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= args.Length
+                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional))
                 ?? throw new ArgumentException("no public " + typeName + "." + methodName + " with " + args.Length + " arguments");
-            var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+            var values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             object result = method.Invoke(target, values);
             EngineLoop.Frame();
             return "called " + words[0] + (result != null ? " -> " + result : "");
+        }
+
+        /// <summary>Types text into the input field at the path, as the keyboard would, and ends the edit.</summary>
+        static string Type(string rest)
+        {
+            var space = rest.IndexOf(' ');
+            var path = space < 0 ? rest : rest.Substring(0, space);
+            var field = Find(path).GetComponent<InputField>() ?? throw new ArgumentException("no InputField at " + path);
+            field.text = space < 0 ? "" : rest.Substring(space + 1);
+            field.onEndEdit.Invoke(field.text);
+            EngineLoop.Frame();
+            return "typed into " + path;
         }
 
         static object Convert(string text, Type type)

@@ -17,6 +17,7 @@ namespace Play
             EngineLoop.RegisterScene(Preloader, BuildPreloader);
             EngineLoop.RegisterScene(Hangar, BuildHangar);
             RegisterBattleMaps();
+            RegisterMisc();
         }
 
         /// <summary>The battle map scenes, one builder per map name.</summary>
@@ -33,6 +34,7 @@ namespace Play
             BuildHangarPurchases(canvas);
             BuildHangarRewards(canvas);
             BuildHangarLobby(canvas);
+            BuildHangarMisc(canvas);
         }
 
         static partial void BuildHangarShell(GameObject canvas);
@@ -41,20 +43,13 @@ namespace Play
         static partial void BuildHangarPurchases(GameObject canvas);
         static partial void BuildHangarRewards(GameObject canvas);
         static partial void BuildHangarLobby(GameObject canvas);
+        static partial void BuildHangarMisc(GameObject canvas);
 
         /// <summary>Loads the first scene and runs its first frame.</summary>
         public static void Start()
         {
             SceneManager.LoadScene(Preloader);
             EngineLoop.Frame();
-        }
-
-        static void BuildPreloader()
-        {
-            var canvas = Ui.Canvas("Canvas");
-            var loading = Ui.Child(canvas, "Loading").AddComponent<LoadingViewer>();
-            loading.TimerText = Ui.Text(loading.gameObject, "TimerText", "");
-            Ui.Child(canvas, "Logo").AddComponent<Rotate>();
         }
     }
 

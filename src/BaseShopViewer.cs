@@ -381,12 +381,14 @@ public class BaseShopViewer : BaseViewer
                 // days after them. iapBonuses needs a slot for each.
                 foreach (var currency in packIAP.currencies)
 				{
+                    iapBonuses[i].gameObject.SwitchActive(true);
                     iapBonuses[i].Draw(currency);
 	                i++;
                 }
 
                 if (packIAP.premiumDayCount > 0)
                 {
+                    iapBonuses[i].gameObject.SwitchActive(true);
                     iapBonuses[i].Draw(CurrencyType.Premium, packIAP.premiumDayCount);
                 }
 			}

@@ -138,11 +138,11 @@ public class EliteViewer : BaseViewer
 
 		if (!lastElite)
 		{
-			PreviewPlayer.GetCurrentEquipment().SetElite(true);
+			PreviewPlayer.GetCurrentEquipment().SetElite(true, false);
 			SingletonObject<PhotoMode>.Instance.SetOnCloseEvent(
 				() =>
 				{
-					PreviewPlayer.GetCurrentEquipment().SetElite(false);
+					PreviewPlayer.GetCurrentEquipment().SetElite(false, false);
 				}
 			);
 

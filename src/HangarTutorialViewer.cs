@@ -258,7 +258,7 @@ public class HangarTutorialViewer : MonoBehaviour
             // upgrade can always be afforded.
             if (invItem.exp < expcost)
             {
-                invItem.exp = (long) expcost;
+                invItem.exp = expcost;
             }
             if (!SingletonObject<CurrencyManager>.Instance.HaveMoneyForCost(SoftCost))
             {

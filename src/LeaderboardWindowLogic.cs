@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Achievements;
 using I2.Loc;
 using MiniJson;
 using UnityEngine;

@@ -56,7 +56,7 @@ public class LogManager : SingletonObject<LogManager>
     /// Adds a feed line unless the type is audio only, then plays at most one sound. Kill and GG
     /// read player1, and Kill reads player2, so those types need the players passed.
     /// </summary>
-    public virtual void Draw(LogMessageTypeEnum type, BaseNetworkPlayer player1, BaseNetworkPlayer player2 = null)
+    public virtual void Draw(LogMessageTypeEnum type, BaseNetworkPlayer player1 = null, BaseNetworkPlayer player2 = null)
     {
         if (logMessagePrefab == null || NetworkManager.Instance.LocalPlayer == null)
             return;

@@ -104,14 +104,14 @@ public class MessageBoxManager : SingletonObject<MessageBoxManager>
         MessageBoxObject field = messageBoxObjects.FirstOrDefault(m => m.type == MessageBoxTypeEnum.InputField);
         if (field != null)
         {
-            inputField = field.gameObject.GetComponentInChildren<InputField>();
+            inputField = field.gameObject.GetComponentInChildren<InputField>(true);
             placeHolder = inputField.transform.Find("Placeholder").GetComponent<Text>();
         }
 
         MessageBoxObject rewards = messageBoxObjects.FirstOrDefault(m => m.type == MessageBoxTypeEnum.CurrencyReward);
         if (rewards != null)
         {
-            currencyDrawables = rewards.gameObject.GetComponentsInChildren<CurrencyDrawable>();
+            currencyDrawables = rewards.gameObject.GetComponentsInChildren<CurrencyDrawable>(true);
         }
 
         // Each button text must sit directly under its Button object.

@@ -15,6 +15,7 @@ public class PlayerInfo : SingletonObject<PlayerInfo>, ISerializableObjectJson
     public enum TutorialStage
     {
         zero = 0,
+        tutorialStarted = zero,
         benchmark = 1,
         tutorialBattleFinished = 2,
 

@@ -22,14 +22,14 @@ public class PlayerProfileViewer : BaseViewer
     public Text playerElo;
 
 
-   /// <summary>
-   /// The nickname handler is only added in Start and removed in OnDisable, so renames are no
-   /// longer shown after the object is re-enabled.
-   /// </summary>
    protected  virtual void Start()
     {  
-        SingletonObject<PlayerInfo>.Instance.eventSwitchNickname += SwitchNickname;
         UpdatePlayerInfo();
+    }
+
+    private void OnEnable()
+    {
+        SingletonObject<PlayerInfo>.Instance.eventSwitchNickname += SwitchNickname;
     }
 
     protected virtual void UpdatePlayerInfo()
@@ -98,14 +98,15 @@ public class PlayerProfileViewer : BaseViewer
                 return;
             }
 
-            SingletonObject<PlayerInfo>.Instance.PlayerName = result;
             // Renaming costs currency only after the first rename; the same flag controls whether
-            // the price is shown on the button.
-            if (SingletonObject<PlayerInfo>.Instance.playerNameIsRenamed)
+            // the price is shown on the button. It is read before the name is set, which sets it.
+            bool renamedBefore = SingletonObject<PlayerInfo>.Instance.playerNameIsRenamed;
+            SingletonObject<PlayerInfo>.Instance.PlayerName = result;
+            if (renamedBefore)
             {
                 SingletonObject<CurrencyManager>.Instance.SpendCurrencyCost(SingletonObject<ShopManager>.Instance.priceRename);
             }
-        }, null, SingletonObject<PlayerInfo>.Instance.CheckNewNickaname, defaultValueButton: SingletonObject<PlayerInfo>.Instance.playerNameIsRenamed ? SingletonObject<ShopManager>.Instance.priceRename : null
+        }, null, SingletonObject<PlayerInfo>.Instance.CheckNewNickaname, cost: SingletonObject<PlayerInfo>.Instance.playerNameIsRenamed ? SingletonObject<ShopManager>.Instance.priceRename : null
         );
     }
 }

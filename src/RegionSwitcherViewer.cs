@@ -40,6 +40,7 @@ public class RegionSwitcherViewer : MonoBehaviour
         {
             SingletonDontDestroy<Constants>.Instance.PreferenceRegion = (int)PhotonNetwork.networkingPeer.CloudRegion;
         }
+        StartCoroutine(UpdatePings());
     }
 
     private void UpdateDrawables(Dictionary<CloudRegionCode, float> dict)

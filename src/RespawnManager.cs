@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Core.Buffs;
 using I2.Loc;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -442,7 +442,7 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
             if (reward != null)
             {
                 // Damage becomes the event's power, so rewards scale with damage dealt.
-                reward.power = par.damage;
+                reward.power = (float)par.damage;
                 reward.targetLvl = par.targetLvl;
                 reward.targetType = par.targetType;
                 reward.shipId = par.shipId;

@@ -275,7 +275,7 @@ public class ShopCustomizeViewer : BaseShopViewer
 		{
 			switchEvent(currentItem);
 		}
-		EliteViewer.Instance.OnUpgrade();
+		EliteViewer.Instance.OnUpgrade(null);
 
 		foreach (BaseItemDrawable drawable in drawables)
 		{

@@ -72,10 +72,10 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
     }
 
     /// <summary>
-    /// Unsubscribes on disable, while Start subscribes only once, so after a disable and re-enable
-    /// the completion event no longer reaches this viewer.
+    /// Unsubscribes when destroyed; Start subscribes once, so the completion event also reaches this
+    /// viewer while its window is closed.
     /// </summary>
-    private void OnDisable()
+    private void OnDestroy()
     {
         SingletonObject<UpgradesManager>.Instance.eventCompleteUpgrade -= CompleteUpgrade;
     }

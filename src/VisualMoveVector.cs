@@ -1,4 +1,3 @@
-using Assets.Scripts.Data.Models;
 using ExitGames.Client.Photon;
 using System;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
 using UnityEngine;
@@ -255,6 +256,216 @@ namespace Achievements
         public SimpledAchievementBase GetSimpledVersion()
         {
             return new SimpledAchievementBase {id = id, cTime = completeTimes, n = counter, taked = rewardTaked};
+        }
+    }
+
+    /// <summary>
+    /// The bank of templates and the player's progress on each, keyed by template id. Game events
+    /// reach it through CallSignal; the subclass stores the progress under SAVESTRING and pays the
+    /// rewards.
+    /// </summary>
+    public class AchievementsManager : SingletonDontDestroy<AchievementsManager>
+    {
+        protected const string SAVESTRING = "achievements";
+
+        public List<AchievementTemplate> achievementsBank = new List<AchievementTemplate>();
+
+        public Dictionary<int, AchievementBase> Achievements = new Dictionary<int, AchievementBase>();
+
+        /// <summary>
+        /// Restores the saved progress. Saved ids with no template in the bank are dropped. A fresh
+        /// profile has nothing stored, so LoadList is not asked.
+        /// </summary>
+        protected virtual void Start()
+        {
+            if (ObscuredPrefs.HasKey(SAVESTRING) || PlayerPrefs.HasKey(SAVESTRING))
+            {
+                foreach (SimpledAchievementBase save in LoadList())
+                {
+                    AchievementTemplate template = achievementsBank.Find(x => x.id == save.id);
+                    if (template != null)
+                    {
+                        Achievements[save.id] = new AchievementBase(save, template);
+                    }
+                }
+            }
+
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnBattleLoaded;
+        }
+
+        /// <summary>
+        /// A battle scene holds an EndMatch. Templates counted in one battle start again from zero
+        /// unless already reached.
+        /// </summary>
+        private void OnBattleLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+        {
+            if (EndMatch.instance == null) return;
+
+            foreach (AchievementBase achievement in Achievements.Values)
+            {
+                if (achievement.template.oneBattle && !achievement.IsUnlocked())
+                {
+                    achievement.ResetCounter();
+                }
+            }
+
+            Save();
+        }
+
+        protected virtual SimpledAchievementBase[] LoadList()
+        {
+            return new SimpledAchievementBase[0];
+        }
+
+        /// <summary>
+        /// Marks every entry as stored and refreshes the cloud save. Subclasses write the local
+        /// prefs first.
+        /// </summary>
+        public virtual void Save()
+        {
+            foreach (AchievementBase achievement in Achievements.Values)
+            {
+                achievement.Saved();
+            }
+
+            if (!SantaClaus.HidePresents)
+            {
+                BralaVik.SaveCloud.CloudSaveManager.CreateNewSave();
+            }
+        }
+
+        protected bool IsRequireSave()
+        {
+            return Achievements.Values.Any(x => x.IsNeedToSave());
+        }
+
+        protected List<SimpledAchievementBase> GetAchievementsInDictonary()
+        {
+            return Achievements.Values.Select(x => x.GetSimpledVersion()).ToList();
+        }
+
+        /// <summary>
+        /// Called once a level's reward is taken; the subclass adds the currency.
+        /// </summary>
+        public virtual void AddRewardToPlayer(AchievementBase ach)
+        {
+        }
+
+        /// <summary>
+        /// The enabled templates of the achievement type, as a new list the caller may sort.
+        /// </summary>
+        public List<AchievementTemplate> GetAchevementsList()
+        {
+            return achievementsBank.Where(x => x.isEnabled && x.type == AchievementTemplate.AchType.achievement).ToList();
+        }
+
+        /// <summary>
+        /// Null when no template in the bank has this id.
+        /// </summary>
+        public AchievementBase GetOrCreateAchievement(int id)
+        {
+            AchievementBase achievement;
+            if (Achievements.TryGetValue(id, out achievement)) return achievement;
+
+            AchievementTemplate template = achievementsBank.Find(x => x.id == id);
+            return template != null ? GetOrCreateAchievement(template) : null;
+        }
+
+        public AchievementBase GetOrCreateAchievement(AchievementTemplate template)
+        {
+            AchievementBase achievement;
+            if (!Achievements.TryGetValue(template.id, out achievement))
+            {
+                achievement = new AchievementBase(template);
+                Achievements.Add(template.id, achievement);
+            }
+
+            return achievement;
+        }
+
+        /// <summary>
+        /// Null while the player has no progress on this template.
+        /// </summary>
+        public AchievementBase GetAchievement(AchievementTemplate template)
+        {
+            AchievementBase achievement;
+            return Achievements.TryGetValue(template.id, out achievement) ? achievement : null;
+        }
+
+        /// <summary>
+        /// Pays the current level only when it is reached and not yet taken.
+        /// </summary>
+        public void ClaimReward(int id)
+        {
+            AchievementBase achievement = GetOrCreateAchievement(id);
+            if (achievement != null && achievement.CanTakeReward())
+            {
+                achievement.GiveReward();
+            }
+        }
+
+        /// <summary>
+        /// Raises the counter of every enabled template that listens for this signal and whose
+        /// conditions the signal meets. Quest templates count only while they sit in a quest slot.
+        /// </summary>
+        public void CallSignal(SignalParams signal)
+        {
+            bool changed = false;
+            foreach (AchievementTemplate template in achievementsBank)
+            {
+                if (!template.isEnabled || template.signalType != signal.GetSignalLoc()) continue;
+
+                bool isQuest = template.type == AchievementTemplate.AchType.challenge ||
+                               template.type == AchievementTemplate.AchType.fixedChallenge;
+                if (isQuest && (QuestManager.Instance == null || !QuestManager.Instance.IsActiveQuest(template))) continue;
+
+                if (!signal.CheckConditions(template.parameters)) continue;
+
+                AchievementBase achievement = GetOrCreateAchievement(template);
+                AchievementTemplate.ProgressionConfig level = achievement.GetCurrentLevel();
+                int before = achievement.GetCounter();
+                bool completed = achievement.RiseCounter();
+                if (completed || achievement.GetCounter() != before)
+                {
+                    changed = true;
+                    Announce(achievement, level, completed);
+                }
+            }
+
+            if (changed)
+            {
+                Save();
+            }
+        }
+
+        /// <summary>
+        /// Plays the level's unlock sound (or the overlay's default) on completion, and tells the
+        /// player of the progress as the template's progressAnnounceType asks.
+        /// </summary>
+        private void Announce(AchievementBase achievement, AchievementTemplate.ProgressionConfig level, bool completed)
+        {
+            AchievementTemplate template = achievement.template;
+            AchievementsOverlay overlay = SingletonObject<AchievementsOverlay>.Instance;
+            if (completed && SoundManager.Instance != null)
+            {
+                AudioClip sound = level.unlockSound != null ? level.unlockSound : (overlay != null ? overlay.defaultUnlockSound : null);
+                if (sound != null)
+                {
+                    SoundManager.Instance.PlayOneSound(sound, -1f);
+                }
+            }
+
+            NotificationManager notifications = SingletonObject<NotificationManager>.Instance;
+            if (notifications == null || template.progressAnnounceType == AchievementProgressAnnounceType.None) return;
+
+            if (completed)
+            {
+                notifications.SendNotification(template.GetNameText());
+            }
+            else if (template.progressAnnounceType == AchievementProgressAnnounceType.EachStep && level.progressValueToUnlock > 1 && !template.isSecret)
+            {
+                notifications.SendNotification(template.GetNameText() + " " + achievement.GetCounter() + "/" + level.progressValueToUnlock);
+            }
         }
     }
 }

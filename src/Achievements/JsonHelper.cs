@@ -11,6 +11,13 @@ namespace Achievements {
             return wrapper.Items;
         }
 
+        /// <summary>
+        /// Reads a bare JSON array, as a server answers it.
+        /// </summary>
+        public static T[] getJsonArray<T>(string json) {
+            return FromJson<T>("{\"Items\":" + json + "}");
+        }
+
         public static string ToJson<T>(T[] array) {
             Wrapper<T> wrapper = new Wrapper<T>();
             wrapper.Items = array;

@@ -11,8 +11,9 @@ namespace Achievements {
         protected override void Start() {
             base.Start();
             // Subscribing here means the game event listener is attached on every scene load, not
-            // once.
+            // once; the scene already loaded gets it at once.
             SceneManager.sceneLoaded += OnSceneLoaded;
+            OnSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
         }
 
         private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {

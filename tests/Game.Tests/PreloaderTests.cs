@@ -11,8 +11,8 @@ namespace Game.Tests
             StartGame();
             var logo = Play.Commands.Find("Canvas/Logo").transform;
             var before = logo.eulerAngles.y;
-            Run("frames 50");
-            Assert.Equal((before + 100f) % 360f, logo.eulerAngles.y, 1);
+            Run("frames 1");
+            Assert.Equal((before + 2f) % 360f, logo.eulerAngles.y, 3);
         }
     }
 }

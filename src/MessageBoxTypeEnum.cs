@@ -1,0 +1,9 @@
+/// <summary>
+/// The dialog box layouts MessageBoxManager holds.
+/// </summary>
+public enum MessageBoxTypeEnum
+{
+    Message,
+    InputField,
+    CurrencyReward,
+}

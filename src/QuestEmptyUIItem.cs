@@ -1,0 +1,21 @@
+using System;
+using Achievements;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Placeholder for an empty quest slot: shows how long until QuestManager fills it.
+/// </summary>
+public class QuestEmptyUIItem : MonoBehaviour
+{
+    public int slotId;
+    public Text timerText;
+
+    void Update()
+    {
+        // The refill check in QuestManager compares against the local clock, so the countdown
+        // does too.
+        TimeSpan left = SingletonDontDestroy<QuestManager>.Instance.GetTimeForSlot(slotId) - DateTime.Now;
+        timerText.UpdateText(left.GetStringLeft(true));
+    }
+}

@@ -1,0 +1,286 @@
+// The battle: a quick battle from the hangar's Battle button on the Antilles map against bots, and the
+// tutorial battle, through the scenes the start builds.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests : GameTest
+    {
+        static GameObject Find(string path) => Play.Commands.Find(path);
+        static string Text(string path) => Find(path).GetComponent<Text>().text;
+        static BaseNetworkPlayer Me => NetworkManager.Instance.LocalPlayer;
+        static BaseNetworkPlayer[] Bots => NetworkManager.Instance.Players.Where(p => p.isBot()).ToArray();
+
+        /// <summary>From the hangar's Battle button into the Antilles room, waiting one second for players.</summary>
+        static void EnterBattle()
+        {
+            StartGame();
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Run("frames 5");
+            Constants.Instance.battleStartWaitForOtherPlayers = 1;
+            Constants.Instance.battleStartTime = 0;
+            Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
+            Run("frames 250");
+        }
+
+        /// <summary>Into the battle and onto the sea at the start point; the match has begun.</summary>
+        static void Sail()
+        {
+            EnterBattle();
+            Run("tap Canvas/StrategicMap/RespawnButton");
+            Run("frames 10");
+        }
+
+        /// <summary>An enemy bot that stays where it is put, at a distance and bearing from the local ship.</summary>
+        static BaseNetworkPlayer Target(float distance, float bearing, float heading)
+        {
+            var bot = Bots.First(b => b.isEnemy(Me.Team));
+            foreach (var other in Bots) other.GetComponent<BotBoatAvatar>().isZombie = true;
+            var at = Me.transform.position + Quaternion.Euler(0, Me.transform.eulerAngles.y + bearing, 0) * Vector3.forward * distance;
+            bot.transform.SetPositionAndRotation(at, Quaternion.Euler(0, heading, 0));
+            return bot;
+        }
+
+        static void FreezeBots()
+        {
+            foreach (var bot in Bots) bot.GetComponent<BotBoatAvatar>().isZombie = true;
+        }
+
+        static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
+
+        [Fact]
+        public void MatchStartsFillsTheRoomWithBotsAndCountsDown()
+        {
+            EnterBattle();
+            Assert.Equal(BattleHudTypeEnum.StrategicMode, HudManager.Instance.CurrentHudMode);
+            Assert.Equal(8, NetworkManager.Instance.Players.Count);
+            Assert.Equal(7, Bots.Count(b => b.isLife && b.CurrentShip != null && b.name.StartsWith("Bot_")));
+            Assert.All(Bots, b => Assert.Equal(1500, b.GetComponent<BaseBotNetWork>().BotElo));
+            Assert.False(PhotonNetwork.room.IsVisible);
+            Assert.True(NetworkObjectManager.instance.GameHasBegun);
+            Assert.Equal("Start!", Text("Canvas/StartMatch/Time"));
+        }
+
+        [Fact]
+        public void WonMatchShowsVictoryAndTheResultsInPort()
+        {
+            Sail();
+            Run("call EndMatch.EndGame " + Me.Team);
+            Assert.True(Find("Canvas/Scores/Victory").activeSelf);
+            Assert.Equal(1, PlayerInfo.Instance.WinCount);
+            Run("frames 110");
+            Run("tap Canvas/Scores/Close");
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Run("frames 10");
+            Assert.True(Find("Canvas/Windows/Results").activeSelf);
+        }
+
+        [Fact]
+        public void SpawnsAtTheStartPointAndRespawnsFromTheMapAfterSinking()
+        {
+            EnterBattle();
+            var point = Me.CurrentSpawnPoint.transform.position;
+            Run("tap Canvas/StrategicMap/RespawnButton");
+            Assert.True(Me.isLife);
+            Assert.True((Me.transform.position - point).magnitude < 150);
+            Assert.Equal(BattleHudTypeEnum.Default, HudManager.Instance.CurrentHudMode);
+            Assert.NotNull(PhotonNetwork.player.CustomProperties["player.shipinfo"]);
+
+            Me.SetHP(0);
+            Assert.Equal(BattleHudTypeEnum.KillCam, HudManager.Instance.CurrentHudMode);
+            Run("frames 260");
+            Run("tap Canvas/KillCam/ToMap");
+            Assert.Equal(BattleHudTypeEnum.StrategicMode, HudManager.Instance.CurrentHudMode);
+            Run("frames 260");
+            Run("tap Canvas/StrategicMap/RespawnButton");
+            Assert.True(Me.isLife);
+            Assert.Equal(1, Me.Deaths);
+        }
+
+        [Fact]
+        public void ThrottleAndRudderSailTheShip()
+        {
+            Sail();
+            var start = Me.transform.position;
+            for (int i = 0; i < 3; i++) Run("tap Canvas/Controls/ThrottleUp");
+            Run("frames 150");
+            Assert.True(Vector3.Dot(Me.transform.position - start, Me.transform.forward) > 50);
+            Assert.InRange(int.Parse(Text("Canvas/Controls/Speedometer/Speed")), 35, 36);
+            var heading = Me.transform.eulerAngles.y;
+            Run("tap Canvas/Controls/RudderRight");
+            Run("frames 100");
+            Assert.True(Mathf.Abs(Mathf.Repeat(Me.transform.eulerAngles.y - heading + 180, 360) - 180) > 30);
+        }
+
+        [Fact]
+        public void GunsHitAndSinkAnEnemyAndRefuseToFireWhileReloading()
+        {
+            Sail();
+            var target = Target(250, 0, 90);
+            Run("frames 100");
+            int hp = target.CurrentHp;
+            Run("tap Canvas/Controls/ShootButton1");
+            Run("frames 50");
+            Assert.True(target.CurrentHp < hp);
+
+            var gun = Me.equipmentController.slots[0].weapons[0];
+            float shot = gun.LastShootTime;
+            hp = target.CurrentHp;
+            Run("tap Canvas/Controls/ShootButton1");
+            Run("frames 50");
+            Assert.Equal(shot, gun.LastShootTime);
+            Assert.Equal(hp, target.CurrentHp);
+
+            target.SetHP(50);
+            Run("frames 60");
+            Run("tap Canvas/Controls/ShootButton1");
+            Run("frames 50");
+            Assert.False(target.isLife);
+            Assert.Equal(1, Me.Kills);
+            Assert.Equal(1, target.Deaths);
+        }
+
+        [Fact]
+        public void TorpedoesRunToATargetAbeam()
+        {
+            Sail();
+            var target = Target(200, 90, 0);
+            // The tubes look to starboard: the view turns there.
+            Run("tap Canvas/Controls/AimRight");
+            var view = CameraControl.Instance.transform;
+            for (int i = 0; i < 100 && Mathf.Repeat(view.eulerAngles.y - Me.transform.eulerAngles.y, 360) < 80; i++) Run("frames 1");
+            Run("tap Canvas/Controls/AimStop");
+            Run("frames 120");
+            int hp = target.CurrentHp;
+            Run("tap Canvas/Controls/ShootButton2");
+            Assert.Equal(EquipmentTypes.Torpedo, Me.equipmentController.CurrentMainMode.inventoryItem.equipmentType);
+            Run("tap Canvas/Controls/ShootButton2");
+            Assert.Equal(3, Object.FindObjectsOfType<TorpedoBullet>().Length);
+            Run("frames 250");
+            Assert.True(target.CurrentHp <= hp - 900);
+        }
+
+        [Fact]
+        public void RepairAbilityRestoresHitPoints()
+        {
+            Sail();
+            Me.SetHP(500);
+            Run("frames 60");
+            Run("tap Canvas/Controls/ShootButton3");
+            Assert.True(((Ability)Me.equipmentController.slots[2].weapons[0]).active);
+            Run("frames 100");
+            Assert.True(Me.CurrentHp > 500);
+        }
+
+        [Fact]
+        public void BoughtBuffSpeedsUpTheNextShipAndFireBurns()
+        {
+            EnterBattle();
+            int hard = Hard;
+            Run("tap Canvas/StrategicMap/Buffs/BuffTemplate(Clone)/Buy");
+            Assert.Equal(hard - 5, Hard);
+            Assert.Equal(1, Find("Canvas/BuffIcons").transform.childCount);
+            Run("tap Canvas/StrategicMap/RespawnButton");
+            Assert.Equal(36 * 1.2f, Me.CurrentShip.CachedCharacteristics[CharacteristicsEnum.Speed], 2);
+
+            Me.AddDot(Bots.First(b => b.isEnemy(Me.Team)), BaseNetworkPlayer.DotStatus.fire);
+            Assert.Equal(2, Find("Canvas/BuffIcons").transform.childCount);
+            Run("frames 110");
+            Assert.Equal(Me.MaxHp - 2 * Me.MaxHp / 100, Me.CurrentHp);
+        }
+
+        [Fact]
+        public void HoldingAPointCapturesItAndScores()
+        {
+            Sail();
+            FreezeBots();
+            bool captured = false;
+            GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerCapture, p => captured = true);
+            var point = Object.FindObjectsOfType<CheckPoint>().First(c => c.PointName == "A");
+            Me.transform.position = point.transform.position;
+            Run("frames 600");
+            Assert.Equal(Me.Team.ToString(), point.Status.ToString());
+            Assert.True(captured);
+            Assert.True(int.Parse(Text("Canvas/Score/BlueScore")) > 0);
+        }
+
+        [Fact]
+        public void BotsSailFireAndComeBackAfterSinking()
+        {
+            Sail();
+            var bot = Bots.First(b => b.isEnemy(Me.Team));
+            var start = bot.transform.position;
+            Me.transform.position = start + bot.transform.forward * 250;
+            Run("frames 300");
+            Assert.True((bot.transform.position - start).magnitude > 50);
+            Assert.True(bot.equipmentController.slots[0].weapons[0].LastShootTime > 0);
+
+            bot.SetHP(0);
+            Assert.False(bot.isLife);
+            Run("frames 300");
+            Assert.True(bot.isLife);
+            Assert.Equal(bot.MaxHp, bot.CurrentHp);
+        }
+
+        [Fact]
+        public void EnemiesAreSpottedOnlyWithinRadarRange()
+        {
+            Sail();
+            var target = Target(800, 0, 0);
+            Assert.False(VisionManager.Instance.GetVisible(target, Me));
+            target.transform.position = Me.transform.position + Me.transform.forward * 300;
+            Assert.True(VisionManager.Instance.GetVisible(target, Me));
+            Run("frames 60");
+            Assert.True(Find("Canvas/Vision/Spotted").activeSelf);
+        }
+
+        [Fact]
+        public void SayingGGCostsHardCurrencyAndCounts()
+        {
+            Sail();
+            int hard = Hard;
+            Run("tap Canvas/Controls/GG/BuyButton");
+            Assert.Equal(hard - ShopManager.Instance.priceGGHard, Hard);
+            Assert.Equal(1, Me.GGcount);
+            Assert.Equal(1, PhotonNetwork.player.CustomProperties["player.gg"]);
+            Assert.Equal(1, Me.GetPlayerCashedInfo().GGcount);
+        }
+
+        [Fact]
+        public void SinkingEveryShipOfATeamEndsTheMatch()
+        {
+            Sail();
+            var enemies = Bots.Where(b => b.isEnemy(Me.Team)).ToArray();
+            foreach (var bot in enemies.Skip(1)) bot.SetDeaths(bot.GetComponent<BotEquip>().LifeCount);
+            EndMatch.instance.CheckEndGameByAllShipDestroyed();
+            Assert.False(EndMatch.instance.isEndMatch);
+            // A bot's lives are counted as it came, though each respawn takes one from BotEquip.
+            enemies[0].SetHP(0);
+            Run("frames 300");
+            enemies[0].SetHP(0);
+            Assert.True(EndMatch.instance.isEndMatch);
+            Assert.Equal(Me.Team, EndMatch.instance.TeamWinner);
+        }
+
+        [Fact]
+        public void SinkingCreditsTheKillerAndAssistsTheOtherShooters()
+        {
+            Sail();
+            FreezeBots();
+            var enemy = Bots.First(b => b.isEnemy(Me.Team));
+            var ally = Bots.First(b => !b.isEnemy(Me.Team));
+            enemy.AddSubHp(-100, ally, null);
+            enemy.AddSubHp(-enemy.CurrentHp, Me, null);
+            Assert.Equal(1, Me.Kills);
+            Assert.Equal(1, ally.Assists);
+            Assert.Equal(0, ally.Kills);
+            enemy.AddSubHp(-100, Me, null);
+            Assert.Equal(0, enemy.CurrentHp);
+            Assert.Equal(1, enemy.Deaths);
+        }
+    }
+}

@@ -1,0 +1,263 @@
+// Rewards, quests, achievements, leagues, leaderboard and the tutorials, through the hangar the start builds.
+using System.Linq;
+using Achievements;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using WebDatabaseStandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RewardsTests : GameTest
+    {
+        public RewardsTests() => LeaderboardServer.Reset();
+
+        static void ToHangar()
+        {
+            StartGame();
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Run("frames 5");
+        }
+
+        static void ReloadHangar()
+        {
+            SceneManager.LoadScene("Hangar");
+            Run("frames 5");
+        }
+
+        static string Text(string path) => Play.Commands.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+        static bool Shown(string path) => Play.Commands.Find(path).activeInHierarchy;
+        static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
+        static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
+        static void Raise(SignalParams signal) => GameEventManager.Instance.RaiseEvent(signal.GetSignalLoc(), signal);
+
+        /// <summary>Adds experience up to the rank of that index (0 is the first rank).</summary>
+        static void ReachRank(int level)
+        {
+            int need = CurrencyManager.Instance.ranks[level].needExpirience - (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Expirience).value;
+            Run("call CurrencyManager.AddCurrencyValue Expirience " + need + " true");
+        }
+
+        static void Connect()
+        {
+            PhotonNetwork.ConnectUsingSettings("test");
+            Run("frames 5");
+        }
+
+        [Fact]
+        public void AnUpgradeUnlocksTheAchievementWhichIsClaimedOnce()
+        {
+            ToHangar();
+            var pulse = Play.Commands.Find("Canvas/Windows/Main/AchievementsButton").GetComponent<UIAnimationScale>();
+            Raise(new SignalUpgradeCompleteParams { upgradeType = SignalUpgradeCompleteParams.UpgradeType.subsystem, level = 1 });
+            Run("frames 1");
+            Assert.True(pulse.enabled);
+            Run("call AchievementUI.Open");
+            const string row = "Canvas/Windows/WindowAchievements/List/Template(Clone)";
+            Assert.Equal("Engineer", Text(row + "/Name"));
+            int soft = Soft;
+
+            Run("tap " + row + "/Claim");
+            Assert.Equal(soft + 500, Soft);
+            Assert.Equal("0/5", Text(row + "/Count"));
+            Run("tap " + row + "/Claim");
+            Assert.Equal(soft + 500, Soft);
+            Run("frames 1");
+            Assert.False(pulse.enabled);
+            Assert.Contains("\"taked\":false,\"cTime\":1", ObscuredPrefs.GetString("achievements"));
+        }
+
+        [Fact]
+        public void QuestsComeAtTheUnlockRankProgressAndAreClaimed()
+        {
+            ToHangar();
+            Connect();
+            Run("frames 100");
+            Assert.True(Shown("Canvas/Rewards/Quests/Locked"));
+            ReachRank(1);
+            Run("call PlayerLevelUp.OpenPlayerLevelUpWindow");
+            Assert.Equal("Daily tasks are now open!", Text("Canvas/Windows/WindowPlayerLevelUp/Additional"));
+
+            var slots = QuestManager.Instance.questSlots;
+            Assert.Equal(3, slots.Count);
+            var quest = slots[0].achievement;
+            for (int i = 0; i < quest.GetMaxCounter(); i++) Raise(SignalFor(quest.template.signalType));
+            Assert.True(quest.CanTakeReward());
+            int soft = Soft;
+            Run("tap Canvas/Rewards/Quests/List/Template(Clone)/Claim");
+            Assert.Equal(soft + (int)quest.template.progressionConfigs[0].rewards[0].cost, Soft);
+            Assert.Equal(2, QuestManager.Instance.questSlots.Count);
+            Assert.Matches(@"^0[78]:[0-5][0-9]:[0-5][0-9]$", Text("Canvas/Rewards/Quests/List/EmptyTemplate(Clone)/Timer"));
+        }
+
+        [Fact]
+        public void AQuestReplacementIsRefusedWithoutTheHardPriceAndDoublesAfterwards()
+        {
+            ToHangar();
+            Connect();
+            ReachRank(1);
+            Run("call QuestManager.OnLevelup");
+            var first = QuestManager.Instance.questSlots[0].achId;
+            Run("call CurrencyManager.SpendCurrencyValue Hard " + Hard + " true");
+            Run("tap Canvas/Rewards/Quests/List/Template(Clone)/Buttons/Replace");
+            Assert.Contains("OkButton (not interactable)", Play.Commands.Show("Canvas/MessageBox"));
+
+            Run("call CurrencyManager.AddCurrencyValue Hard " + (20 - Hard) + " true");
+            Run("tap Canvas/Rewards/Quests/List/Template(Clone)/Buttons/Replace");
+            Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
+            Assert.Equal(15, Hard);
+            Assert.NotEqual(first, QuestManager.Instance.questSlots[0].achId);
+            Assert.Equal(10, (int)QuestManager.Instance.GetResetPriceForTemplate(QuestManager.Instance.questSlots[0].achievement.template).cost);
+        }
+
+        static SignalParams SignalFor(GameEventTypeEnum type)
+        {
+            switch (type)
+            {
+                case GameEventTypeEnum.LocalPlayerKill: return new SignalKillParams { isEnemy = true };
+                case GameEventTypeEnum.LocalPlayerHit: return new SignalHitParams { isEnemy = true };
+                case GameEventTypeEnum.LocalPlayerCapture: return new SignalCaptureParams();
+                case GameEventTypeEnum.LocalPlayerWin: return new SignalWinParams();
+                case GameEventTypeEnum.BuffUsed: return new SignalBuffUsedParams();
+                default: return new SignalUpgradeCompleteParams();
+            }
+        }
+
+        [Fact]
+        public void TheMatchRewardsShowInTheResultsAndAreClaimed()
+        {
+            ToHangar();
+            string ship = ShipSlotManager.Instance.Slots[0].Item.id;
+            SceneManager.LoadScene("Antilles");
+            Run("frames 5");
+            Raise(new SignalKillParams { isEnemy = true, targetLvl = 1, shipId = ship });
+            Raise(new SignalCaptureParams { shipId = ship });
+            Raise(new SignalWinParams());
+            ReloadHangar();
+
+            Assert.True(Shown("Canvas/Windows/Results"));
+            Assert.Equal("Victory", Text("Canvas/Windows/Results/Header"));
+            int shown = int.Parse(Text("Canvas/Windows/Results/NormalReward/Soft/Text"));
+            Assert.True(shown > 0);
+            int soft = Soft;
+            Run("tap Canvas/Windows/Results/NormalReward/Claim");
+            Assert.Equal(soft + shown, Soft);
+            Run("tap Canvas/Windows/Results/NormalReward/Claim");
+            Assert.Equal(soft + shown, Soft);
+        }
+
+        [Fact]
+        public void ARankLevelUpGrantsTheRankReward()
+        {
+            ToHangar();
+            ReachRank(2);
+            int soft = Soft, hard = Hard;
+            Run("call PlayerLevelUp.OpenPlayerLevelUpWindow");
+            var reward = CurrencyManager.Instance.GetRankInfo(-1).levelupReward[0];
+            Assert.Equal("3", Text("Canvas/Windows/WindowPlayerLevelUp/Level"));
+            Assert.Equal(reward.cost.ToString(), Text("Canvas/Windows/WindowPlayerLevelUp/Reward"));
+            Assert.Equal((reward.type == CurrencyType.Soft ? soft : hard) + (int)reward.cost, reward.type == CurrencyType.Soft ? Soft : Hard);
+        }
+
+        [Fact]
+        public void AReachedLeagueIsRewardedOnce()
+        {
+            ToHangar();
+            PlayerInfo.Instance.Elo_v2 = 1650;
+            ReloadHangar();
+            Run("call HangarTutorialViewer.ShowTutorial");
+            int soft = Soft;
+            Run("frames 150");
+            Assert.True(Shown("Canvas/Windows/EndSeasonRewardWindow"));
+            Assert.Equal("SILVER LEAGUE", Text("Canvas/Windows/EndSeasonRewardWindow/LeagueName"));
+            Assert.Equal(soft + 5000, Soft);
+            Run("tap Canvas/Windows/EndSeasonRewardWindow/Claim");
+
+            ReloadHangar();
+            Run("call HangarTutorialViewer.ShowTutorial");
+            Run("frames 150");
+            Assert.False(Shown("Canvas/Windows/EndSeasonRewardWindow"));
+            Assert.Equal(soft + 5000, Soft);
+        }
+
+        [Fact]
+        public void ASeasonEndPaysTheSeasonalLeagueAndCapsTheRating()
+        {
+            ToHangar();
+            Connect();
+            PlayerInfo.Instance.Elo_v2 = 2400;
+            LeaguesManager.BestReachedCommonLeague = 3;
+            ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
+            ReloadHangar();
+            Run("call HangarTutorialViewer.ShowTutorial");
+            MainMenuWindowsBase.Instance.GoMain();
+            int hard = Hard;
+            Run("frames 150");
+            Assert.Equal("REWARD AT THE END OF THE SEASON", Text("Canvas/Windows/EndSeasonRewardWindow/Info"));
+            Assert.Equal(hard + 60, Hard);
+            Assert.Equal(2000, PlayerInfo.Instance.Elo_v2);
+            Assert.Equal(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
+        }
+
+        [Fact]
+        public void TheLeaderboardDrawsTheServersRowsAndThePlayersPlace()
+        {
+            ToHangar();
+            ReachRank(3);
+            int season = SeasonsManager.Instance.GetCurrentSeasonId();
+            LeaderboardServer.Rows = Enumerable.Range(1, 25)
+                .Select(i => new LeaderboardRow { id = "p" + i, nickname = "Captain" + i, rank = 2, elo = 3000 - i * 10, season = season })
+                .Append(new LeaderboardRow { id = WebDatabase.PlayerGUID, nickname = "Me", rank = 3, elo = 1200, season = season }).ToList();
+            Run("tap Canvas/Windows/Main/LeaderboardButton");
+            Run("frames 2");
+            var rows = Play.Commands.Find("Canvas/Windows/Leaderboard/Rows").transform;
+            Assert.Equal(20, rows.childCount);
+            Assert.Equal("Captain1", rows.GetChild(0).Find("Nickname").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("YOUR PLACE THIS SEASON: 26", Text("Canvas/Windows/Leaderboard/MyPlace"));
+        }
+
+        [Fact]
+        public void TheLeaderboardIsRestrictedBelowTheFourthRankAndShowsAnErrorWithoutServer()
+        {
+            ToHangar();
+            Run("tap Canvas/Windows/Main/LeaderboardButton");
+            Assert.True(Shown("Canvas/Windows/Leaderboard/Restriction"));
+            ReachRank(3);
+            ReloadHangar();
+            Run("tap Canvas/Windows/Main/LeaderboardButton");
+            Assert.False(Shown("Canvas/Windows/Leaderboard/Restriction"));
+            Assert.True(Shown("Canvas/Windows/Leaderboard/Error"));
+        }
+
+        [Fact]
+        public void AFirstRunOpensTheWelcomeAndEntersTheTutorialBattle()
+        {
+            PlayerPrefs.SetInt("benchmarkInit", 1);
+            ToHangar();
+            Run("frames 100");
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal("Tutorial", PhotonNetwork.room.CustomProperties["C0"]);
+            Assert.Equal((int)PlayerInfo.TutorialStage.tutorialBattleFinished, (int)PlayerInfo.Instance.CurrentTutorialStage);
+        }
+
+        [Fact]
+        public void SkippingTheTutorialBattleShowsTheFirstShipAndTheHangarTutorialStarts()
+        {
+            ToHangar();
+            Run("call WelcomeScreenViewer.SkipTutorial");
+            Run("frames 5");
+            Assert.True(Shown("Canvas/Windows/PhotoMode/FirstShip"));
+            Assert.Equal(PlayerInfo.TutorialStage.waitingHangarTutorial, PlayerInfo.Instance.CurrentTutorialStage);
+
+            Run("call PlayerInfo.AddPlayerStat TotalBattles 1 true");
+            Run("call HangarTutorialViewer.ShowTutorial");
+            Run("frames 150");
+            Assert.Equal(PlayerInfo.TutorialStage.NeedUpgrade, PlayerInfo.Instance.CurrentTutorialStage);
+            Assert.Equal("Your ship has gained experience. Open the ship profile.", Text("Canvas/Rewards/HangarTutorial/Briefing/Text"));
+            Assert.True(Shown("Canvas/Rewards/TutorialArrow"));
+            ReloadHangar();
+            Assert.Equal(PlayerInfo.TutorialStage.NeedUpgrade, PlayerInfo.Instance.CurrentTutorialStage);
+        }
+    }
+}
