@@ -105,14 +105,14 @@ namespace Play
 
             // The HUD the battle code reaches; the HUD manager shows each group in its modes.
             var groups = new List<HudObject>();
-            BuildBattleHud(canvas, groups);
+            BuildBattleControls(canvas, groups);
             BuildCapturePoints(canvas, map);
             BuildStrategicMap(canvas, groups, map.GetProperty("spawnPoints").GetArrayLength());
 
             var hud = new GameObject("HudManager").AddComponent<HudManager>();
             hud.hudObjects = groups.ToArray();
             hud.shipIconTypes = new[] { ShipClassEnum.Type1, ShipClassEnum.Type2, ShipClassEnum.Type3, ShipClassEnum.Type4 }
-                .Select(c => new ShipTypeIcon { type = c, icon = ShopUi.Sprite("class_" + c.ToString().ToLower()) }).ToArray();
+                .Select(c => new ShipTypeIcon { type = c, icon = Placeholder("class_" + c.ToString().ToLower()) }).ToArray();
             hud.playerDecalsParent = Ui.Child(canvas, "PlayerDecals");
             // A decal per player over its ship; drawing it also refreshes whether the ship is spotted.
             for (int i = 0; i < 10; i++)
@@ -242,6 +242,15 @@ namespace Play
             new GameObject("SniperZoom").AddComponent<SniperZoom>();
         }
 
+        /// <summary>A price: the currency's icon and the amount.</summary>
+        static CurrencyDrawable PriceTag(GameObject parent, string name)
+        {
+            var drawable = Ui.Child(parent, name).AddComponent<CurrencyDrawable>();
+            drawable.icon = Ui.Image(drawable.gameObject, "Icon");
+            drawable.text = Ui.Text(drawable.gameObject, "Amount");
+            return drawable;
+        }
+
         /// <summary>A prefab-like template: an active object under the inactive "Templates" holder, copied by the code.</summary>
         static GameObject Template(GameObject canvas, string name)
         {
@@ -256,7 +265,7 @@ namespace Play
             return groups.Last();
         }
 
-        static void BuildBattleHud(GameObject canvas, List<HudObject> groups)
+        static void BuildBattleControls(GameObject canvas, List<HudObject> groups)
         {
             var controls = Group(canvas, groups, "Controls", BattleHudTypeEnum.Default, BattleHudTypeEnum.SniperMode).uiObject;
 
@@ -311,11 +320,11 @@ namespace Play
 
             var gg = Ui.Child(controls, "GG").AddComponent<GGUIPanel>();
             gg.slotBase = Ui.Image(gg.gameObject, "Level");
-            gg.levelImages = Enumerable.Range(0, 4).Select(i => ShopUi.Sprite("gg_" + i)).ToArray();
+            gg.levelImages = Enumerable.Range(0, 4).Select(i => Placeholder("gg_" + i)).ToArray();
             gg.ggIcon = Ui.Child(gg.gameObject, "Icon");
             gg.BuyButton = Ui.Button(gg.gameObject, "BuyButton", "GG");
             gg.BuyButton.onClick.AddListener(gg.ClickGG);
-            gg.GGPrice = ShopUi.Currency(gg.gameObject, "Price");
+            gg.GGPrice = PriceTag(gg.gameObject, "Price");
 
             // Always on: the aiming marks, the match texts, the torpedo arrows, spotting, the kill cam,
             // the scoreboard, the log, the ship icons.
@@ -378,7 +387,7 @@ namespace Play
             var log = Ui.Child(canvas, "Log").AddComponent<LogManager>();
             log.rectObject = log.transform;
             log.icons = System.Enum.GetValues(typeof(LogMessageTypeEnum)).Cast<LogMessageTypeEnum>()
-                .Select(t => new LogManager.LogIcon { type = t, icon = ShopUi.Sprite("log_" + t.ToString().ToLower()) }).ToArray();
+                .Select(t => new LogManager.LogIcon { type = t, icon = Placeholder("log_" + t.ToString().ToLower()) }).ToArray();
 
             var icons = Ui.Child(canvas, "ShipIcons").AddComponent<ShipIconManager>();
             icons.AliesColor = Color.green;
@@ -423,7 +432,7 @@ namespace Play
             Ui.Image(manager.PointPrefab, "PointIcon");
             Ui.Text(manager.PointPrefab, "Text");
             manager.PointMarkList = new[] { "A", "B", "C" }.Select(n => Ui.Image(canvas, "Mark" + n).gameObject).ToArray();
-            manager.EpicenterMarkSpriteList = new[] { "A", "B", "C" }.Select(n => ShopUi.Sprite("epicenter_" + n.ToLower())).ToArray();
+            manager.EpicenterMarkSpriteList = new[] { "A", "B", "C" }.Select(n => Placeholder("epicenter_" + n.ToLower())).ToArray();
             manager.EpicenterCirclesPanel = Ui.Child(panel, "Epicenter", false);
             manager.EpicenterUICircles = new[] { "A", "B", "C" }.Select(n =>
             {
@@ -456,10 +465,10 @@ namespace Play
         {
             var window = Group(canvas, groups, "StrategicMap", BattleHudTypeEnum.StrategicMode).uiObject;
             var strategic = window.AddComponent<StrategicMap>();
-            strategic.selectedSprite = ShopUi.Sprite("slot_selected");
-            strategic.notSelectedSprite = ShopUi.Sprite("slot");
-            strategic.premiumSlotSprite = ShopUi.Sprite("slot_premium");
-            strategic.respawnPointSprite = ShopUi.Sprite("respawn_point");
+            strategic.selectedSprite = Placeholder("slot_selected");
+            strategic.notSelectedSprite = Placeholder("slot");
+            strategic.premiumSlotSprite = Placeholder("slot_premium");
+            strategic.respawnPointSprite = Placeholder("respawn_point");
             strategic.drawables = Enumerable.Range(0, 4).Select(i =>
             {
                 var button = Ui.Button(window, "Slot" + (i + 1));
@@ -498,7 +507,7 @@ namespace Play
             buyButton.buyButton = Ui.Button(buyButton.gameObject, "Buy", "Buy");
             buyButton.title = Ui.Text(buyButton.gameObject, "Title");
             buyButton.icon = Ui.Image(buyButton.gameObject, "Icon");
-            buyButton.currencyDrawable = ShopUi.Currency(buyButton.gameObject, "Price");
+            buyButton.currencyDrawable = PriceTag(buyButton.gameObject, "Price");
             buffs.ButtonPref = buyButton;
             buffs.BuffIconPanel = Ui.Child(canvas, "BuffIcons");
             buffs.BuffIconPref = Template(canvas, "BuffIcon");

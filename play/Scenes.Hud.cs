@@ -1,6 +1,6 @@
 // The battle HUD's parts beside the battle scene's own: the sniper zoom button and scope, the kill
-// feed's line, the reward ribbons, the scoreboard's rows and its button, the spectator's button and
-// the in-battle settings panel.
+// feed's line, the reward ribbons, the scoreboard's rows and its button, the team ship icon, the
+// spectator's button and panel, and the in-battle settings panel.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,3 +1,4 @@
+using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,8 +46,12 @@ public class MainMenuWindowsBase : SingletonObject<MainMenuWindowsBase>
     WindowInfo current;
     bool forgetCurrent;
 
-    protected virtual void Start()
+    /// <summary>
+    /// Hides the other windows a frame after the scene starts, once the viewers in them have run their Start.
+    /// </summary>
+    protected virtual IEnumerator Start()
     {
+        yield return null;
         if (current == null) Show(MainWindow);
     }
 

@@ -282,5 +282,26 @@ namespace Game.Tests
             Assert.Equal(0, enemy.CurrentHp);
             Assert.Equal(1, enemy.Deaths);
         }
+
+        [Fact]
+        public void TutorialGivesItsShipAndATargetWhoseSinkingReturnsToPort()
+        {
+            StartGame();
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Run("frames 5");
+            Run("call WelcomeScreenViewer.StartTutorial");
+            Run("frames 300");
+            Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);
+            Assert.Equal("ship_dd1", Me.CurrentShip.id);
+            var target = Bots.Single();
+            Run("tap Canvas/Controls/ThrottleUp");
+            Run("frames 300");
+            target.SetHP(50);
+            Run("tap Canvas/Controls/ShootButton1");
+            Run("frames 100");
+            Assert.False(target.isLife);
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Assert.Equal("Hangar", SceneManager.GetActiveScene().name);
+        }
     }
 }

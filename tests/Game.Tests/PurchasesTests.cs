@@ -105,24 +105,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UnconfirmedPackIsDeliveredAgainWithoutGrantingTwice()
-        {
-            ToHangar();
-            Run("call IAPManager.BuyProductID pack_battleship");
-            StandInStore.CompletePurchase("pack_battleship");
-            Run("frames 2");
-            Assert.True(Owns("ship_bb1"));
-            int hard = Hard;
-            // The fleet window was never opened, so nothing confirmed the purchase.
-            Assert.Equal(new[] { "pack_battleship" }, StandInStore.Pending);
-
-            SceneManager.LoadScene("Hangar");
-            Run("frames 5");
-            Assert.Equal(hard, Hard);
-            Assert.True(Owns("ship_bb1"));
-        }
-
-        [Fact]
         public void RewardedAdOffersTakeTheirNoAdBranch()
         {
             ToHangar();

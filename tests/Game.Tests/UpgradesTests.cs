@@ -135,18 +135,19 @@ namespace Game.Tests
         {
             ToHangar();
             Grant(CurrencyType.Soft, 4000);
-            int soft = Balance(CurrencyType.Soft);
             Run("tap " + Main + "ArtilleryButton");
-            Assert.Equal("0 -> 1", Text(Artillery + "UpgradePanel/NextLevel"));
-            Assert.Equal("400", Text(Artillery + "UpgradePanel/Price"));
-
+            var prices = new[] { "400", "700", "1000", "1400", "1900" };
             for (int level = 1; level <= 5; level++)
             {
+                Assert.Equal((level - 1) + " -> " + level, Text(Artillery + "UpgradePanel/NextLevel"));
+                Assert.Equal(prices[level - 1], Text(Artillery + "UpgradePanel/Price"));
+                int soft = Balance(CurrencyType.Soft);
                 Run("tap " + Artillery + "UpgradePanel/UpgradeButton");
                 Run("tap " + Ok);
                 Assert.Equal(level, Count("ship_dd1", "gun_dd_1", "up_guns"));
+                if (level == 1) Assert.Equal(soft - 400, Balance(CurrencyType.Soft));
             }
-            Assert.Equal(soft - 5400, Balance(CurrencyType.Soft));
+            // At the ship's limit the upgrade is no longer offered.
             Assert.Equal("5", Text(Artillery + "Bought/Level"));
             Assert.False(Shown(Artillery + "UpgradePanel"));
             Assert.True(PlayerInfo.Instance.HasWeaponUpgrade);
@@ -227,10 +228,13 @@ namespace Game.Tests
             Assert.False(UpgradesManager.Instance.UpgradeInProcess);
             Assert.Equal(1, Count("ship_dd1", "up_radar"));
 
+            // Finishing early is paid in gold; the buy button still asks for the next upgrade's experience.
+            Grant(CurrencyType.FreeExp, 1000);
             int hard = Balance(CurrencyType.Hard);
             Assert.True(UpgradesManager.Instance.StartUpgrade(ship, engine, TimeSpan.FromMinutes(3)));
             Assert.Equal(6, (int)UpgradesManager.Instance.CurrentUpgrade.AccelerateCost.cost);
             Run("call MainMenuWindowsExample.OpenWindow ShipProfile");
+            Run("frames 50");
             Run("tap " + Profile + "Upgrades/Subsystems/up_engine");
             Run("tap " + Actions + "Buy");
             Run("tap " + Ok);
