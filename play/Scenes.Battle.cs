@@ -14,7 +14,7 @@ namespace Play
 {
     public static partial class Scenes
     {
-        /// <summary>Layers: the sea (0) and land (10) stop shells; ships are on 11.</summary>
+        /// <summary>Layers: the sea (0) and land (10) stop shells; ships are on 11, the local one on 8.</summary>
         public const int WaterLayer = 0, TerrainLayer = 10, ShipLayer = 11;
 
         static partial void RegisterBattleMaps()

@@ -25,7 +25,7 @@ namespace Play
 
             BuildShipProfileWindow(UpgradesWindow("ShipProfile"), data);
             BuildLevelUpWindow(UpgradesWindow("WindowLevelUp"));
-            BuildTreeWindow(UpgradesWindow("Tree"), data);
+            BuildTreeWindow(HangarWindow("Tree"), data);
 
             var main = hangarWindows.windows.First(w => w.isMain).Panel;
             ShopUi.Button(main, "ShipProfileButton", () => hangarWindows.OpenWindow("ShipProfile"));

@@ -32,6 +32,11 @@ public class BaseNetworkPlayer : Photon.MonoBehaviour
     /// </summary>
     public Collider[] criticalBlocks;
 
+    /// <summary>
+    /// Layer of the local player's hull colliders, which the camera's aim rays leave out.
+    /// </summary>
+    public int ownShipLayer = 8;
+
     public Vector3 startColPosition { get; protected set; }
 
     public EquipmentController equipmentController { get; protected set; }
@@ -161,7 +166,12 @@ public class BaseNetworkPlayer : Photon.MonoBehaviour
         equipmentController = GetComponent<EquipmentController>();
         avatar = GetComponent<BoatAvatar>();
         if (Colliders != null)
+        {
             startColPosition = Colliders.localPosition;
+            if (isMe)
+                foreach (var t in Colliders.GetComponentsInChildren<Transform>(true))
+                    t.gameObject.layer = ownShipLayer;
+        }
 
         PlayerCachedLink = new PlayerCachedInfo();
         UpdateCachedInfo();

@@ -132,8 +132,8 @@ public static class PhotonNetwork
     public static bool insideLobby { get { return State == ClientState.JoinedLobby; } }
     public static bool inRoom { get { return State == ClientState.Joined; } }
     public static Room room { get { return networkingPeer.currentRoom; } }
-    // The only player in the process is the master client.
-    public static bool isMasterClient { get { return true; } }
+    // The only player in the process is the master client of its room (of none outside a room, as in PUN).
+    public static bool isMasterClient { get { return offline || room != null; } }
     public static PhotonPlayer masterClient { get { return room != null ? player : null; } }
     public static string playerName { get { return player.NickName; } set { player.NickName = value; } }
     public static PhotonPlayer[] playerList { get { return room != null ? room.players.ToArray() : new[] { player }; } }
