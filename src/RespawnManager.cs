@@ -113,7 +113,11 @@ public  class RespawnManager : SingletonObject<RespawnManager>
     protected virtual void Start()
     {
 		// RestoreLocalPlayer runs from this handler after a reconnect and rebuilds the player from
-		// the last SnapshotLocalPlayer data.
+		// the SnapshotLocalPlayer data taken when the connection dropped.
+		PhotonReconnector.Instance.OnDisconnectCleanup += () =>
+		{
+			SnapshotLocalPlayer(SingletonObject<NetworkManager>.Instance.LocalPlayer);
+		};
 		PhotonReconnector.Instance.OnRestore += () =>
 		{
 			RestoreLocalPlayer();
