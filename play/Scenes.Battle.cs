@@ -132,6 +132,7 @@ namespace Play
             }
 
             BuildBattleHud(canvas);
+            BuildChat(canvas);
 
             if (tutorial)
             {

@@ -1,6 +1,6 @@
 // The hangar's lobby part: Matchmaking and MainMenuConnector with the search window, the play panel
 // (quick battle, play with a friend, custom games), the region picker, the friend panel with its
-// friend list, and the CustomGame window with the room list.
+// friend list, and the CustomGame window with the room list; and the battle chat the map scenes take.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -140,6 +140,22 @@ namespace Play
                 row.customText = Ui.Text(go, "Elo");
                 button.onClick.AddListener(row.JoinRoom);
             });
+        }
+
+        /// <summary>
+        /// The battle chat of a map scene: the lines that come in, the line to send and its button.
+        /// The battle scene's builder calls it with its canvas.
+        /// </summary>
+        public static ChatController BuildChat(GameObject canvas)
+        {
+            var root = Ui.Child(canvas, "Chat");
+            var chat = root.AddComponent<ChatController>();
+            chat.MessageSound = Clip("ChatMessage");
+            chat.messagesPanel = Ui.Child(root, "Messages").transform;
+            chat.messagePrefab = LobbyPrefab("Lobby/ChatLine", go => go.AddComponent<Text>()).GetComponent<Text>();
+            chat.messageInput = Ui.Input(root, "Input");
+            Ui.Button(root, "SendButton", "Send").onClick.AddListener(chat.SendChatMessage);
+            return chat;
         }
 
         /// <summary>A prefab asset of the lobby's lists, made once and registered at that path.</summary>

@@ -5,9 +5,9 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Finds the player's battle: joins a fitting room of the lobby or makes one, joins a room by
-/// its name, makes the first battle's room against bots and the friend rooms' players, and loads
-/// the room's map. It goes into the battle with the player (TestMode is read there) and gives way
-/// to the one of the next main menu.
+/// its name, makes the first battle's room against bots, readies the player of a friend room, and
+/// loads the room's map. It goes into the battle with the player (TestMode is read there) and
+/// gives way to the one of the next main menu.
 /// </summary>
 public class Matchmaking : SingletonObject<Matchmaking>
 {
@@ -213,6 +213,7 @@ public class Matchmaking : SingletonObject<Matchmaking>
         if (sceneLoading)
             return;
         Debug.Log("Joined room " + PhotonNetwork.room.Name);
+        joinRoomFail = null;
         if (WithFriendMode)
             return;
         StartLoadScene();
@@ -242,6 +243,16 @@ public class Matchmaking : SingletonObject<Matchmaking>
         {
             StopFindGame();
         }
+    }
+
+    /// <summary>
+    /// A friend game lasts as long as the friend panel's connection.
+    /// </summary>
+    private void OnDisconnectedFromPhoton()
+    {
+        if (sceneLoading)
+            return;
+        WithFriendMode = false;
     }
 
     private void OnPhotonCreateRoomFailed(object[] codeAndMsg)

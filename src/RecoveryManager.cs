@@ -23,6 +23,7 @@ namespace Models
         private class RecoveryState
         {
             public Type type;
+            public bool sceneObject;
             public int order;
             public object[] values;
         }
@@ -99,12 +100,13 @@ namespace Models
         }
 
         /// <summary>
-        /// The objects in the order their states are matched: by class, then by view id.
+        /// The objects in the order their states are matched: by class and by owner (the room's
+        /// objects, as the bots, or the player's), then by view id.
         /// </summary>
-        private IEnumerable<IGrouping<Type, RecoveryClass>> InstancesByClass()
+        private IEnumerable<IGrouping<KeyValuePair<Type, bool>, RecoveryClass>> InstancesByClass()
         {
             instances.RemoveAll(i => i == null);
-            return instances.OrderBy(i => i.photonView.viewID).GroupBy(i => i.GetType());
+            return instances.OrderBy(i => i.photonView.viewID).GroupBy(i => new KeyValuePair<Type, bool>(i.GetType(), i.photonView.isSceneView));
         }
 
         private void SaveStates()
@@ -112,13 +114,14 @@ namespace Models
             states.Clear();
             foreach (var group in InstancesByClass())
             {
-                MemberInfo[] members = recoveryClasses[group.Key];
+                MemberInfo[] members = recoveryClasses[group.Key.Key];
                 int order = 0;
                 foreach (RecoveryClass instance in group)
                 {
                     states.Add(new RecoveryState
                     {
-                        type = group.Key,
+                        type = group.Key.Key,
+                        sceneObject = group.Key.Value,
                         order = order++,
                         values = members.Select(m => GetValue(m, instance)).ToArray()
                     });
@@ -145,11 +148,11 @@ namespace Models
             int restored = 0;
             foreach (var group in InstancesByClass())
             {
-                MemberInfo[] members = recoveryClasses[group.Key];
+                MemberInfo[] members = recoveryClasses[group.Key.Key];
                 int order = 0;
                 foreach (RecoveryClass instance in group)
                 {
-                    RecoveryState state = states.FirstOrDefault(s => s.type == group.Key && s.order == order);
+                    RecoveryState state = states.FirstOrDefault(s => s.type == group.Key.Key && s.sceneObject == group.Key.Value && s.order == order);
                     order++;
                     if (state == null)
                         continue;

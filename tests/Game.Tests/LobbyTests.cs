@@ -1,5 +1,6 @@
 // The network lobby through the hangar the start builds: the region, quick battle, the friend room,
-// custom rooms with a password. Rooms of other players are held on the in-process server by the test.
+// custom rooms with a password; in the battle, the reconnect. Rooms of other players are held on the
+// in-process server by the test.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -35,13 +36,13 @@ namespace Game.Tests
         /// Another player's room, left open on the server for a minute: the listed properties C0-C3, as
         /// ServerGameSettings lists them. The player's own Matchmaking is away meanwhile.
         /// </summary>
-        static void HoldRoom(string name, GameModeEnum mode, int elo, string password, bool open = true)
+        static void HoldRoom(string name, GameModeEnum mode, int elo, string password, bool open = true, int waitForPlayers = 30)
         {
             Matchmaking.Instance.gameObject.SetActive(false);
             PhotonNetwork.ConnectUsingSettings(Application.version);
             FramesUntil(() => PhotonNetwork.connectedAndReady);
             var options = new RoomOptions { MaxPlayers = 10, EmptyRoomTtl = 60000, IsOpen = open };
-            options.CustomRoomProperties = new Hashtable { { "C0", "Antilles" }, { "C1", (int)mode }, { "C2", elo }, { "C3", password } };
+            options.CustomRoomProperties = new Hashtable { { "C0", "Antilles" }, { "C1", (int)mode }, { "C2", elo }, { "C3", password }, { "P1", waitForPlayers }, { "P3", 0 } };
             options.CustomRoomPropertiesForLobby = new[] { "C0", "C1", "C2", "C3" };
             PhotonNetwork.CreateRoom(name, options, new TypedLobby(Constants.Instance.gameName, LobbyType.SqlLobby));
             FramesUntil(() => PhotonNetwork.inRoom);
@@ -115,7 +116,7 @@ namespace Game.Tests
             Run("frames 5");
             GoMain();
             Assert.True(Find("Canvas/Windows/Main/FriendInvite/Panel/CreateButton").GetComponent<Button>().interactable);
-            Find("Canvas/Windows/Main/FriendInvite/Panel/FriendName").GetComponent<InputField>().text = "bob";
+            Run("type Canvas/Windows/Main/FriendInvite/Panel/FriendName bob");
             Run("call FriendInviteViewer.FindFrienRoom");
             Run("frames 2");
             Assert.False(Shown("Canvas/Windows/Main/FriendInvite/Panel/Spinner"));
@@ -144,14 +145,13 @@ namespace Game.Tests
             Assert.True(Shown(row + "/Lock"));
 
             Run("tap " + row);
-            var input = Find("Canvas/MessageBox/Window/InputField/Input").GetComponent<InputField>();
-            input.text = "wind";
+            Run("type Canvas/MessageBox/Window/InputField/Input wind");
             Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
             Assert.True(Shown("Canvas/MessageBox/Window"));
             Assert.Equal("Wrong password.", Text("Canvas/MessageBox/Window/InputField/Input/Placeholder"));
             Assert.False(PhotonNetwork.inRoom);
 
-            input.text = "sea";
+            Run("type Canvas/MessageBox/Window/InputField/Input sea");
             Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
             FramesUntil(() => Scene == "Antilles");
             Assert.Equal("Locked", PhotonNetwork.room.Name);
@@ -175,5 +175,47 @@ namespace Game.Tests
             Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
             Assert.True(Shown("Canvas/Windows/CustomGame"));
         }
-    }
+
+        [Fact]
+        public void AfterADroppedConnectionThePlayerIsBackInTheRoomWithItsShipsState()
+        {
+            ToHangar();
+            HoldRoom("Held", GameModeEnum.TeamDeathmatch, 1500, "", waitForPlayers: 1);
+            Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
+            Run("frames 5");
+            Run("tap Canvas/Windows/CustomGame/Rooms/RoomRow(Clone)");
+            Run("frames 250");
+            Run("tap Canvas/StrategicMap/RespawnButton");
+            Run("frames 10");
+            var guns = NetworkManager.Instance.LocalPlayer.GetComponent<EquipmentController>().slots[0];
+            guns.LastShootTimes = guns.LastShootTimes.Select(t => 7.25f).ToArray();
+            var at = NetworkManager.Instance.LocalPlayer.transform.position;
+
+            Run("call PhotonReconnector.EmulateDisconnect");
+            Assert.True(Shown("Canvas/ConnectionLost"));
+            Assert.Equal("Connection lost", Text("Canvas/ConnectionLost/Status"));
+            FramesUntil(() => PhotonNetwork.inRoom, 1000);
+            Run("frames 2");
+
+            Assert.False(Shown("Canvas/ConnectionLost"));
+            var me = NetworkManager.Instance.LocalPlayer;
+            Assert.Equal("Held", PhotonNetwork.room.Name);
+            Assert.Equal(at, me.transform.position);
+            Assert.All(me.GetComponent<EquipmentController>().slots[0].LastShootTimes, t => Assert.Equal(7.25f, t));
+        }
+
+        [Fact]
+        public void AChatLineSentInBattleIsShownWithTheSendersName()
+        {
+            ToHangar();
+            Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
+            FramesUntil(() => Scene == "Antilles");
+            Run("frames 5");
+
+            Run("type Canvas/Chat/Input hello fleet");
+            Run("tap Canvas/Chat/SendButton");
+            Assert.Equal(PhotonNetwork.playerName + ": hello fleet", Text("Canvas/Chat/Messages/ChatLine(Clone)"));
+            Assert.Equal("", Find("Canvas/Chat/Input").GetComponent<InputField>().text);
+        }
+}
 }
