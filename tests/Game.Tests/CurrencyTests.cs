@@ -31,9 +31,6 @@ namespace Game.Tests
             Run("frames 5");
         }
 
-        static GameObject Find(string path) => Play.Commands.Find(path);
-        static string Text(string path) => Find(path).GetComponent<Text>().text;
-        static bool Shown(string path) => Find(path).activeInHierarchy;
         static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
         static int Balance(CurrencyType type) => (int)CurrencyManager.Instance.GetCurrency(type).value;
 

@@ -25,6 +25,10 @@ namespace Game.Tests
 
         protected static string Run(string line) => Play.Commands.Run(line);
 
+        protected static GameObject Find(string path) => Play.Commands.Find(path);
+        protected static string Text(string path) => Find(path).GetComponent<UnityEngine.UI.Text>().text;
+        protected static bool Shown(string path) => Find(path).activeInHierarchy;
+
         static void ResetAll()
         {
             EngineLoop.Reset();

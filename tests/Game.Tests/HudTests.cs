@@ -11,8 +11,6 @@ namespace Game.Tests
 {
     public class HudTests : GameTest
     {
-        static GameObject Find(string path) => Play.Commands.Find(path);
-        static string Text(string path) => Find(path).GetComponent<Text>().text;
         static BaseNetworkPlayer Me => NetworkManager.Instance.LocalPlayer;
         static BaseNetworkPlayer[] Bots => NetworkManager.Instance.Players.Where(p => p.isBot()).ToArray();
 

@@ -13,9 +13,6 @@ namespace Game.Tests
     public class LobbyTests : GameTest
     {
         static string Scene => SceneManager.GetActiveScene().name;
-        static GameObject Find(string path) => Play.Commands.Find(path);
-        static string Text(string path) => Find(path).GetComponent<Text>().text;
-        static bool Shown(string path) => Find(path).activeInHierarchy;
 
         static void ToHangar()
         {

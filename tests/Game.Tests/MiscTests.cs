@@ -12,7 +12,6 @@ namespace Game.Tests
     {
         const string Box = "Canvas/MessageBox/Window/";
 
-        static GameObject Find(string path) => Play.Commands.Find(path);
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
 
         static void ToHangar()

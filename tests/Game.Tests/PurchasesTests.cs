@@ -20,8 +20,6 @@ namespace Game.Tests
             Run("frames 5");
         }
 
-        static string Text(string path) => Play.Commands.Find(path).GetComponent<Text>().text;
-        static bool Shown(string path) => Play.Commands.Find(path).activeInHierarchy;
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
         static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
         static bool Owns(string id) => InventoryManager.Instance.HasItem(Resources.Load<GameObject>("Shop/Items/" + id).GetComponent<InventoryItem>());

@@ -26,8 +26,6 @@ namespace Game.Tests
             Run("frames 5");
         }
 
-        static string Text(string path) => Play.Commands.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-        static bool Shown(string path) => Play.Commands.Find(path).activeInHierarchy;
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
         static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
         static void Raise(SignalParams signal) => GameEventManager.Instance.RaiseEvent(signal.GetSignalLoc(), signal);

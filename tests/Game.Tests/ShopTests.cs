@@ -33,8 +33,6 @@ namespace Game.Tests
         /// <summary>Opens a window as its hangar button does (the hangar tutorial locks some buttons for new players).</summary>
         static void Open(string window) => Run("call MainMenuWindowsExample.OpenWindow " + window);
 
-        static string Text(string path) => Play.Commands.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-        static bool Shown(string path) => Play.Commands.Find(path).activeInHierarchy;
         static int Balance(CurrencyType type) => (int)CurrencyManager.Instance.GetCurrency(type).value;
         static InventoryInfoItem Owned(string id) => InventoryManager.Instance.GetInventoryItem(id);
         static InventoryInfoItem Fitted(string ship, string id) => Owned(ship).containsItems.FirstOrDefault(i => i.ItemId == id);

@@ -35,8 +35,6 @@ namespace Game.Tests
             ToHangar();
         }
 
-        static string Text(string path) => Play.Commands.Find(path).GetComponent<UnityEngine.UI.Text>().text;
-        static bool Shown(string path) => Play.Commands.Find(path).activeInHierarchy;
         static int Balance(CurrencyType type) => (int)CurrencyManager.Instance.GetCurrency(type).value;
         static void Grant(CurrencyType type, int value) => Run("call CurrencyManager.AddCurrencyValue " + type + " " + value + " true");
 
