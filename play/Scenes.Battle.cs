@@ -472,21 +472,8 @@ namespace Play
             strategic.respawnPointSprite = Placeholder("respawn_point");
             strategic.drawables = Enumerable.Range(0, 4).Select(i =>
             {
-                var button = Ui.Button(window, "Slot" + (i + 1));
-                var slot = button.gameObject.AddComponent<BattleShipSlotDrawable>();
-                slot.isPremiumSlot = i == 3;
-                slot.panelImage = button.GetComponent<Image>();
-                slot.flagImage = Ui.Image(button.gameObject, "Nation");
-                slot.iconImage = Ui.Image(button.gameObject, "Icon");
-                slot.shipClassIcon = Ui.Image(button.gameObject, "Class");
-                slot.shipClassEliteIcon = Ui.Image(button.gameObject, "ClassElite");
-                slot.itemNameText = Ui.Text(button.gameObject, "Name");
-                slot.levelUp = Ui.Image(button.gameObject, "LevelUp");
-                slot.empty = Ui.Text(button.gameObject, "Empty", "EMPTY").gameObject;
-                slot.elitePanel = Ui.Child(button.gameObject, "Elite");
-                slot.elitePercent = Ui.Text(slot.elitePanel, "Percent");
-                slot.repairText = Ui.Text(button.gameObject, "Repair", "REPAIR");
-                button.onClick.AddListener(slot.Select);
+                var slot = ShipSlot<BattleShipSlotDrawable>(window, i);
+                slot.repairText = Ui.Text(slot.gameObject, "Repair", "REPAIR");
                 return slot;
             }).ToArray();
             strategic.decalsParent = Ui.Child(window, "Decals");

@@ -73,24 +73,27 @@ namespace Play
             viewer.notSelectedSprite = ShopUi.Sprite("slot");
             viewer.premiumSlotSprite = ShopUi.Sprite("slot_premium");
             viewer.drawables = new ShipSlotDrawable[4];
-            for (int i = 0; i < 4; i++)
-            {
-                var button = Ui.Button(root, "Slot" + (i + 1));
-                var slot = button.gameObject.AddComponent<ShipSlotDrawable>();
-                slot.isPremiumSlot = i == 3;
-                slot.panelImage = button.GetComponent<Image>();
-                slot.flagImage = Ui.Image(button.gameObject, "Nation");
-                slot.iconImage = Ui.Image(button.gameObject, "Icon");
-                slot.shipClassIcon = Ui.Image(button.gameObject, "Class");
-                slot.shipClassEliteIcon = Ui.Image(button.gameObject, "ClassElite");
-                slot.itemNameText = Ui.Text(button.gameObject, "Name");
-                slot.levelUp = Ui.Image(button.gameObject, "LevelUp");
-                slot.empty = Ui.Text(button.gameObject, "Empty", "EMPTY").gameObject;
-                slot.elitePanel = Ui.Child(button.gameObject, "Elite");
-                slot.elitePercent = Ui.Text(slot.elitePanel, "Percent");
-                button.onClick.AddListener(slot.Select);
-                viewer.drawables[i] = slot;
-            }
+            for (int i = 0; i < 4; i++) viewer.drawables[i] = ShipSlot<ShipSlotDrawable>(root, i);
+        }
+
+        /// <summary>One of the four fleet slots (the fourth is the premium one), as the hangar and the respawn map show them.</summary>
+        static T ShipSlot<T>(GameObject parent, int i) where T : ShipSlotDrawable
+        {
+            var button = Ui.Button(parent, "Slot" + (i + 1));
+            var slot = button.gameObject.AddComponent<T>();
+            slot.isPremiumSlot = i == 3;
+            slot.panelImage = button.GetComponent<Image>();
+            slot.flagImage = Ui.Image(button.gameObject, "Nation");
+            slot.iconImage = Ui.Image(button.gameObject, "Icon");
+            slot.shipClassIcon = Ui.Image(button.gameObject, "Class");
+            slot.shipClassEliteIcon = Ui.Image(button.gameObject, "ClassElite");
+            slot.itemNameText = Ui.Text(button.gameObject, "Name");
+            slot.levelUp = Ui.Image(button.gameObject, "LevelUp");
+            slot.empty = Ui.Text(button.gameObject, "Empty", "EMPTY").gameObject;
+            slot.elitePanel = Ui.Child(button.gameObject, "Elite");
+            slot.elitePercent = Ui.Text(slot.elitePanel, "Percent");
+            button.onClick.AddListener(slot.Select);
+            return slot;
         }
 
         static void BuildFleetWindow(GameObject window)
