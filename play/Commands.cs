@@ -1,4 +1,4 @@
-// The typed lines of the start: tap, call, frames, show, quit.
+// The typed lines of the start: tap, call, type, slide, frames, show, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -26,8 +26,9 @@ namespace Play
                 case "frames": EngineLoop.RunFrames(rest.Length > 0 ? int.Parse(rest) : 1); output = "t=" + Time.time.ToString("0.00", CultureInfo.InvariantCulture); break;
                 case "show": output = Show(rest); break;
                 case "type": output = Type(rest); break;
+                case "slide": output = Slide(rest); break;
                 case "quit": Application.Quit(); output = "bye"; break;
-                default: throw new ArgumentException("unknown command: " + parts[0] + " (tap, call, type, frames, show, quit)");
+                default: throw new ArgumentException("unknown command: " + parts[0] + " (tap, call, type, slide, frames, show, quit)");
             }
             Console.WriteLine(output);
             return output;
@@ -73,6 +74,7 @@ namespace Play
             var go = Find(path);
             var handler = go.GetComponent<IPointerClickHandler>() ?? throw new ArgumentException("nothing to tap at " + path);
             if (!go.activeInHierarchy) return "not tappable: " + path;
+            if (go.GetComponent<Selectable>() is Selectable control && !control.IsInteractable()) return "not interactable: " + path;
             handler.OnPointerClick(new PointerEventData(EventSystem.current));
             EngineLoop.Frame();
             return "tapped " + path;
@@ -107,6 +109,17 @@ namespace Play
             field.onEndEdit.Invoke(field.text);
             EngineLoop.Frame();
             return "typed into " + path;
+        }
+
+        /// <summary>Moves the slider at the path to the value, as a drag would, then runs a frame.</summary>
+        static string Slide(string rest)
+        {
+            var space = rest.LastIndexOf(' ');
+            var path = rest.Substring(0, space);
+            var slider = Find(path).GetComponent<Slider>() ?? throw new ArgumentException("no Slider at " + path);
+            slider.value = float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture);
+            EngineLoop.Frame();
+            return "slid " + path + " to " + slider.value.ToString("0.###", CultureInfo.InvariantCulture);
         }
 
         static object Convert(string text, Type type)

@@ -11,6 +11,8 @@ namespace Play
     {
         public static int Main(string[] args)
         {
+            // Unity seeds its Random anew at each start; tests that start through Scenes.Start keep the fixed seed.
+            UnityEngine.Random.InitState(new System.Random().Next());
             Scenes.RegisterAll();
             Scenes.Start();
             var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;

@@ -34,8 +34,9 @@ namespace Play
             promo.AddComponent<AdditionalSerizableObjectsExample>();
             Ui.Button(main, "PromoCodesButton", "Promo code").onClick.AddListener(codes.OpenPromoCodes);
 
-            // The developer panel: test battles, the battle list, the online statistics and the samples scene.
-            var dev = Ui.Child(canvas, "DevDebug");
+            // The developer tools: test battles, the battle list, the online statistics, the samples scene and the
+            // tutorial's unlock, inside the top panel's debug panel, which the game shows only in a debug build.
+            var dev = canvas.GetComponentInChildren<TopPanelViewer>(true).debugPanel;
             // The hangar's match object: the test battle and the tutorial set their flags on it before the room
             // is made; it runs nothing here (the battle scene holds the one that runs the match).
             var network = new GameObject("Network");
@@ -48,6 +49,7 @@ namespace Play
             Ui.Button(dev, "BattleListButton", "Battle list").onClick.AddListener(debug.OpenBattleList);
             Ui.Button(dev, "StatsButton", "Online stats").onClick.AddListener(stats.Log);
             Ui.Button(dev, "SamplesButton", "Samples").onClick.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene(Samples));
+            Ui.Button(dev, "UnlockButton", "Unlock").onClick.AddListener(canvas.GetComponentInChildren<HangarTutorialViewer>(true).Unlock);
 
             // The logs viewer, drawn through its GUI forwarder.
             var reporter = new GameObject("Reporter");

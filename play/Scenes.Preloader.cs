@@ -29,8 +29,8 @@ namespace Play
         }
 
         /// <summary>
-        /// The object the first scene brings and every later scene keeps: the constants, the
-        /// server clock, the window rotator and the cloud save.
+        /// The object the first scene brings and every later scene keeps: the constants (the settings' links
+        /// from src/Resources/Shell/Links.json), the server clock, the window rotator and the cloud save.
         /// </summary>
         static void BuildPersistent()
         {
@@ -42,6 +42,7 @@ namespace Play
             constants.availableRegions = new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia, CloudRegionCode.ru };
             constants.defaultRegion = CloudRegionCode.eu;
             constants.connectToOnlyDefaultRegion = false;
+            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("Shell/Links").text, constants);
             go.AddComponent<ServerTiming>();
             go.AddComponent<WindowRotator>();
             go.AddComponent<BralaVik.SaveCloud.GPServicesSaveLoad>();

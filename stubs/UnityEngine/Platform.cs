@@ -1,5 +1,6 @@
 // Stand-in for Unity's Time, Application, Screen, Debug and Input (engine not rebuilt). Time follows the engine
-// loop's fixed clock only; Debug prints lines to stdout; Input is fed by the stand-in setters marked below.
+// loop's fixed clock only; Debug prints lines to stdout
+// and is a debug build when the environment variable GAME_DEBUG_BUILD is 1; Input is fed by the stand-in setters marked below.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,7 +65,7 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-        public static bool isDebugBuild => false;
+        public static bool isDebugBuild => Environment.GetEnvironmentVariable("GAME_DEBUG_BUILD") == "1";
 
         static void Write(string prefix, object message, LogType type, string stack = "")
         {

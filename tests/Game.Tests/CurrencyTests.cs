@@ -197,7 +197,7 @@ namespace Game.Tests
             inventory.GetPlayerInfoItem(ship).exp = 1000;
             Run("tap Canvas/Windows/ShipProfile/ExpExchangeButton");
             Assert.False(Shown("Canvas/ExpExchange/Window/NeedMaxLevel"));
-            Find("Canvas/ExpExchange/Window/Amount").GetComponent<Slider>().value = 0.5f;
+            Run("slide Canvas/ExpExchange/Window/Amount 0.5");
             Assert.Equal("20", Text("Canvas/ExpExchange/Window/Hard"));
             Run("tap Canvas/ExpExchange/Window/ExchangeButton");
             Run("tap " + Box + "/Buttons/OkButton");

@@ -31,6 +31,7 @@ namespace Game.Tests
 
         static void ResetAll()
         {
+            Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", null);
             EngineLoop.Reset();
             PhotonNetwork.ResetStandIn();
             I2.Loc.LocalizationManager.Reload();

@@ -1,4 +1,4 @@
-// Photo mode, promo codes, the developer tools and the samples scene, through the scenes the start builds.
+// Photo mode, promo codes, the developer tools (in a debug build) and the samples scene, through the scenes the start builds.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,8 +14,9 @@ namespace Game.Tests
 
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
 
-        static void ToHangar()
+        static void ToHangar(bool debugBuild = false)
         {
+            if (debugBuild) System.Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", "1");
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
@@ -64,12 +65,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheDevPanelStartsATestBattleAndTheLogsViewerIsDrawn()
+        public void ANormalRunHidesTheDevToolsAndATapOnALockedButtonSaysSo()
         {
             ToHangar();
-            Assert.True(Find("Reporter").GetComponent<Reporter>().DrawCount > 0);
+            Assert.Equal("not tappable: Canvas/TopPanel/Debug/TestBattleButton", Run("tap Canvas/TopPanel/Debug/TestBattleButton"));
+            Assert.Equal("not interactable: Canvas/Windows/Main/ShipProfileButton", Run("tap Canvas/Windows/Main/ShipProfileButton"));
+        }
 
-            Run("tap Canvas/DevDebug/TestBattleButton");
+        [Fact]
+        public void TheDebugPanelUnlocksTheHangarStartsATestBattleAndTheLogsViewerIsDrawn()
+        {
+            ToHangar(debugBuild: true);
+            Assert.True(Find("Reporter").GetComponent<Reporter>().DrawCount > 0);
+            Run("tap Canvas/TopPanel/Debug/UnlockButton");
+            Assert.True(Find("Canvas/Windows/Main/ShipProfileButton").GetComponent<Button>().interactable);
+
+            Run("tap Canvas/TopPanel/Debug/TestBattleButton");
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Antilles"; i++) Run("frames 1");
             Assert.Equal("Antilles", SceneManager.GetActiveScene().name);
             Assert.StartsWith("TestBattle", PhotonNetwork.room.Name);
@@ -79,8 +90,8 @@ namespace Game.Tests
         [Fact]
         public void TheSamplesSpinSpawnEnableSwitchWindowsAndQuit()
         {
-            ToHangar();
-            Run("tap Canvas/DevDebug/SamplesButton");
+            ToHangar(debugBuild: true);
+            Run("tap Canvas/TopPanel/Debug/SamplesButton");
             Run("frames 50");
 
             Assert.InRange(Find("ActRotator").transform.eulerAngles.y, 4.5f, 5.5f);

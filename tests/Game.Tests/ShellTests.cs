@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -66,6 +68,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachStartOfTheProgramGivesANewPlayerAnotherName()
+        {
+            var script = Path.GetTempFileName();
+            File.WriteAllText(script, "frames 5\n");
+            var names = new string[2];
+            for (int run = 0; run < 2; run++)
+            {
+                EngineLoop.Reset();
+                PhotonNetwork.ResetStandIn();
+                PlayerPrefs.DeleteAll();
+                Play.Program.Main(new[] { script });
+                names[run] = PlayerInfo.Instance.PlayerName;
+            }
+            File.Delete(script);
+            Assert.NotEqual(names[0], names[1]);
+        }
+
+        [Fact]
         public void ComputedStatsAreNeitherSavedNorCleared()
         {
             StartToHangar();
@@ -125,6 +145,19 @@ namespace Game.Tests
             Assert.Equal("OFF", TextAt("Canvas/Windows/Settings/General/SoundButton/Text"));
             Assert.Equal("ON", TextAt("Canvas/Windows/Settings/General/LimitFPSButton/Text"));
             Assert.Equal("90%", TextAt("Canvas/Windows/Settings/General/Volume"));
+        }
+
+        [Fact]
+        public void TheSettingsLinksOpenTheirAddresses()
+        {
+            StartToHangar();
+            var opened = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) opened.Add(text.Substring(21)); };
+            Application.logMessageReceived += log;
+            Run("tap Canvas/Windows/Main/SettingsButton");
+            foreach (var link in new[] { "MoreGames", "Facebook", "Feedback" }) Run("tap Canvas/Windows/Settings/General/" + link + "Button");
+            Application.logMessageReceived -= log;
+            Assert.Equal(new[] { "https://example.com/more-games", "https://example.com/community", "https://example.com/feedback?version=" + Application.version }, opened);
         }
 
         [Fact]

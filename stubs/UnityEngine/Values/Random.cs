@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Random (engine not rebuilt): random numbers from one seeded generator, so that
-// runs repeat; InitState reseeds it.
+// Stand-in for Unity's UnityEngine.Random (engine not rebuilt): random numbers from one seeded generator, fixed so
+// that test runs repeat; InitState reseeds it (the start does at each run, as Unity does).
 using System;
 
 namespace UnityEngine
