@@ -1,6 +1,6 @@
 // Stand-in for Unity's Time, Application, Screen, Debug and Input (engine not rebuilt). Time follows the engine
-// loop's fixed clock only; Debug prints lines to stdout
-// and is a debug build when the environment variable GAME_DEBUG_BUILD is 1; Input is fed by the stand-in setters marked below.
+// loop's fixed clock only; Debug prints lines to stdout, and isDebugBuild is true when the environment variable
+// GAME_DEBUG_BUILD is 1; Input is fed by the stand-in setters marked below.
 using System;
 using System.Collections.Generic;
 using System.IO;
