@@ -194,7 +194,7 @@ public class ShopWeaponsViewer : BaseShopViewer
 		// remove from  exist item same type
 		foreach(InventoryInfoItem pi in shipInfo.containsItems)
 		{
-			if(pi.isUsed && pi.Slot == ShopWeaponsViewer.Instance.currentType)
+			if(pi.isUsed && pi.item.itemType == ItemTypeEnum.Weapon && pi.Slot == ShopWeaponsViewer.Instance.currentType)
 				pi.isUsed = false;
 		}
 

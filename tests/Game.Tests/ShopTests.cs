@@ -108,6 +108,7 @@ namespace Game.Tests
             Assert.True(Fitted("ship_dd1", "gun_dd_2").isUsed);
             Assert.Equal(SlotTypes.first, Fitted("ship_dd1", "gun_dd_2").Slot);
             Assert.False(Fitted("ship_dd1", "gun_dd_1").isUsed);
+            Assert.True(Fitted("ship_dd1", "camo_standard").isUsed);
             Assert.False(Shown(Artillery + "BuyButtons"));
 
             Run("tap " + Artillery + "Content/gun_dd_1");
@@ -181,11 +182,13 @@ namespace Game.Tests
             Run("tap " + Customize + "Tabs/Signal");
             Buy(Customize, "signal_exp", "HardPrice");
             Buy(Customize, "signal_range", "HardPrice");
+            Buy(Customize, "signal_soft", "HardPrice");
 
             Assert.True(Fitted("ship_dd1", "signal_exp").isUsed);
             Assert.True(Fitted("ship_dd1", "signal_range").isUsed);
+            Assert.True(Fitted("ship_dd1", "signal_soft").isUsed);
             Assert.Equal(1.1f, ship.GetValueСharacteristics(CharacteristicsEnum.RewardExpBonus), 3);
-            Assert.Equal(30, Balance(CurrencyType.Hard));
+            Assert.Equal(25, Balance(CurrencyType.Hard));
         }
 
         [Fact]
