@@ -73,7 +73,12 @@ namespace Play
             viewer.notSelectedSprite = ShopUi.Sprite("slot");
             viewer.premiumSlotSprite = ShopUi.Sprite("slot_premium");
             viewer.drawables = new ShipSlotDrawable[4];
-            for (int i = 0; i < 4; i++) viewer.drawables[i] = ShipSlot<ShipSlotDrawable>(root, i);
+            for (int i = 0; i < 4; i++)
+            {
+                var slot = viewer.drawables[i] = ShipSlot<ShipSlotDrawable>(root, i);
+                // In the hangar a slot's elite progress is the button to the Elite window.
+                slot.elitePanel.AddComponent<Button>().onClick.AddListener(slot.SelectElite);
+            }
         }
 
         /// <summary>One of the four fleet slots (the fourth is the premium one), as the hangar and the respawn map show them.</summary>
@@ -208,7 +213,7 @@ namespace Play
             ShopUi.Button(elite.subsystemPanel, "Open", elite.OnSubsystemsClick);
             elite.bonusPanel = Ui.Child(window, "Bonus");
             elite.congratulationPanel = Ui.Child(window, "Congratulation");
-            ShopUi.Button(elite.congratulationPanel, "Preview", elite.OnPreviewClick);
+            ShopUi.Button(window, "Preview", elite.OnPreviewClick);
             ShopUi.Button(window, "Close", elite.OnCloseClick);
         }
 

@@ -168,6 +168,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSlotsEliteButtonOpensTheWindowWhosePreviewShowsTheEliteLookUntilClosed()
+        {
+            ToHangar();
+            PlayerInfo.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.fin;
+            SceneManager.LoadScene("Hangar");
+            Run("frames 5");
+            Run("tap " + Main + "ShipSlots/Slot1/Elite");
+            Assert.True(Shown("Canvas/Windows/Elite"));
+
+            Run("tap Canvas/Windows/Elite/Preview");
+            var look = Find("Preview/Ship/ship_dd1(Clone)/EliteVisual");
+            Assert.True(look.activeSelf);
+            Run("tap Canvas/Windows/PhotoMode/Buttons/Close");
+            Assert.False(look.activeSelf);
+        }
+
+        [Fact]
         public void TheTreeShowsEachBranchWithItsLocksAndPreviewsAPickedShip()
         {
             ToHangar();
