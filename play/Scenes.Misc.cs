@@ -27,7 +27,7 @@ namespace Play
             var photo = HangarWindow("PhotoMode").GetComponent<PhotoMode>();
             Ui.Button(main, "PhotoButton", "Photo").onClick.AddListener(photo.OpenCurrentPhotoMode);
 
-            // Promo codes: the window is the message box's input field; used codes ride in the JSON save.
+            // Promo codes: the window is the message box's input field; used codes ride in the cloud snapshot.
             var promo = Ui.Child(canvas, "PromoCodes");
             var codes = promo.AddComponent<PromoCodesUIExample>();
             codes.defaultReward = new CurrencyCost(CurrencyType.Soft, 500);

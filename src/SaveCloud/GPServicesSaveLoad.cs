@@ -21,7 +21,7 @@ namespace BralaVik.SaveCloud
         /// <summary>
         /// The local save keys the snapshot holds.
         /// </summary>
-        public string[] savedKeys = { "player.info", "inventory", "quests" };
+        public string[] savedKeys = { "player.info", "inventory", "quests", "promo_codes" };
 
         /// <summary>
         /// The last snapshot written to the account's saved game.

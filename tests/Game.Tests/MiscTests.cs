@@ -56,6 +56,8 @@ namespace Game.Tests
             Assert.Contains("FULLSTEAM", Find("Canvas/PromoCodes").GetComponent<AdditionalSerizableObjectsExample>().GetDataInJson());
 
             EnterCode("FULLSTEAM");
+            Assert.Equal("OK", Text(Box + "Buttons/OkButton/Text"));
+            Assert.Equal("NO", Text(Box + "Buttons/NoButton/Text"));
             Assert.Equal("Code already used", Find(Box + "InputField/Input/Placeholder").GetComponent<Text>().text);
             Run("type " + Box + "InputField/Input NOSUCHCODE");
             Run("tap " + Box + "Buttons/OkButton");

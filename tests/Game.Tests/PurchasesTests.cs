@@ -60,6 +60,7 @@ namespace Game.Tests
             Run("tap Canvas/Windows/Main/VipButton");
             Run("frames 2");
             Assert.Equal("$0.99", Text(Shop + "/Premium/Vip2/BuyButton/Price"));
+            Assert.Equal("With VIP every battle gives <color=#17ffcbff>150%</color> of the reward.", Text(Shop + "/Premium/Hint"));
             Run("tap " + Shop + "/Premium/Vip2/BuyButton");
             Run("frames 10");
             Assert.False(CurrencyManager.Instance.PremiumIsActive);
