@@ -20,6 +20,8 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 
 	private bool finishedWorking;
 
+	private bool receivingRewards;
+
 	public Image LeagueIcon;
 
 	public Text LeagueName;
@@ -138,6 +140,10 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 	private IEnumerator ReceiveRewards(Queue<LeagueSettingsWithMarker> rewardsOfLeagueToReceive)
 	{
 		Debug.Log("ReceiveRewards");
+		// The league check and the season check each start this; the one already running takes
+		// the rewards queued after it, so a second one stops here.
+		if (receivingRewards) yield break;
+		receivingRewards = true;
 		while (rewardsOfLeagueToReceive.Count > 0)
 		{
 			yield return new WaitForSeconds(2f);
@@ -152,6 +158,7 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 			// between windows even when the menu is already free.
 			OpenRewardWindow(rewardOfLeagueToShow);
 		}
+		receivingRewards = false;
 	}
 
 	private void OpenRewardWindow(LeagueSettingsWithMarker currentLeagueSettingsWithMarker)

@@ -273,9 +273,9 @@ public class ResultsViewer : BaseViewer
             GGMult.text = String.Empty;
         }
 
-        // Free experience is derived from soft currency: soft times the conversion factors times
-        // the bonus, rounded up.
-        freeExp.Draw(CurrencyType.FreeExp, Mathf.CeilToInt(baseSoft * SingletonDontDestroy<RewardManager>.Instance.softToExpMult * SingletonDontDestroy<RewardManager>.Instance.ExpToFExpMult * (1f + SingletonDontDestroy<RewardManager>.Instance.GetBonusMult)));
+        // Free experience is the share of the experience that RewardManager.ClaimReward grants:
+        // no bonus, rounded up.
+        freeExp.Draw(CurrencyType.FreeExp, Mathf.CeilToInt(SingletonDontDestroy<RewardManager>.Instance.LastRewardResults.Sum(x => (int)x.summExpReward) * SingletonDontDestroy<RewardManager>.Instance.ExpToFExpMult));
     }
 
     /// <summary>

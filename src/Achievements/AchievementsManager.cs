@@ -435,6 +435,9 @@ namespace Achievements
             if (changed)
             {
                 Save();
+                // The windows' claim markers follow a completion at once.
+                if (AchievementUI.Instance != null) AchievementUI.Instance.UpdateReadyMarkers();
+                if (QuestUI.Instance != null) QuestUI.Instance.UpdateReadyMarkers();
             }
         }
 

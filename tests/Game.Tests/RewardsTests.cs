@@ -28,6 +28,7 @@ namespace Game.Tests
 
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
         static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
+        static int FreeExp => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.FreeExp).value;
         static void Raise(SignalParams signal) => GameEventManager.Instance.RaiseEvent(signal.GetSignalLoc(), signal);
 
         /// <summary>Adds experience up to the rank of that index (0 is the first rank).</summary>
@@ -51,6 +52,7 @@ namespace Game.Tests
             Raise(new SignalUpgradeCompleteParams { upgradeType = SignalUpgradeCompleteParams.UpgradeType.subsystem, level = 1 });
             Run("frames 1");
             Assert.True(pulse.enabled);
+            Assert.Equal("1", Text("Canvas/Windows/Main/AchievementsButton/Counter/Text"));
             Run("call AchievementUI.Open");
             const string row = "Canvas/Windows/WindowAchievements/List/Template(Clone)";
             Assert.Equal("Engineer", Text(row + "/Name"));
@@ -82,6 +84,7 @@ namespace Game.Tests
             var quest = slots[0].achievement;
             for (int i = 0; i < quest.GetMaxCounter(); i++) Raise(SignalFor(quest.template.signalType));
             Assert.True(quest.CanTakeReward());
+            Assert.Equal("1", Text("Canvas/Windows/Main/QuestsCounter/Text"));
             int soft = Soft;
             Run("tap Canvas/Rewards/Quests/List/Template(Clone)/Claim");
             Assert.Equal(soft + (int)quest.template.progressionConfigs[0].rewards[0].cost, Soft);
@@ -138,9 +141,10 @@ namespace Game.Tests
             Assert.Equal("Victory", Text("Canvas/Windows/Results/Header"));
             int shown = int.Parse(Text("Canvas/Windows/Results/NormalReward/Soft/Text"));
             Assert.True(shown > 0);
-            int soft = Soft;
+            int soft = Soft, freeExp = FreeExp + int.Parse(Text("Canvas/Windows/Results/FreeExp/Text"));
             Run("tap Canvas/Windows/Results/NormalReward/Claim");
             Assert.Equal(soft + shown, Soft);
+            Assert.Equal(freeExp, FreeExp);
             Run("tap Canvas/Windows/Results/NormalReward/Claim");
             Assert.Equal(soft + shown, Soft);
         }
@@ -196,6 +200,31 @@ namespace Game.Tests
             Assert.Equal(hard + 60, Hard);
             Assert.Equal(2000, PlayerInfo.Instance.Elo_v2);
             Assert.Equal(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
+        }
+
+        [Fact]
+        public void ALeagueAndASeasonRewardDueTogetherArePaidOnceWithoutAnError()
+        {
+            ToHangar();
+            Connect();
+            PlayerInfo.Instance.Elo_v2 = 1650;
+            LeaguesManager.BestReachedSeasonalLeague = 4;
+            ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
+            int exceptions = 0;
+            Application.LogCallback log = (text, stack, type) => exceptions += type == LogType.Exception ? 1 : 0;
+            Application.logMessageReceived += log;
+            ReloadHangar();
+            Run("call HangarTutorialViewer.ShowTutorial");
+            MainMenuWindowsBase.Instance.GoMain();
+            int hard = Hard;
+            for (int i = 0; i < 300; i++)
+            {
+                Run("frames 1");
+                if (Shown("Canvas/Windows/EndSeasonRewardWindow")) Run("tap Canvas/Windows/EndSeasonRewardWindow/Claim");
+            }
+            Application.logMessageReceived -= log;
+            Assert.Equal(hard + 10 + 60, Hard);
+            Assert.Equal(0, exceptions);
         }
 
         [Fact]
