@@ -2,7 +2,7 @@
 // with the battle prefabs (src/Resources/Battle/Prefabs.json, Buffs.json): the player's and the bots' ships,
 // shells, torpedoes and damage over time. Each scene holds the match (NetworkManager, NetworkObjectManager,
 // RespawnManager and its spawn points, EndMatch, the capture points), the managers the battle shares with
-// the hangar, the camera and the controls, and the parts of the HUD the battle code reaches.
+// the hangar, the camera and the controls, the dialog box, and the parts of the HUD the battle code reaches.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -133,6 +133,7 @@ namespace Play
 
             BuildBattleHud(canvas);
             BuildChat(canvas);
+            BuildMessageBox(canvas);
 
             if (tutorial)
             {
@@ -166,7 +167,7 @@ namespace Play
             inventory.playerItems = new List<InventoryInfoItem>();
             var buffs = JsonDocument.Parse(Resources.Load<TextAsset>("Battle/Buffs").text).RootElement.EnumerateArray();
             inventory.battleBuffs = buffs.Select(b => Resources.Load<GameObject>(b.GetProperty("path").GetString()).GetComponent<Ability>()).ToArray();
-            new GameObject("ShipSlotManager").AddComponent<ShipSlotManager>().slotsCount = 4;
+            new GameObject("ShipSlotManager").AddComponent<ShipSlotManager>().slotsCount = 3;
         }
 
         static Vector3 Vec(JsonElement e) => new Vector3(e.GetProperty("x").GetSingle(), e.TryGetProperty("y", out var y) ? y.GetSingle() : 0f, e.GetProperty("z").GetSingle());
@@ -291,6 +292,8 @@ namespace Play
             Ui.Button(controls, "AimLeft", "(").onClick.AddListener(() => aim.AxisXChange(-1));
             Ui.Button(controls, "AimStop", "o").onClick.AddListener(() => { aim.AxisXChange(0); aim.AxisYChange(0); });
             Ui.Button(controls, "AimRight", ")").onClick.AddListener(() => aim.AxisXChange(1));
+            Ui.Button(controls, "AimUp", "^").onClick.AddListener(() => aim.AxisYChange(1));
+            Ui.Button(controls, "AimDown", "v").onClick.AddListener(() => aim.AxisYChange(-1));
 
             var battle = new GameObject("BattleManager").AddComponent<BattleManager>();
             var fade = Ui.Child(canvas, "Fade").AddComponent<CanvasGroup>();
@@ -470,7 +473,7 @@ namespace Play
             strategic.notSelectedSprite = Placeholder("slot");
             strategic.premiumSlotSprite = Placeholder("slot_premium");
             strategic.respawnPointSprite = Placeholder("respawn_point");
-            strategic.drawables = Enumerable.Range(0, 4).Select(i =>
+            strategic.drawables = Enumerable.Range(0, 3).Select(i =>
             {
                 var slot = ShipSlot<BattleShipSlotDrawable>(window, i);
                 slot.repairText = Ui.Text(slot.gameObject, "Repair", "REPAIR");

@@ -35,7 +35,9 @@ namespace Play
             BuildTopPanel(canvas);
             BuildProfile(HangarWindow("Profile"));
             BuildSettings(HangarWindow("Settings"));
-            BuildMessageBox(canvas);
+            // The sample of each dialog: its buttons' calls open them.
+            var example = Ui.Child(BuildMessageBox(canvas), "Example").AddComponent<MessageBoxExample>();
+            example.nameText = Ui.Text(example.gameObject, "Name");
             BuildNotifications(canvas);
             BuildTooltip(canvas);
         }
@@ -196,7 +198,8 @@ namespace Play
             });
         }
 
-        static void BuildMessageBox(GameObject canvas)
+        /// <summary>The dialog box, as the hangar and each battle map hold it.</summary>
+        static GameObject BuildMessageBox(GameObject canvas)
         {
             var root = Ui.Child(canvas, "MessageBox");
             var box = root.AddComponent<MessageBoxManager>();
@@ -246,10 +249,7 @@ namespace Play
             no.onClick.AddListener(box.NoButton);
             box.noButtonText = no.GetComponentInChildren<Text>(true);
             box.closeButton = Clip("Close");
-
-            // The sample of each dialog: its buttons' calls open them.
-            var example = Ui.Child(root, "Example").AddComponent<MessageBoxExample>();
-            example.nameText = Ui.Text(example.gameObject, "Name");
+            return root;
         }
 
         static void BuildNotifications(GameObject canvas)

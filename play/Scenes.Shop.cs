@@ -39,7 +39,7 @@ namespace Play
                 .ToArray();
             inventory.playerItems = new List<InventoryInfoItem>();
 
-            new GameObject("ShipSlotManager").AddComponent<ShipSlotManager>().slotsCount = 4;
+            new GameObject("ShipSlotManager").AddComponent<ShipSlotManager>().slotsCount = 3;
 
             // The windows are the shell's; they are awake from the start, as the scene's windows are, and the
             // window shell hides them.
@@ -62,7 +62,7 @@ namespace Play
             return window;
         }
 
-        /// <summary>The fleet row of the hangar: four slots, the last one for premium players.</summary>
+        /// <summary>The fleet row of the hangar: three slots, the last one for premium players.</summary>
         static void BuildShipSlots(GameObject main)
         {
             var root = Ui.Child(main, "ShipSlots");
@@ -72,16 +72,16 @@ namespace Play
             viewer.selectedSprite = ShopUi.Sprite("slot_selected");
             viewer.notSelectedSprite = ShopUi.Sprite("slot");
             viewer.premiumSlotSprite = ShopUi.Sprite("slot_premium");
-            viewer.drawables = new ShipSlotDrawable[4];
-            for (int i = 0; i < 4; i++) viewer.drawables[i] = ShipSlot<ShipSlotDrawable>(root, i);
+            viewer.drawables = new ShipSlotDrawable[3];
+            for (int i = 0; i < 3; i++) viewer.drawables[i] = ShipSlot<ShipSlotDrawable>(root, i);
         }
 
-        /// <summary>One of the four fleet slots (the fourth is the premium one), as the hangar and the respawn map show them.</summary>
+        /// <summary>One of the three fleet slots (the third is the premium one), as the hangar and the respawn map show them.</summary>
         static T ShipSlot<T>(GameObject parent, int i) where T : ShipSlotDrawable
         {
             var button = Ui.Button(parent, "Slot" + (i + 1));
             var slot = button.gameObject.AddComponent<T>();
-            slot.isPremiumSlot = i == 3;
+            slot.isPremiumSlot = i == 2;
             slot.panelImage = button.GetComponent<Image>();
             slot.flagImage = Ui.Image(button.gameObject, "Nation");
             slot.iconImage = Ui.Image(button.gameObject, "Icon");

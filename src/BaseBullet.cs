@@ -140,6 +140,8 @@ public abstract class BaseBullet : MonoBehaviour
     {
         if (Owner.isMe)
         {
+            var decal = HudManager.Instance.getPlayerDecal(target);
+            if (decal != null) decal.ShowDamageCount();
             GameEventManager.Instance.RaiseEvent(GameEventTypeEnum.LocalPlayerHit, new SignalHitParams
             {
                 weaponType = weapon.equipmentType,

@@ -151,7 +151,7 @@ public class KillCamUIManager : MonoBehaviour {
 			var shipCount = SingletonObject<ShipSlotManager>.Instance.GetShipCount();
 
 			if (!CanRespawn()) {
-				toMapButton.GetComponentInChildren<Text>().text = I2.Loc.ScriptLocalization.Get("common/OBSERVE").ToUpper();
+				toMapButton.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("common/OBSERVE").ToUpper();
 			}
 
 			toMapButton.interactable = true;

@@ -13,7 +13,7 @@ public class ShipSlotManager : SingletonObject<ShipSlotManager>
 {
     public const string SlotsPrefsKey = "ship.slots";
 
-    public int slotsCount = 4;
+    public int slotsCount = 3;
 
     private ShipSlot[] slots;
     private int currentSlotIndex;

@@ -129,6 +129,9 @@ public class StrategicMap : SingletonObject<StrategicMap>
 
     protected virtual IEnumerator AutoResapwn()
     {
+        // Counts from the moment the match hands out the spawn points (at once after a death).
+        while (!NetworkObjectManager.instance.WaitingTimeComplited)
+            yield return null;
         // Shows the warning only in the last five seconds, then respawns as if the button were
         // pressed.
         for (int i = SingletonDontDestroy<Constants>.Instance.AutoRespawnTimeLimit; i > 0; i--)

@@ -13,12 +13,21 @@ namespace Game.Tests
         static BaseNetworkPlayer Me => NetworkManager.Instance.LocalPlayer;
         static BaseNetworkPlayer[] Bots => NetworkManager.Instance.Players.Where(p => p.isBot()).ToArray();
 
-        /// <summary>From the hangar's Battle button into the Antilles room, waiting one second for players.</summary>
-        static void EnterBattle()
+        const string Box = "Canvas/MessageBox/Window/";
+
+        /// <summary>Starts the game and waits for the hangar.</summary>
+        static void ToPort()
         {
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+        }
+
+        /// <summary>From the hangar's Battle button (after the typed lines in port) into the Antilles room, waiting one second for players.</summary>
+        static void EnterBattle(params string[] inPort)
+        {
+            ToPort();
+            foreach (var line in inPort) Run(line);
             Constants.Instance.battleStartWaitForOtherPlayers = 1;
             Constants.Instance.battleStartTime = 0;
             Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
@@ -26,9 +35,9 @@ namespace Game.Tests
         }
 
         /// <summary>Into the battle and onto the sea at the start point; the match has begun.</summary>
-        static void Sail()
+        static void Sail(params string[] inPort)
         {
-            EnterBattle();
+            EnterBattle(inPort);
             Run("tap Canvas/StrategicMap/RespawnButton");
             Run("frames 10");
         }
@@ -100,6 +109,57 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnIdleVipPlayerIsLaunchedOnceTheMatchHandsOutThePoints()
+        {
+            ToPort();
+            Run("call CurrencyManager.ActivatePremium 3");
+            Constants.Instance.battleStartWaitForOtherPlayers = 12;
+            Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
+            Run("frames 300");
+            for (int i = 0; i < 200 && !Me.isLife; i++) Run("frames 10");
+            Assert.True(Me.isLife);
+            Assert.False(NetworkObjectManager.instance.GameHasBegun);
+        }
+
+        [Fact]
+        public void ExitAsksFirstAndLeavingReturnsToPortWithTheQuitRecorded()
+        {
+            Sail();
+            Run("tap Canvas/Controls/Exit");
+            Assert.Equal("LEAVE BATTLE", Text(Box + "Caption"));
+            Run("tap " + Box + "Buttons/NoButton");
+            Assert.False(Shown(Box));
+            Run("tap Canvas/Controls/Exit");
+            Run("tap " + Box + "Buttons/OkButton");
+            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Assert.Equal("Q0_0", PlayerInfo.Instance.LastMatchesStats);
+        }
+
+        [Fact]
+        public void ALostConnectionShowsItsMessage()
+        {
+            EnterBattle();
+            Run("call PhotonReconnector.EmulateDisconnect");
+            Assert.Equal("Connection to the server was lost.", Text(Box + "Message/Text"));
+        }
+
+        [Fact]
+        public void AimUpAndDownTiltTheViewTheOtherWayWithInvertY()
+        {
+            Sail("tap Canvas/Windows/Main/SettingsButton", "tap Canvas/Windows/Settings/ControlsTab", "tap Canvas/Windows/Settings/Controls/InvertYButton",
+                "tap Canvas/Windows/Settings/BackButton");
+            var view = CameraControl.Instance.transform;
+            float pitch = view.eulerAngles.x;
+            Run("tap Canvas/Controls/AimUp");
+            Run("frames 30");
+            float lowered = view.eulerAngles.x;
+            Assert.True(lowered > pitch + 5);
+            Run("tap Canvas/Controls/AimDown");
+            Run("frames 30");
+            Assert.True(view.eulerAngles.x < lowered - 5);
+        }
+
+        [Fact]
         public void ThrottleAndRudderSailTheShip()
         {
             Sail();
@@ -124,6 +184,9 @@ namespace Game.Tests
             Run("tap Canvas/Controls/ShootButton1");
             Run("frames 50");
             Assert.True(target.CurrentHp < hp);
+            var decal = HudManager.Instance.getPlayerDecal(target);
+            for (int i = 0; i < 60 && !decal.DamageDecal.activeSelf; i++) Run("frames 1");
+            Assert.Equal((hp - target.CurrentHp).ToString(), decal.damageDecalText.text);
 
             var gun = Me.equipmentController.slots[0].weapons[0];
             float shot = gun.LastShootTime;
@@ -172,6 +235,18 @@ namespace Game.Tests
             Assert.True(((Ability)Me.equipmentController.slots[2].weapons[0]).active);
             Run("frames 100");
             Assert.True(Me.CurrentHp > 500);
+        }
+
+        [Fact]
+        public void BoughtDiveTakesTheShipUnderOnItsOxygen()
+        {
+            const string Artillery = "tap Canvas/Windows/Artillery/";
+            Sail("call MainMenuWindowsExample.OpenWindow Artillery", Artillery + "Tabs/Slot3", Artillery + "Content/ability_dive",
+                Artillery + "BuyButtons/HardPrice", "tap " + Box + "Buttons/OkButton", Artillery + "BackButton");
+            Run("tap Canvas/Controls/ShootButton3");
+            Run("frames 100");
+            Assert.True(Me.IsUnderWater);
+            Assert.True(Shown("Canvas/Oxygen/Bar"));
         }
 
         [Fact]
@@ -265,6 +340,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMatchEndingAfterThePlayersLastLossLeavesTheKillCamReady()
+        {
+            Sail();
+            Me.SetDeaths(1);
+            Me.SetHP(0);
+            Run("call EndMatch.EndGame " + Me.Team);
+            Run("frames 300");
+            Assert.Equal("OBSERVE", Text("Canvas/KillCam/ToMap/Text"));
+            Assert.True(Find("Canvas/KillCam/ToMap").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
         public void SinkingCreditsTheKillerAndAssistsTheOtherShooters()
         {
             Sail();
@@ -284,9 +371,7 @@ namespace Game.Tests
         [Fact]
         public void TutorialGivesItsShipAndATargetWhoseSinkingReturnsToPort()
         {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
+            ToPort();
             Run("call WelcomeScreenViewer.StartTutorial");
             Run("frames 300");
             Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);

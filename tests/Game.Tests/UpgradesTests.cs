@@ -74,7 +74,7 @@ namespace Game.Tests
             Assert.Equal("DESTROYER HASTY", Text(Main + "ShipSlots/SlotShip"));
             Assert.Equal("ship_dd1", InventoryManager.Instance.GetCurrentShip().id);
 
-            Run("tap " + Main + "ShipSlots/Slot4");
+            Run("tap " + Main + "ShipSlots/Slot3");
             Assert.True(Shown("Canvas/Windows/Shop/Premium"));
             Assert.Equal(0, ShipSlotManager.Instance.CurrentSlotIndex);
         }
