@@ -96,6 +96,7 @@ namespace Play
             network.AddComponent<BattleStatisticSender>();
             network.AddComponent<Models.RecoveryManager>();
             var reconnector = network.AddComponent<PhotonReconnector>();
+            reconnector.debugReconnectorEnabled = true;
             reconnector.connectionLostGroup = Ui.Child(canvas, "ConnectionLost", false);
             reconnector.reconnectStatusText = Ui.Text(reconnector.connectionLostGroup, "Status");
 

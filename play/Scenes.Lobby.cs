@@ -90,6 +90,7 @@ namespace Play
 
             viewer.InputField = Ui.Input(panel, "FriendName");
             viewer.InputFieldText = Ui.Text(viewer.InputField.gameObject, "Text");
+            viewer.InputField.onEndEdit.AddListener(_ => viewer.FindFrienRoom());
             viewer.Spinner = Ui.Image(panel, "Spinner");
             viewer.Spinner.gameObject.SetActive(false);
             viewer.NotFoundText = Ui.Text(panel, "NotFound", "Not found");

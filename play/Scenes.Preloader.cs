@@ -39,7 +39,8 @@ namespace Play
             constants.photonId = string.Empty;
             constants.photonVersion = Application.version;
             constants.gameName = "naval";
-            constants.availableRegions = new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia, CloudRegionCode.ru };
+            // The regions the general settings offer too (NetworkRegionOption).
+            constants.availableRegions = new[] { CloudRegionCode.eu, CloudRegionCode.us, CloudRegionCode.asia };
             constants.defaultRegion = CloudRegionCode.eu;
             constants.connectToOnlyDefaultRegion = false;
             go.AddComponent<ServerTiming>();

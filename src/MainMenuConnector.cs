@@ -21,6 +21,15 @@ public class MainMenuConnector : SingletonObject<MainMenuConnector>
     private float searchTime;
 
     /// <summary>
+    /// The hangar connects as it starts: the server clock, the region and the lobby's rooms are
+    /// there before an action needs them.
+    /// </summary>
+    private void Start()
+    {
+        JoinPhotonAndExecute(delegate { }, null);
+    }
+
+    /// <summary>
     /// Runs the action once the client is in the game's lobby, connecting first if needed. On a
     /// failed connection the search window closes and onFail runs (when given).
     /// </summary>
@@ -97,10 +106,17 @@ public class MainMenuConnector : SingletonObject<MainMenuConnector>
     }
 
     /// <summary>
-    /// The search window follows the search: it closes when the search stops.
+    /// The search window follows the search: it closes when the search stops. The friend panel,
+    /// open in the lobby, can make a room and start looking for the friend's.
     /// </summary>
     private void Update()
     {
+        FriendInviteViewer friends = FriendInviteViewer.Instance;
+        if (friends != null && friends.InvPanel.activeSelf && PhotonNetwork.insideLobby && !friends.CreateButton.interactable)
+        {
+            friends.FindRoomFlag = true;
+            friends.CreateButton.interactable = true;
+        }
         if (!matchmakingWindow.activeSelf)
             return;
         if (!SingletonObject<Matchmaking>.Instance.ShowTimerFlag)
@@ -133,18 +149,6 @@ public class MainMenuConnector : SingletonObject<MainMenuConnector>
     {
         if (FriendPanelOpen())
             PhotonNetwork.JoinLobby(Lobby);
-    }
-
-    /// <summary>
-    /// In the lobby the friend panel can make a room and start looking for the friend's.
-    /// </summary>
-    private void OnJoinedLobby()
-    {
-        if (FriendPanelOpen())
-        {
-            FriendInviteViewer.Instance.FindRoomFlag = true;
-            FriendInviteViewer.Instance.CreateButton.interactable = true;
-        }
     }
 
     private static bool FriendPanelOpen()

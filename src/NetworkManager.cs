@@ -90,13 +90,12 @@ public class NetworkManager : SingletonObject<NetworkManager>
     }
 
     /// <summary>
-    /// Drops a player whose avatar is gone; its scoreboard entry stays.
+    /// Drops a player whose avatar is gone; its scoreboard entry stays, and LocalPlayer reads as a
+    /// missing reference until the next one wakes.
     /// </summary>
     public void RemovePlayer(BaseNetworkPlayer player)
     {
         Players.Remove(player);
-        if (LocalPlayer == player)
-            LocalPlayer = null;
     }
 
     /// <summary>

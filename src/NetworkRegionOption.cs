@@ -1,6 +1,7 @@
 /// <summary>
-/// The server region the player picks in the settings; kept as an int in "photon.region" and
-/// localised as "common/&lt;option&gt;".
+/// The server region the player picks in the settings, localised as "common/&lt;option&gt;"; kept
+/// as Constants.PreferenceRegion, one less: Auto is no preference (-1), the others are the
+/// CloudRegionCode eu, us and asia.
 /// </summary>
 public enum NetworkRegionOption
 {

@@ -506,8 +506,8 @@ public class PlayerInfo : SingletonObject<PlayerInfo>, ISerializableObjectJson
 
     public NetworkRegionOption NetworkRegion
     {
-        get { return (NetworkRegionOption)CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("photon.region", 0); }
-        set { CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("photon.region", (int)value); }
+        get { return (NetworkRegionOption)(SingletonDontDestroy<Constants>.Instance.PreferenceRegion + 1); }
+        set { SingletonDontDestroy<Constants>.Instance.PreferenceRegion = (int)value - 1; }
     }
 
     void OnEnable()

@@ -34,9 +34,9 @@ public class RegionSwitcherViewer : MonoBehaviour
             }
         }
         
-       // -1 means no preference stored yet, so the region currently connected is saved as the
-       // preference.
-       if(SingletonDontDestroy<Constants>.Instance.PreferenceRegion == -1)
+       // -1 means no preference stored yet, so the region currently connected (once there is one)
+       // is saved as the preference.
+       if(SingletonDontDestroy<Constants>.Instance.PreferenceRegion == -1 && PhotonNetwork.networkingPeer.CloudRegion != CloudRegionCode.none)
         {
             SingletonDontDestroy<Constants>.Instance.PreferenceRegion = (int)PhotonNetwork.networkingPeer.CloudRegion;
         }

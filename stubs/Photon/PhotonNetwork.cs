@@ -2,12 +2,16 @@
 // played inside the process, as PUN's offline mode does; no address is dialled. Operations answer on the
 // next frame: their callbacks are queued and raised from EngineLoop.OnFrame, by name, on every active
 // MonoBehaviour that declares them (private or not, with or without the parameter), as PUN classic does.
+// Other players' rooms are read, when the server first answers, from the JSON file that the setting
+// GAME_PHOTON_ROOMS names (README): they are listed, joined or refused, and their players stay in them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -50,7 +54,7 @@ public static class PhotonNetwork
     private static readonly List<GameObject> instantiated = new List<GameObject>();
     private static readonly Dictionary<int, int> lastSubId = new Dictionary<int, int>();
     private static readonly Dictionary<(Type, string, int), MethodInfo> callbackCache = new Dictionary<(Type, string, int), MethodInfo>();
-    private static bool offline;
+    private static bool offline, roomsFileRead;
     private static int generatedRoomNames;
     private static float lastSerialize;
     internal static bool instantiating;
@@ -64,7 +68,7 @@ public static class PhotonNetwork
         pending.Clear(); rooms.Clear(); instantiated.Clear(); lastSubId.Clear(); PhotonView.views.Clear();
         networkingPeer = new NetworkingPeer();
         player = new PhotonPlayer(true, -1, string.Empty);
-        gameVersion = null; offline = false; instantiating = false; generatedRoomNames = 0; lastSerialize = -1f;
+        gameVersion = null; offline = false; roomsFileRead = false; instantiating = false; generatedRoomNames = 0; lastSerialize = -1f;
         autoJoinLobby = true; automaticallySyncScene = false; isMessageQueueRunning = true; autoCleanUpPlayerObjects = true;
         sendRate = 20; sendRateOnSerialize = 10;
         EnsurePump();
@@ -139,7 +143,7 @@ public static class PhotonNetwork
     public static PhotonPlayer[] playerList { get { return room != null ? room.players.ToArray() : new[] { player }; } }
     public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
     public static int countOfRooms { get { return rooms.Count; } }
-    public static int countOfPlayersInRooms { get { return rooms.Sum(r => r.players.Count); } }
+    public static int countOfPlayersInRooms { get { return rooms.Sum(r => r.PlayerCount); } }
     public static int countOfPlayersOnMaster { get { return connected && room == null ? 1 : 0; } }
     public static int countOfPlayers { get { return countOfPlayersOnMaster + countOfPlayersInRooms; } }
     // The "server clock": the engine loop's clock, in seconds.
@@ -189,6 +193,7 @@ public static class PhotonNetwork
             networkingPeer.IsInitialConnect = false;
             if (fresh)
             {
+                ReadRoomsFile();
                 networkingPeer.AvailableRegions = Enum.GetValues(typeof(CloudRegionCode)).Cast<CloudRegionCode>()
                     .Where(c => c != CloudRegionCode.none).Select(c => new Region { Code = c, HostAndPort = "127.0.0.1:5055" }).ToList();
                 State = ClientState.ConnectedToNameServer;
@@ -197,6 +202,37 @@ public static class PhotonNetwork
             if (toMaster) ArriveOnMaster();
         });
         return true;
+    }
+
+    // Other players' rooms, once: [{"name", "lobby", "lobbyType", "properties": {key: string, number or
+    // bool}, "open", "visible", "maxPlayers", "players"}]; every property is listed in the lobby.
+    private static void ReadRoomsFile()
+    {
+        string path = Environment.GetEnvironmentVariable("GAME_PHOTON_ROOMS");
+        if (roomsFileRead || string.IsNullOrEmpty(path) || !File.Exists(path)) return;
+        roomsFileRead = true;
+        foreach (HeldRoom h in JsonSerializer.Deserialize<List<HeldRoom>>(File.ReadAllText(path)))
+        {
+            var options = new RoomOptions { MaxPlayers = h.maxPlayers, IsOpen = h.open, IsVisible = h.visible, CustomRoomProperties = new Hashtable() };
+            foreach (KeyValuePair<string, JsonElement> p in h.properties ?? new Dictionary<string, JsonElement>())
+                options.CustomRoomProperties[p.Key] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString()
+                    : p.Value.ValueKind == JsonValueKind.Number ? (p.Value.TryGetInt32(out int i) ? i : (object)p.Value.GetDouble())
+                    : p.Value.ValueKind == JsonValueKind.True ? true : p.Value.ValueKind == JsonValueKind.False ? false : (object)null;
+            options.CustomRoomPropertiesForLobby = options.CustomRoomProperties.Keys.Cast<string>().ToArray();
+            rooms.Add(new Room(h.name, options, new TypedLobby(h.lobby, (LobbyType)h.lobbyType)) { others = h.players, PlayerCount = h.players });
+        }
+    }
+
+    private sealed class HeldRoom
+    {
+        public string name { get; set; }
+        public string lobby { get; set; }
+        public byte lobbyType { get; set; }
+        public Dictionary<string, JsonElement> properties { get; set; }
+        public bool open { get; set; } = true;
+        public bool visible { get; set; } = true;
+        public byte maxPlayers { get; set; }
+        public int players { get; set; }
     }
 
     private static void ArriveOnMaster()
@@ -289,7 +325,7 @@ public static class PhotonNetwork
     }
 
     private static Room FindRoom(string name) { return rooms.FirstOrDefault(r => r.Name == name); }
-    private static bool IsFull(Room r) { return r.MaxPlayers > 0 && r.players.Count >= r.MaxPlayers; }
+    private static bool IsFull(Room r) { return r.MaxPlayers > 0 && r.players.Count + r.others >= r.MaxPlayers; }
     private static TypedLobby LobbyFor(TypedLobby given) { return given ?? (insideLobby ? networkingPeer.lobby : TypedLobby.Default); }
 
     public static bool CreateRoom(string roomName) { return CreateRoom(roomName, null, null, null); }
@@ -418,7 +454,7 @@ public static class PhotonNetwork
     {
         r.players.Add(player);
         player.ID = r.nextActorNr++;
-        r.PlayerCount = r.players.Count;
+        r.PlayerCount = r.players.Count + r.others;
         r.emptySince = -1f;
         r.IsLocalClientInside = true;
         networkingPeer.currentRoom = r;
@@ -452,9 +488,9 @@ public static class PhotonNetwork
         Room r = networkingPeer.currentRoom;
         if (r == null) return;
         r.players.Remove(player);
-        r.PlayerCount = r.players.Count;
+        r.PlayerCount = r.players.Count + r.others;
         r.IsLocalClientInside = false;
-        if (r.players.Count == 0) r.emptySince = Time.realtimeSinceStartup;
+        if (r.PlayerCount == 0) r.emptySince = Time.realtimeSinceStartup;
         networkingPeer.currentRoom = null;
         player.ID = -1;
         if (autoCleanUpPlayerObjects)

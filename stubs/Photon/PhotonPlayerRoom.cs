@@ -64,6 +64,8 @@ public class RoomInfo
 public class Room : RoomInfo
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    // Players of other clients, counted only (rooms of the rooms file).
+    internal int others;
     internal TypedLobby lobby = TypedLobby.Default;
     internal int nextActorNr = 1;
     internal float emptySince = -1f;

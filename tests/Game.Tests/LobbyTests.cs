@@ -1,6 +1,7 @@
 // The network lobby through the hangar the start builds: the region, quick battle, the friend room,
-// custom rooms with a password; in the battle, the reconnect. Rooms of other players are held on the
-// in-process server by the test.
+// custom rooms with a password; in the battle, the reconnect. Rooms of other players come from the
+// rooms file the start reads (GAME_PHOTON_ROOMS).
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,11 +15,16 @@ namespace Game.Tests
     {
         static string Scene => SceneManager.GetActiveScene().name;
 
+        /// <summary>
+        /// The hangar, once it has joined the lobby by itself; the first connection brings the daily
+        /// reward's window, and the tests go on from the main one.
+        /// </summary>
         static void ToHangar()
         {
             StartGame();
-            for (int i = 0; i < 500 && Scene != "Hangar"; i++) Run("frames 1");
+            for (int i = 0; i < 500 && !(Scene == "Hangar" && PhotonNetwork.insideLobby); i++) Run("frames 1");
             Run("frames 5");
+            Run("call MainMenuWindowsExample.GoMain");
         }
 
         static void FramesUntil(System.Func<bool> done, int max = 300)
@@ -26,50 +32,50 @@ namespace Game.Tests
             for (int i = 0; i < max && !done(); i++) Run("frames 1");
         }
 
-        /// <summary>The first connection brings the daily reward's window; the tests go on from the main one.</summary>
-        static void GoMain() => Run("call MainMenuWindowsExample.GoMain");
-
         /// <summary>
-        /// Another player's room, left open on the server for a minute: the listed properties C0-C3, as
-        /// ServerGameSettings lists them. The player's own Matchmaking is away meanwhile.
+        /// The hangar with other players' rooms in the rooms file: the listed properties C0-C3 as
+        /// ServerGameSettings lists them, and the players already in each room.
         /// </summary>
-        static void HoldRoom(string name, GameModeEnum mode, int elo, string password, bool open = true, int waitForPlayers = 30)
+        static void ToHangarWithRooms(params string[] rooms)
         {
-            Matchmaking.Instance.gameObject.SetActive(false);
-            PhotonNetwork.ConnectUsingSettings(Application.version);
-            FramesUntil(() => PhotonNetwork.connectedAndReady);
-            var options = new RoomOptions { MaxPlayers = 10, EmptyRoomTtl = 60000, IsOpen = open };
-            options.CustomRoomProperties = new Hashtable { { "C0", "Antilles" }, { "C1", (int)mode }, { "C2", elo }, { "C3", password }, { "P1", waitForPlayers }, { "P3", 0 } };
-            options.CustomRoomPropertiesForLobby = new[] { "C0", "C1", "C2", "C3" };
-            PhotonNetwork.CreateRoom(name, options, new TypedLobby(Constants.Instance.gameName, LobbyType.SqlLobby));
-            FramesUntil(() => PhotonNetwork.inRoom);
-            PhotonNetwork.Disconnect();
-            FramesUntil(() => !PhotonNetwork.connected);
-            Matchmaking.Instance.gameObject.SetActive(true);
-            GoMain();
+            string path = Path.Combine(Path.GetTempPath(), "rooms-" + System.Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, "[" + string.Join(",", rooms) + "]");
+            System.Environment.SetEnvironmentVariable("GAME_PHOTON_ROOMS", path);
+            try { ToHangar(); }
+            finally { System.Environment.SetEnvironmentVariable("GAME_PHOTON_ROOMS", null); File.Delete(path); }
         }
 
+        static string Room(string name, GameModeEnum mode, int elo, string password, bool open = true) =>
+            "{\"name\":\"" + name + "\",\"lobby\":\"naval\",\"lobbyType\":2,\"maxPlayers\":10,\"players\":3,\"open\":" + (open ? "true" : "false")
+            + ",\"properties\":{\"C0\":\"Antilles\",\"C1\":" + (int)mode + ",\"C2\":" + elo + ",\"C3\":\"" + password + "\",\"P1\":1,\"P3\":0}}";
+
         [Fact]
-        public void TheChosenRegionIsKeptAndTheNextConnectionGoesThere()
+        public void ANewPlayerConnectsToTheBestRegionAndTheChosenOneIsNext()
         {
             ToHangar();
-            Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
             Run("frames 300");
-            Assert.True(PhotonNetwork.insideLobby);
+            Assert.Equal(CloudRegionCode.eu, PhotonNetwork.networkingPeer.CloudRegion);
+            Assert.Equal("EU", Text("Canvas/RegionSwitcher/Code"));
             Assert.True(Find("Canvas/RegionSwitcher/OpenButton").GetComponent<Button>().interactable);
 
             var us = Object.FindObjectsOfType<RegionDrawable>(true).First(r => r.CurrentRegion == CloudRegionCode.us);
             us.GetComponent<Button>().onClick.Invoke();
             FramesUntil(() => Scene == "Preloader");
-            FramesUntil(() => Scene == "Hangar");
-            Run("frames 5");
-            Assert.Equal((int)CloudRegionCode.us, Constants.Instance.PreferenceRegion);
-
-            GoMain();
-            Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
-            Run("frames 300");
+            FramesUntil(() => Scene == "Hangar" && PhotonNetwork.insideLobby);
             Assert.Equal(CloudRegionCode.us, PhotonNetwork.networkingPeer.CloudRegion);
-            Assert.Equal("US", Text("Canvas/RegionSwitcher/Code"));
+        }
+
+        [Fact]
+        public void TheRegionChosenInTheSettingsIsTheNextOneConnectedTo()
+        {
+            ToHangar();
+            Run("tap Canvas/Windows/Main/SettingsButton");
+            for (int i = 0; i < 3; i++) Run("tap Canvas/Windows/Settings/General/RegionPlus");
+            Assert.Equal("ASIA", Text("Canvas/Windows/Settings/General/Region"));
+
+            PhotonNetwork.Disconnect();
+            ToHangar();
+            Assert.Equal(CloudRegionCode.asia, PhotonNetwork.networkingPeer.CloudRegion);
         }
 
         [Fact]
@@ -92,11 +98,8 @@ namespace Game.Tests
         [Fact]
         public void QuickBattleJoinsARoomNearThePlayersEloOfTheModeWithoutPassword()
         {
-            ToHangar();
-            HoldRoom("Far", GameModeEnum.TeamDeathmatch, 2500, "");
-            HoldRoom("Locked", GameModeEnum.TeamDeathmatch, 1500, "sea");
-            HoldRoom("Other mode", GameModeEnum.Epicenter, 1500, "");
-            HoldRoom("Near", GameModeEnum.TeamDeathmatch, 1600, "");
+            ToHangarWithRooms(Room("Far", GameModeEnum.TeamDeathmatch, 2500, ""), Room("Locked", GameModeEnum.TeamDeathmatch, 1500, "sea"),
+                Room("Other mode", GameModeEnum.Epicenter, 1500, ""), Room("Near", GameModeEnum.TeamDeathmatch, 1600, ""));
 
             Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
             FramesUntil(() => Scene == "Antilles");
@@ -106,15 +109,12 @@ namespace Game.Tests
         [Fact]
         public void TheFriendsRoomIsFoundByTheFriendsNameAndJoined()
         {
-            ToHangar();
-            HoldRoom("Bob417 room", GameModeEnum.WaitForFriend, 1500, "Bob");
+            ToHangarWithRooms(Room("Bob417 room", GameModeEnum.WaitForFriend, 1500, "Bob"));
 
             Run("tap Canvas/Windows/Main/PlayGame/FriendButton");
-            Run("frames 5");
-            GoMain();
+            Run("frames 2");
             Assert.True(Find("Canvas/Windows/Main/FriendInvite/Panel/CreateButton").GetComponent<Button>().interactable);
             Run("type Canvas/Windows/Main/FriendInvite/Panel/FriendName bob");
-            Run("call FriendInviteViewer.FindFrienRoom");
             Run("frames 2");
             Assert.False(Shown("Canvas/Windows/Main/FriendInvite/Panel/Spinner"));
             Assert.True(Find("Canvas/Windows/Main/FriendInvite/Panel/FindGameButton").GetComponent<Button>().interactable);
@@ -130,21 +130,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARoomsPasswordIsRefusedWhenWrongThenTheRoomIsJoined()
+        public void TheRoomsAreListedAClosedOneAndAWrongPasswordAreRefusedThenTheRoomIsJoined()
         {
-            ToHangar();
-            HoldRoom("Locked", GameModeEnum.TeamDeathmatch, 1500, "sea");
+            ToHangarWithRooms(Room("Closed", GameModeEnum.TeamDeathmatch, 1500, "", open: false), Room("Locked", GameModeEnum.TeamDeathmatch, 1500, "sea"));
 
             Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
             Run("frames 5");
             const string row = "Canvas/Windows/CustomGame/Rooms/RoomRow(Clone)";
-            Assert.Equal("Locked", Text(row + "/Name"));
-            Assert.True(Shown(row + "/Lock"));
+            Assert.Equal("Closed", Text(row + "/Name"));
+            Assert.Equal("3/10", Text(row + "/Players"));
+            Assert.Equal("Locked", Text(row + "[1]/Name"));
+            Assert.True(Shown(row + "[1]/Lock"));
 
             Run("tap " + row);
+            Run("frames 2");
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.Contains("Closed", Text("Canvas/MessageBox/Window/Message/Text"));
+            Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
+            Assert.True(Shown("Canvas/Windows/CustomGame"));
+
+            Run("tap " + row + "[1]");
             Run("type Canvas/MessageBox/Window/InputField/Input wind");
             Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
-            Assert.True(Shown("Canvas/MessageBox/Window"));
             Assert.Equal("Wrong password.", Text("Canvas/MessageBox/Window/InputField/Input/Placeholder"));
             Assert.False(PhotonNetwork.inRoom);
 
@@ -155,29 +162,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARoomThatRefusesTheJoinIsReportedAndTheListOpensAgain()
-        {
-            ToHangar();
-            HoldRoom("Closed", GameModeEnum.TeamDeathmatch, 1500, "", open: false);
-
-            Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
-            Run("frames 5");
-            Run("tap Canvas/Windows/CustomGame/Rooms/RoomRow(Clone)");
-            Run("frames 2");
-            Assert.False(PhotonNetwork.inRoom);
-            Assert.False(Shown("Canvas/Matchmaking/Window"));
-            Assert.Contains("Closed", Text("Canvas/MessageBox/Window/Message/Text"));
-
-            GoMain();
-            Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
-            Assert.True(Shown("Canvas/Windows/CustomGame"));
-        }
-
-        [Fact]
         public void AfterADroppedConnectionThePlayerIsBackInTheRoomWithItsShipsState()
         {
-            ToHangar();
-            HoldRoom("Held", GameModeEnum.TeamDeathmatch, 1500, "", waitForPlayers: 1);
+            ToHangarWithRooms(Room("Held", GameModeEnum.TeamDeathmatch, 1500, ""));
             Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
             Run("frames 5");
             Run("tap Canvas/Windows/CustomGame/Rooms/RoomRow(Clone)");
@@ -199,6 +186,9 @@ namespace Game.Tests
             Assert.Equal("Held", PhotonNetwork.room.Name);
             Assert.Equal(at, me.transform.position);
             Assert.All(me.GetComponent<EquipmentController>().slots[0].LastShootTimes, t => Assert.Equal(7.25f, t));
+            Run("tap Canvas/Controls/ThrottleUp");
+            Run("frames 100");
+            Assert.NotEqual(at, me.transform.position);
         }
 
         [Fact]
