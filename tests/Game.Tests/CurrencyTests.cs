@@ -16,6 +16,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
         }
 
         static void ReloadHangar()
@@ -24,12 +25,6 @@ namespace Game.Tests
             Run("frames 5");
         }
 
-        /// <summary>Reaching the server starts the server clock the free chest and the daily reward wait on.</summary>
-        static void Connect()
-        {
-            PhotonNetwork.ConnectUsingSettings("test");
-            Run("frames 5");
-        }
 
         static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
         static int Balance(CurrencyType type) => (int)CurrencyManager.Instance.GetCurrency(type).value;
@@ -120,8 +115,6 @@ namespace Game.Tests
         public void ChestsOpenFreeForSoftAndForHardAndShowTheirLoot()
         {
             ToHangar();
-            Connect();
-            Run("tap Canvas/Windows/DailyReward/BackButton");
             Run("tap Canvas/Windows/Main/ChestsButton");
             Run("frames 60");
             Assert.Equal("Claim", Text("Canvas/Windows/Chests/Simple/FreeButton/Text"));
@@ -209,9 +202,9 @@ namespace Game.Tests
         [Fact]
         public void TheDailyRewardOpensIsClaimedOnceAndWaitsForTheNextDay()
         {
-            ToHangar();
-            Assert.False(Shown("Canvas/Windows/DailyReward"));
-            Connect();
+            // The hangar connects by itself, and the server clock brings the reward's window.
+            StartGame();
+            Run("frames 300");
             Assert.True(Shown("Canvas/Windows/DailyReward"));
             Assert.Equal("Reward is ready!", Text("Canvas/Windows/DailyReward/TimeLeft"));
             Assert.Equal("500", Text("Canvas/Windows/DailyReward/Days/Day1/Currency/Soft/Amount"));
@@ -223,7 +216,6 @@ namespace Game.Tests
             Assert.False(Shown("Canvas/Windows/DailyReward"));
 
             ReloadHangar();
-            Connect();
             Run("frames 10");
             Assert.False(Shown("Canvas/Windows/DailyReward"));
             Assert.Equal(1, DailyManager.Instance.CurrentDay);

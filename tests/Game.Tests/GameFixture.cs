@@ -25,6 +25,17 @@ namespace Game.Tests
 
         protected static string Run(string line) => Play.Commands.Run(line);
 
+        /// <summary>
+        /// The hangar joins the game server as it starts, and the first connection brings the daily
+        /// reward's window over the main one: the tests go on from the main one.
+        /// </summary>
+        protected static void ToMainWindow()
+        {
+            for (int i = 0; i < 500 && !PhotonNetwork.insideLobby; i++) Run("frames 1");
+            Run("frames 2");
+            Run("call MainMenuWindowsExample.GoMain");
+        }
+
         protected static GameObject Find(string path) => Play.Commands.Find(path);
         protected static string Text(string path) => Find(path).GetComponent<UnityEngine.UI.Text>().text;
         protected static bool Shown(string path) => Find(path).activeInHierarchy;

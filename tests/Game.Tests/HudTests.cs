@@ -20,6 +20,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
             Constants.Instance.battleStartWaitForOtherPlayers = 1;
             Constants.Instance.battleStartTime = 0;
             Run("tap Canvas/Windows/Main/PlayGame/BattleButton");

@@ -15,16 +15,12 @@ namespace Game.Tests
     {
         static string Scene => SceneManager.GetActiveScene().name;
 
-        /// <summary>
-        /// The hangar, once it has joined the lobby by itself; the first connection brings the daily
-        /// reward's window, and the tests go on from the main one.
-        /// </summary>
         static void ToHangar()
         {
             StartGame();
-            for (int i = 0; i < 500 && !(Scene == "Hangar" && PhotonNetwork.insideLobby); i++) Run("frames 1");
+            for (int i = 0; i < 500 && Scene != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
-            Run("call MainMenuWindowsExample.GoMain");
+            ToMainWindow();
         }
 
         static void FramesUntil(System.Func<bool> done, int max = 300)

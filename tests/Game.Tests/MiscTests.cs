@@ -19,6 +19,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
         }
 
         static void EnterCode(string code)

@@ -18,6 +18,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
         }
 
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
@@ -121,8 +122,7 @@ namespace Game.Tests
             Assert.False(Shown("Canvas/Windows/Results/AdsReward"));
 
             Run("tap Canvas/Windows/Results/NormalReward/Claim");
-            PhotonNetwork.ConnectUsingSettings("test");
-            Run("frames 5");
+            Run("tap Canvas/Windows/Main/DailyButton");
             Assert.True(Shown("Canvas/Windows/DailyReward"));
             Assert.True(Play.Commands.Find("Canvas/Windows/DailyReward/ClaimButton").GetComponent<Button>().interactable);
             Assert.False(Shown("Canvas/Windows/DailyReward/AdsButton"));

@@ -18,6 +18,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
         }
 
         static void ReloadHangar()
@@ -35,12 +36,6 @@ namespace Game.Tests
         {
             int need = CurrencyManager.Instance.ranks[level].needExpirience - (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Expirience).value;
             Run("call CurrencyManager.AddCurrencyValue Expirience " + need + " true");
-        }
-
-        static void Connect()
-        {
-            PhotonNetwork.ConnectUsingSettings("test");
-            Run("frames 5");
         }
 
         [Fact]
@@ -70,7 +65,6 @@ namespace Game.Tests
         public void QuestsComeAtTheUnlockRankProgressAndAreClaimed()
         {
             ToHangar();
-            Connect();
             Run("frames 100");
             Assert.True(Shown("Canvas/Rewards/Quests/Locked"));
             ReachRank(1);
@@ -93,7 +87,6 @@ namespace Game.Tests
         public void AQuestReplacementIsRefusedWithoutTheHardPriceAndDoublesAfterwards()
         {
             ToHangar();
-            Connect();
             ReachRank(1);
             Run("call QuestManager.OnLevelup");
             var first = QuestManager.Instance.questSlots[0].achId;
@@ -164,6 +157,7 @@ namespace Game.Tests
             ToHangar();
             PlayerInfo.Instance.Elo_v2 = 1650;
             ReloadHangar();
+            ToMainWindow();
             Run("call HangarTutorialViewer.ShowTutorial");
             int soft = Soft;
             Run("frames 150");
@@ -173,6 +167,7 @@ namespace Game.Tests
             Run("tap Canvas/Windows/EndSeasonRewardWindow/Claim");
 
             ReloadHangar();
+            ToMainWindow();
             Run("call HangarTutorialViewer.ShowTutorial");
             Run("frames 150");
             Assert.False(Shown("Canvas/Windows/EndSeasonRewardWindow"));
@@ -183,7 +178,6 @@ namespace Game.Tests
         public void ASeasonEndPaysTheSeasonalLeagueAndCapsTheRating()
         {
             ToHangar();
-            Connect();
             PlayerInfo.Instance.Elo_v2 = 2400;
             LeaguesManager.BestReachedCommonLeague = 3;
             ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
@@ -223,6 +217,7 @@ namespace Game.Tests
             Assert.True(Shown("Canvas/Windows/Leaderboard/Restriction"));
             ReachRank(3);
             ReloadHangar();
+            ToMainWindow();
             Run("tap Canvas/Windows/Main/LeaderboardButton");
             Assert.False(Shown("Canvas/Windows/Leaderboard/Restriction"));
             Assert.True(Shown("Canvas/Windows/Leaderboard/Error"));

@@ -17,6 +17,7 @@ namespace Game.Tests
         {
             StartGame();
             Run("frames 5");
+            ToMainWindow();
         }
 
         /// <summary>A new start on the same saves, as after quitting the game.</summary>
@@ -35,7 +36,6 @@ namespace Game.Tests
             Assert.Equal("v " + Application.version, TextAt("Canvas/Connector/VersionText"));
             Run("frames 5");
             Assert.Equal("Hangar", SceneManager.GetActiveScene().name);
-            Assert.True(Play.Commands.Find("Canvas/Windows/Main").activeSelf);
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
             Run("call HangarTutorialViewer.Unlock");
         }
 
@@ -214,9 +215,6 @@ namespace Game.Tests
             // The profile has been open once: its upgrade viewer takes the completion and adds the level.
             Run("tap " + Main + "ShipProfileButton");
             Run("tap " + Profile + "BackButton");
-            // Timed upgrades run on the server clock, there once the hangar has joined the game server.
-            MainMenuConnector.Instance.JoinPhotonAndExecute(() => { }, null);
-            for (int i = 0; i < 1000 && !ServerTiming.Instance.isInitilized; i++) Run("frames 1");
             var ship = InventoryManager.Instance.GetCurrentShip();
             var engine = InventoryManager.Instance.GetItem("up_engine") as UpgradeItem;
             var radar = InventoryManager.Instance.GetItem("up_radar") as UpgradeItem;
