@@ -21,6 +21,7 @@ namespace Game.Tests
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
+            ToMainWindow();
         }
 
         /// <summary>From the hangar's Battle button (after the typed lines in port) into the Antilles room, waiting one second for players.</summary>
