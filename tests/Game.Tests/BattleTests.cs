@@ -141,6 +141,7 @@ namespace Game.Tests
         {
             EnterBattle();
             Run("call PhotonReconnector.EmulateDisconnect");
+            Run("frames 600");
             Assert.Equal("Connection to the server was lost.", Text(Box + "Message/Text"));
         }
 

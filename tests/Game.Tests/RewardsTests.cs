@@ -200,7 +200,6 @@ namespace Game.Tests
         public void ALeagueAndASeasonRewardDueTogetherArePaidOnceWithoutAnError()
         {
             ToHangar();
-            Connect();
             PlayerInfo.Instance.Elo_v2 = 1650;
             LeaguesManager.BestReachedSeasonalLeague = 4;
             ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);

@@ -175,6 +175,7 @@ namespace Game.Tests
             PlayerInfo.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.fin;
             SceneManager.LoadScene("Hangar");
             Run("frames 5");
+            ToMainWindow();
             Run("tap " + Main + "ShipSlots/Slot1/Elite");
             Assert.True(Shown("Canvas/Windows/Elite"));
 
