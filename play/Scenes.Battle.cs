@@ -84,13 +84,9 @@ namespace Play
 
             BuildBattleManagers();
 
-            // The match.
+            // The match; its NetworkObjectManager is the one the hangar's Matchmaking brings.
             var network = new GameObject("Network");
             network.AddComponent<PhotonView>();
-            var networkObjects = network.AddComponent<NetworkObjectManager>();
-            networkObjects.WaitForOtherPlayers = 30;
-            networkObjects.StartTime = 10;
-            networkObjects.isTutorial = tutorial;
             network.AddComponent<NetworkManager>();
             network.AddComponent<EndMatch>().isTutorial = tutorial;
             network.AddComponent<BattleStatisticSender>();

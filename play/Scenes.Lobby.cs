@@ -10,7 +10,14 @@ namespace Play
     {
         static partial void BuildHangarLobby(GameObject canvas)
         {
-            new GameObject("Matchmaking").AddComponent<Matchmaking>();
+            // The match object rides with Matchmaking (kept across loads) into the battle, which BattleManager
+            // destroys on leaving: the tutorial and the test battle set their flags on it here.
+            var matchmaking = new GameObject("Matchmaking");
+            matchmaking.AddComponent<Matchmaking>();
+            matchmaking.AddComponent<PhotonView>();
+            var match = matchmaking.AddComponent<NetworkObjectManager>();
+            match.WaitForOtherPlayers = 30;
+            match.StartTime = 10;
             new GameObject("PhotonStableConnection").AddComponent<PhotonStableConnection>();
 
             var connector = Ui.Child(canvas, "Matchmaking").AddComponent<MainMenuConnector>();

@@ -36,11 +36,6 @@ namespace Play
 
             // The developer panel: test battles, the battle list, the online statistics and the samples scene.
             var dev = Ui.Child(canvas, "DevDebug");
-            // The hangar's match object: the test battle and the tutorial set their flags on it before the room
-            // is made; it runs nothing here (the battle scene holds the one that runs the match).
-            var network = new GameObject("Network");
-            network.AddComponent<PhotonView>();
-            network.AddComponent<NetworkObjectManager>().enabled = false;
             var debug = dev.AddComponent<DevDebug>();
             var stats = dev.AddComponent<StatsLog>();
             Ui.Button(dev, "TestBattleButton", "Test battle").onClick.AddListener(debug.StartTestBattle);

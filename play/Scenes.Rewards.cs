@@ -271,23 +271,29 @@ namespace Play
                 tutorial.CategoryArtillery = RewardsUi.Target(canvas, holder, "Windows/Main/ArtilleryButton", true);
                 tutorial.CategoryCamo = RewardsUi.Target(canvas, holder, "Windows/Main/CustomizeButton", true);
                 tutorial.CategoryMission = RewardsUi.Target(canvas, holder, "MissionButton", true);
-                tutorial.NewShipButton = RewardsUi.Target(canvas, holder, "NewShipButton");
+                tutorial.NewShipButton = RewardsUi.Target(canvas, holder, "Windows/WindowLevelUp/NewShip/ToFleet");
                 tutorial.WeaponUpgradeButton = RewardsUi.Target(canvas, holder, "Windows/Artillery/UpgradePanel/UpgradeButton");
                 tutorial.ArtilleryCloseButton = RewardsUi.Target(canvas, holder, "Windows/Artillery/Close");
-                tutorial.BuySoftButton = RewardsUi.Target(canvas, holder, "BuySoftButton");
+                tutorial.BuySoftButton = RewardsUi.Target(canvas, holder, "Windows/Artillery/BuyButtons/SoftPrice");
                 tutorial.BattleButton = RewardsUi.Target(canvas, holder, "Windows/Main/PlayGame/BattleButton");
                 tutorial.Slot1 = RewardsUi.Target(canvas, holder, "Windows/Main/ShipSlots/Slot1");
                 tutorial.Slot2 = RewardsUi.Target(canvas, holder, "Windows/Main/ShipSlots/Slot2", true);
                 tutorial.Slot3 = RewardsUi.Target(canvas, holder, "Windows/Main/ShipSlots/Slot3", true);
+                // The scene holds the fleet and its slots locked: the tutorial only ever unlocks them.
+                foreach (var locked in new[] { tutorial.CategoryFleet, tutorial.Slot1, tutorial.Slot2, tutorial.Slot3 })
+                {
+                    locked.interactable = false;
+                    locked.transform.Find("LockIcon")?.gameObject.SetActive(true);
+                }
                 // The tutorial's steps follow the taps on these buttons.
-                tutorial.CategoryShipProfile.onClick.AddListener(tutorial.ClickToShipProfile);
                 tutorial.CategoryArtillery.onClick.AddListener(tutorial.ClickToArtillery);
                 tutorial.CategoryArtillery.onClick.AddListener(tutorial.OpenArtillery);
                 tutorial.CategoryCamo.onClick.AddListener(tutorial.ClickToCamo);
                 tutorial.NewShipButton.onClick.AddListener(tutorial.ClickOnNewShip);
-                tutorial.WeaponUpgradeButton.onClick.AddListener(tutorial.WeaponWasUpgraded);
                 canvas.transform.Find("Windows/ShipProfile/Upgrades/Actions/Buy")?.GetComponent<Button>().onClick.AddListener(tutorial.ClickToUpgrade);
                 canvas.transform.Find("Windows/Customize/Close")?.GetComponent<Button>().onClick.AddListener(tutorial.CloseCamo);
+                // The tutorial holds the artillery's close button, so that window has no second way out.
+                Object.DestroyImmediate(tutorial.ArtilleryCloseButton.transform.parent.Find("BackButton").gameObject);
             };
             SceneManager.sceneLoaded += wire;
         }

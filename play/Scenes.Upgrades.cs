@@ -28,7 +28,8 @@ namespace Play
             BuildTreeWindow(HangarWindow("Tree"), data);
 
             var main = hangarWindows.windows.First(w => w.isMain).Panel;
-            ShopUi.Button(main, "ShipProfileButton", () => hangarWindows.OpenWindow("ShipProfile"));
+            // The hangar tutorial's top-up comes before the profile opens and draws.
+            ShopUi.Button(main, "ShipProfileButton", () => { HangarTutorialViewer.Instance.ClickToShipProfile(); hangarWindows.OpenWindow("ShipProfile"); });
             // The fleet window leads to the tree.
             ShopUi.Button(HangarWindow("Fleet"), "TreeButton", () => hangarWindows.OpenWindow("Tree"));
         }

@@ -25,6 +25,12 @@ public class WelcomeScreenViewer : SingletonObject<WelcomeScreenViewer>
 
     private void Start()
     {
+        // The first run shows the benchmark panel, and its key is set once it has run.
+        if (!PlayerPrefs.HasKey("benchmarkInit"))
+        {
+            ShowBenchmarkWindow();
+            PlayerPrefs.SetInt("benchmarkInit", 1);
+        }
         // Auto-starts the tutorial only after the benchmark key has been set and the stage is
         // still tutorialStarted.
         if (PlayerPrefs.HasKey("benchmarkInit") && SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage == PlayerInfo.TutorialStage.tutorialStarted)
