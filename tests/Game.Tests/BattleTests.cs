@@ -13,15 +13,15 @@ namespace Game.Tests
         static BaseNetworkPlayer Me => NetworkManager.Instance.LocalPlayer;
         static BaseNetworkPlayer[] Bots => NetworkManager.Instance.Players.Where(p => p.isBot()).ToArray();
 
-        /// <summary>From the hangar's Battle button into the Antilles room, waiting one second for players.</summary>
-        static void EnterBattle()
+        /// <summary>From the hangar's Battle button (or another start) into the Antilles room, waiting one second for players.</summary>
+        static void EnterBattle(string start = "tap Canvas/Windows/Main/PlayGame/BattleButton")
         {
             StartGame();
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
             Constants.Instance.battleStartWaitForOtherPlayers = 1;
             Constants.Instance.battleStartTime = 0;
-            Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
+            Run(start);
             Run("frames 250");
         }
 
@@ -61,6 +61,15 @@ namespace Game.Tests
             Assert.False(PhotonNetwork.room.IsVisible);
             Assert.True(NetworkObjectManager.instance.GameHasBegun);
             Assert.Equal("Start!", Text("Canvas/StartMatch/Time"));
+        }
+
+        [Fact]
+        public void TheDevToolsTestBattleGetsNoBots()
+        {
+            EnterBattle("call DevDebug.StartTestBattle");
+            Assert.Equal("Antilles", SceneManager.GetActiveScene().name);
+            Assert.True(NetworkObjectManager.instance.GameHasBegun);
+            Assert.Empty(Bots);
         }
 
         [Fact]

@@ -20,8 +20,26 @@ namespace Game.Tests
             ResetAll();
         }
 
-        /// <summary>Loads the first scene as the start does.</summary>
-        protected static void StartGame() => Play.Scenes.Start();
+        /// <summary>
+        /// Loads the first scene as the start does, on a profile past its first run (its benchmark has run) at that
+        /// tutorial stage, or on a fresh one, whose first run goes into the tutorial battle, with tutorialStarted.
+        /// </summary>
+        protected static void StartGame(PlayerInfo.TutorialStage stage = PlayerInfo.TutorialStage.fin)
+        {
+            if (stage != PlayerInfo.TutorialStage.tutorialStarted)
+            {
+                // The profile is made as the hangar makes a new one (its name drawn, its stats listed), left at the stage.
+                PlayerPrefs.SetInt("benchmarkInit", 1);
+                var profile = new GameObject("Profile");
+                profile.SetActive(false);
+                var player = profile.AddComponent<PlayerInfo>();
+                player.playerStats = new System.Collections.Generic.List<PlayerStatInfo>();
+                profile.SetActive(true);
+                player.CurrentTutorialStage = stage;
+                UnityEngine.Object.DestroyImmediate(profile);
+            }
+            Play.Scenes.Start();
+        }
 
         protected static string Run(string line) => Play.Commands.Run(line);
 

@@ -13,9 +13,9 @@ namespace Game.Tests
     {
         public RewardsTests() => LeaderboardServer.Reset();
 
-        static void ToHangar()
+        static void ToHangar(PlayerInfo.TutorialStage stage = PlayerInfo.TutorialStage.fin)
         {
-            StartGame();
+            StartGame(stage);
             for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
             Run("frames 5");
         }
@@ -231,8 +231,8 @@ namespace Game.Tests
         [Fact]
         public void AFirstRunOpensTheWelcomeAndEntersTheTutorialBattle()
         {
-            PlayerPrefs.SetInt("benchmarkInit", 1);
-            ToHangar();
+            ToHangar(PlayerInfo.TutorialStage.tutorialStarted);
+            Assert.True(PlayerPrefs.HasKey("benchmarkInit"));
             Run("frames 100");
             Assert.True(PhotonNetwork.inRoom);
             Assert.Equal("Tutorial", PhotonNetwork.room.CustomProperties["C0"]);
@@ -256,6 +256,57 @@ namespace Game.Tests
             Assert.True(Shown("Canvas/Rewards/TutorialArrow"));
             ReloadHangar();
             Assert.Equal(PlayerInfo.TutorialStage.NeedUpgrade, PlayerInfo.Instance.CurrentTutorialStage);
+        }
+
+        static UnityEngine.UI.Button Button(string path) => Find(path).GetComponent<UnityEngine.UI.Button>();
+
+        [Fact]
+        public void TheProfileStepTopsTheShipUpBeforeItsProfileDraws()
+        {
+            ToHangar(PlayerInfo.TutorialStage.waitingHangarTutorial);
+            Run("call PlayerInfo.AddPlayerStat TotalBattles 1 true");
+            Run("call HangarTutorialViewer.ShowTutorial");
+            Run("tap Canvas/Windows/Main/ShipProfileButton");
+            Assert.Equal("100 / 100", Text("Canvas/Windows/ShipProfile/Upgrades/Actions/ExpCost"));
+            Assert.True(Button("Canvas/Windows/ShipProfile/Upgrades/Actions/Buy").interactable);
+        }
+
+        [Fact]
+        public void TheArtilleryStepHoldsItsWindowUntilAnUpgradeIsConfirmed()
+        {
+            ToHangar(PlayerInfo.TutorialStage.UpgradeComplite);
+            Run("call PlayerInfo.AddPlayerStat TotalBattles 2 true");
+            Run("call HangarTutorialViewer.ShowTutorial");
+            Run("tap Canvas/Windows/Main/ArtilleryButton");
+            Assert.Null(Find("Canvas/Windows/Artillery").transform.Find("BackButton"));
+            Run("tap Canvas/Windows/Artillery/UpgradePanel/UpgradeButton");
+            Run("tap Canvas/MessageBox/Window/Buttons/NoButton");
+            Assert.Equal(PlayerInfo.TutorialStage.WaitingToWeaponUpgrad, PlayerInfo.Instance.CurrentTutorialStage);
+            Assert.False(Button("Canvas/Windows/Artillery/Close").interactable);
+
+            Run("tap Canvas/Windows/Artillery/UpgradePanel/UpgradeButton");
+            Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
+            Assert.Equal(PlayerInfo.TutorialStage.WeaponUpgraded, PlayerInfo.Instance.CurrentTutorialStage);
+            Assert.True(Button("Canvas/Windows/Artillery/Close").interactable);
+        }
+
+        [Fact]
+        public void ANewShipAtALevelUpLeadsToTheLockedFleet()
+        {
+            ToHangar(PlayerInfo.TutorialStage.WeaponUpgraded);
+            Assert.False(Button("Canvas/Windows/Main/FleetButton").interactable);
+            Assert.False(Button("Canvas/Windows/Main/ShipSlots/Slot2").interactable);
+            var ship = InventoryManager.Instance.GetCurrentShip();
+            InventoryManager.Instance.AddUpgradeToShip(ship, ship.baseUpgrade, 3);
+            ShipLevelUp.Instance.firstOpen = true;
+            Run("call MainMenuWindowsExample.OpenWindow WindowLevelUp");
+            Assert.Equal(PlayerInfo.TutorialStage.OpenNewShip, PlayerInfo.Instance.CurrentTutorialStage);
+
+            Run("tap Canvas/Windows/WindowLevelUp/NewShip/ToFleet");
+            Assert.Equal(PlayerInfo.TutorialStage.WaitingForBuyNewShip, PlayerInfo.Instance.CurrentTutorialStage);
+            Assert.True(Shown("Canvas/Windows/Fleet"));
+            Assert.True(Button("Canvas/Windows/Main/FleetButton").interactable);
+            Assert.True(Button("Canvas/Windows/Main/ShipSlots/Slot2").interactable);
         }
     }
 }
