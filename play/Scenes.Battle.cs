@@ -1,8 +1,8 @@
 // The battle maps: one scene per map of the map list, built from its layout (src/Resources/Battle/Maps.json)
 // with the battle prefabs (src/Resources/Battle/Prefabs.json, Buffs.json): the player's and the bots' ships,
-// shells, torpedoes and damage over time. Each scene holds the match (NetworkManager, NetworkObjectManager,
-// RespawnManager and its spawn points, EndMatch, the capture points), the managers the battle shares with
-// the hangar, the camera and the controls, and the parts of the HUD the battle code reaches.
+// shells, torpedoes and damage over time. Each scene holds the match (NetworkManager, with the hangar's
+// NetworkObjectManager, RespawnManager and its spawn points, EndMatch, the capture points), the managers the
+// battle shares with the hangar, the camera and the controls, and the parts of the HUD the battle code reaches.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
