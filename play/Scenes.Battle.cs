@@ -1,8 +1,9 @@
 // The battle maps: one scene per map of the map list, built from its layout (src/Resources/Battle/Maps.json)
 // with the battle prefabs (src/Resources/Battle/Prefabs.json, Buffs.json): the player's and the bots' ships,
-// shells, torpedoes and damage over time. Each scene holds the match (NetworkManager, NetworkObjectManager,
-// RespawnManager and its spawn points, EndMatch, the capture points), the managers the battle shares with
-// the hangar, the camera and the controls, the dialog box, and the parts of the HUD the battle code reaches.
+// shells, torpedoes and damage over time. Each scene holds the match (NetworkManager, with the hangar's
+// NetworkObjectManager, RespawnManager and its spawn points, EndMatch, the capture points), the managers the
+// battle shares with the hangar, the camera and the controls, the dialog box, and the parts of the HUD the
+// battle code reaches.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -84,13 +85,9 @@ namespace Play
 
             BuildBattleManagers();
 
-            // The match.
+            // The match; its NetworkObjectManager is the one the hangar's Matchmaking brings.
             var network = new GameObject("Network");
             network.AddComponent<PhotonView>();
-            var networkObjects = network.AddComponent<NetworkObjectManager>();
-            networkObjects.WaitForOtherPlayers = 30;
-            networkObjects.StartTime = 10;
-            networkObjects.isTutorial = tutorial;
             network.AddComponent<NetworkManager>();
             network.AddComponent<EndMatch>().isTutorial = tutorial;
             network.AddComponent<BattleStatisticSender>();

@@ -37,11 +37,6 @@ namespace Play
             // The developer tools: test battles, the battle list, the online statistics, the samples scene and the
             // tutorial's unlock, inside the top panel's debug panel, which the game shows only in a debug build.
             var dev = canvas.GetComponentInChildren<TopPanelViewer>(true).debugPanel;
-            // The hangar's match object: the test battle and the tutorial set their flags on it before the room
-            // is made; it runs nothing here (the battle scene holds the one that runs the match).
-            var network = new GameObject("Network");
-            network.AddComponent<PhotonView>();
-            network.AddComponent<NetworkObjectManager>().enabled = false;
             var debug = dev.AddComponent<DevDebug>();
             var stats = dev.AddComponent<StatsLog>();
             Ui.Button(dev, "TestBattleButton", "Test battle").onClick.AddListener(debug.StartTestBattle);

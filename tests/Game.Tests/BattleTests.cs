@@ -244,7 +244,7 @@ namespace Game.Tests
         {
             const string Artillery = "tap Canvas/Windows/Artillery/";
             Sail("call MainMenuWindowsExample.OpenWindow Artillery", Artillery + "Tabs/Slot3", Artillery + "Content/ability_dive",
-                Artillery + "BuyButtons/HardPrice", "tap " + Box + "Buttons/OkButton", Artillery + "BackButton");
+                Artillery + "BuyButtons/HardPrice", "tap " + Box + "Buttons/OkButton", Artillery + "Close");
             Run("tap Canvas/Controls/ShootButton3");
             Run("frames 100");
             Assert.True(Me.IsUnderWater);

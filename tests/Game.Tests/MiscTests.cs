@@ -76,18 +76,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheDebugPanelUnlocksTheHangarStartsATestBattleAndTheLogsViewerIsDrawn()
+        public void TheDebugPanelUnlocksTheHangarStartsATestBattleWithoutBotsAndTheLogsViewerIsDrawn()
         {
             ToHangar(debugBuild: true);
             Assert.True(Find("Reporter").GetComponent<Reporter>().DrawCount > 0);
             Run("tap Canvas/TopPanel/Debug/UnlockButton");
             Assert.True(Find("Canvas/Windows/Main/ShipProfileButton").GetComponent<Button>().interactable);
 
+            Constants.Instance.battleStartWaitForOtherPlayers = 1;
+            Constants.Instance.battleStartTime = 0;
             Run("tap Canvas/TopPanel/Debug/TestBattleButton");
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Antilles"; i++) Run("frames 1");
+            Run("frames 250");
             Assert.Equal("Antilles", SceneManager.GetActiveScene().name);
             Assert.StartsWith("TestBattle", PhotonNetwork.room.Name);
             Assert.True(Matchmaking.Instance.TestMode);
+            // A test battle begins with the player alone: no bots are added.
+            Assert.True(NetworkObjectManager.instance.GameHasBegun);
+            Assert.DoesNotContain(NetworkManager.Instance.Players, p => p.isBot());
         }
 
         [Fact]
