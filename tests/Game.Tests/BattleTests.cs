@@ -15,19 +15,10 @@ namespace Game.Tests
 
         const string Box = "Canvas/MessageBox/Window/";
 
-        /// <summary>Starts the game and waits for the hangar.</summary>
-        static void ToPort()
-        {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         /// <summary>From the hangar's Battle button (after the typed lines in port) into the Antilles room, waiting one second for players.</summary>
         static void EnterBattle(params string[] inPort)
         {
-            ToPort();
+            ToHangar();
             foreach (var line in inPort) Run(line);
             Constants.Instance.battleStartWaitForOtherPlayers = 1;
             Constants.Instance.battleStartTime = 0;
@@ -112,7 +103,7 @@ namespace Game.Tests
         [Fact]
         public void AnIdleVipPlayerIsLaunchedOnceTheMatchHandsOutThePoints()
         {
-            ToPort();
+            ToHangar();
             Run("call CurrencyManager.ActivatePremium 3");
             Constants.Instance.battleStartWaitForOtherPlayers = 12;
             Run("tap Canvas/Windows/Main/PlayGame/BattleButton");
@@ -373,7 +364,7 @@ namespace Game.Tests
         [Fact]
         public void TutorialGivesItsShipAndATargetWhoseSinkingReturnsToPort()
         {
-            ToPort();
+            ToHangar();
             Run("call WelcomeScreenViewer.StartTutorial");
             Run("frames 300");
             Assert.Equal("Tutorial", SceneManager.GetActiveScene().name);

@@ -11,14 +11,6 @@ namespace Game.Tests
 {
     public class CurrencyTests : GameTest
     {
-        static void ToHangar()
-        {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         static void ReloadHangar()
         {
             SceneManager.LoadScene("Hangar");

@@ -41,6 +41,15 @@ namespace Game.Tests
             Play.Scenes.Start();
         }
 
+        /// <summary>Starts the game (see StartGame) and goes on from the hangar's main window.</summary>
+        protected static void ToHangar(PlayerInfo.TutorialStage stage = PlayerInfo.TutorialStage.fin)
+        {
+            StartGame(stage);
+            for (int i = 0; i < 500 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
+            Run("frames 5");
+            ToMainWindow();
+        }
+
         protected static string Run(string line) => Play.Commands.Run(line);
 
         /// <summary>

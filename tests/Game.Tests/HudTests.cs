@@ -17,10 +17,7 @@ namespace Game.Tests
         /// <summary>From the hangar's Battle button into the room and onto the sea; the bots stay put.</summary>
         static void Sail()
         {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
+            ToHangar();
             Constants.Instance.battleStartWaitForOtherPlayers = 1;
             Constants.Instance.battleStartTime = 0;
             Run("tap Canvas/Windows/Main/PlayGame/BattleButton");

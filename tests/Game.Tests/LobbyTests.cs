@@ -15,14 +15,6 @@ namespace Game.Tests
     {
         static string Scene => SceneManager.GetActiveScene().name;
 
-        static void ToHangar()
-        {
-            StartGame();
-            for (int i = 0; i < 500 && Scene != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         static void FramesUntil(System.Func<bool> done, int max = 300)
         {
             for (int i = 0; i < max && !done(); i++) Run("frames 1");

@@ -17,10 +17,7 @@ namespace Game.Tests
         static void ToHangar(bool debugBuild = false)
         {
             if (debugBuild) System.Environment.SetEnvironmentVariable("GAME_DEBUG_BUILD", "1");
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
+            GameTest.ToHangar();
         }
 
         static void EnterCode(string code)

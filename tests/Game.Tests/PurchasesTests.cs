@@ -13,14 +13,6 @@ namespace Game.Tests
     {
         public PurchasesTests() => StandInStore.ResetStandIn();
 
-        static void ToHangar()
-        {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         static int Soft => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value;
         static int Hard => (int)CurrencyManager.Instance.GetCurrency(CurrencyType.Hard).value;
         static bool Owns(string id) => InventoryManager.Instance.HasItem(Resources.Load<GameObject>("Shop/Items/" + id).GetComponent<InventoryItem>());

@@ -13,14 +13,6 @@ namespace Game.Tests
     {
         public RewardsTests() => LeaderboardServer.Reset();
 
-        static void ToHangar(PlayerInfo.TutorialStage stage = PlayerInfo.TutorialStage.fin)
-        {
-            StartGame(stage);
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         static void ReloadHangar()
         {
             SceneManager.LoadScene("Hangar");

@@ -13,14 +13,6 @@ namespace Game.Tests
         const string Customize = "Canvas/Windows/Customize/";
         const string Ok = "Canvas/MessageBox/Window/Buttons/OkButton";
 
-        static void ToHangar()
-        {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
-        }
-
         /// <summary>Quits and starts the game again on the same profile.</summary>
         static void Restart()
         {

@@ -20,10 +20,7 @@ namespace Game.Tests
         /// <summary>The hangar of a player past the tutorial, its menus unlocked.</summary>
         static void ToHangar()
         {
-            StartGame();
-            for (int i = 0; i < 500 && SceneManager.GetActiveScene().name != "Hangar"; i++) Run("frames 1");
-            Run("frames 5");
-            ToMainWindow();
+            GameTest.ToHangar();
             Run("call HangarTutorialViewer.Unlock");
         }
 
