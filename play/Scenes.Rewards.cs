@@ -234,12 +234,12 @@ namespace Play
             tutorial.MaskCamoGO = root.transform.Find("MaskCamo").gameObject;
             tutorial.MaskForNext = root.transform.Find("MaskForNext").gameObject;
             RewardsUi.Button(tutorial.MaskForNext, "Next", tutorial.Next);
+            RewardsUi.Button(tutorial.MaskForSlots, "Next", tutorial.NextMessage);
             tutorial.BlockPanel = root.transform.Find("BlockPanel").gameObject;
             tutorial.MissionBriefingPanel = Ui.Child(root, "Briefing", false);
             tutorial.BriefingText = Ui.Text(tutorial.MissionBriefingPanel, "Text");
             tutorial.textTypeEffect = tutorial.MissionBriefingPanel.AddComponent<UIAnimationTypewriter>();
             tutorial.textTypeEffect.text = tutorial.BriefingText;
-            RewardsUi.Button(tutorial.MissionBriefingPanel, "Next", tutorial.NextMessage);
             tutorial.MissionBriefingPanelSmall = Ui.Child(root, "BriefingSmall", false);
             tutorial.SmallBriefingText = Ui.Text(tutorial.MissionBriefingPanelSmall, "Text");
             tutorial.textTypeEffectForSmall = tutorial.MissionBriefingPanelSmall.AddComponent<UIAnimationTypewriter>();
@@ -290,6 +290,7 @@ namespace Play
                 tutorial.CategoryArtillery.onClick.AddListener(tutorial.OpenArtillery);
                 tutorial.CategoryCamo.onClick.AddListener(tutorial.ClickToCamo);
                 tutorial.NewShipButton.onClick.AddListener(tutorial.ClickOnNewShip);
+                tutorial.CategoryFleet.onClick.AddListener(tutorial.ClickOnNewShip);
                 canvas.transform.Find("Windows/ShipProfile/Upgrades/Actions/Buy")?.GetComponent<Button>().onClick.AddListener(tutorial.ClickToUpgrade);
                 canvas.transform.Find("Windows/Customize/Close")?.GetComponent<Button>().onClick.AddListener(tutorial.CloseCamo);
                 // The tutorial holds the artillery's close button, so that window has no second way out.

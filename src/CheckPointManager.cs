@@ -270,8 +270,11 @@ public class CheckPointManager : Photon.MonoBehaviour
 
     private void RestorePointsFromHashTable()
     {
-        BluePointCount = PhotonNetwork.room.GetPropertyAsIntDef("Bpoint", 0);
-        RedPointCount = PhotonNetwork.room.GetPropertyAsIntDef("Rpoint", 0);
+        // Each setter writes both scores into the room, so both are read before either is set.
+        int bluePoints = PhotonNetwork.room.GetPropertyAsIntDef("Bpoint", 0);
+        int redPoints = PhotonNetwork.room.GetPropertyAsIntDef("Rpoint", 0);
+        BluePointCount = bluePoints;
+        RedPointCount = redPoints;
     }
 
 

@@ -62,11 +62,12 @@ public class ShipSlotManager : SingletonObject<ShipSlotManager>
     }
 
     /// <summary>
-    /// Makes the first empty slot current; with none, the current slot stays.
+    /// Makes the first empty slot current, the premium (last) slot only while premium is active;
+    /// with none, the current slot stays.
     /// </summary>
     public void TrySelectFreeSlot()
     {
-        var free = Slots.FirstOrDefault(s => s.Item == null);
+        var free = Slots.FirstOrDefault(s => s.Item == null && (s.index < slotsCount - 1 || SingletonObject<CurrencyManager>.Instance.PremiumIsActive));
         if (free != null)
         {
             SwitchCurrentSlot(free.index);

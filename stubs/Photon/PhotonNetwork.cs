@@ -462,6 +462,12 @@ public static class PhotonNetwork
         State = ClientState.Joined;
         if (created) SendMonoMessage("OnCreatedRoom");
         SendMonoMessage("OnJoinedRoom");
+        // The room's own objects outlive the clients that left it: one who joins gets them made again.
+        foreach (RoomObject o in r.roomObjects.ToArray())
+        {
+            r.roomObjects.Remove(o);
+            DoInstantiate(o.prefab, o.position, o.rotation, o.group, o.data, 0, o.ids);
+        }
     }
 
     public static bool LeaveRoom(bool becomeInactive = true)
@@ -482,7 +488,8 @@ public static class PhotonNetwork
         return true;
     }
 
-    // The local player leaves its room on the server; PUN then destroys what it instantiated.
+    // The local player leaves its room on the server; PUN then destroys what it instantiated (the
+    // room keeps its own objects, see EnterRoom).
     private static void LeaveRoomOnServer()
     {
         Room r = networkingPeer.currentRoom;
@@ -532,14 +539,17 @@ public static class PhotonNetwork
         return DoInstantiate(prefabName, position, rotation, group, data, 0);
     }
 
-    private static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, int ownerId)
+    // What the room keeps of one of its own objects, to make it again for a client who joins.
+    internal class RoomObject { public string prefab; public Vector3 position; public Quaternion rotation; public byte group; public object[] data; public int[] ids; public GameObject go; }
+
+    private static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, int ownerId, int[] givenIds = null)
     {
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)"); return null; }
         PhotonView[] prefabViews = prefab.GetComponentsInChildren<PhotonView>(true);
         if (prefabViews.Length == 0) { Debug.LogError("PhotonNetwork.Instantiate() can only instantiate objects with a PhotonView component. This prefab does not have one: " + prefabName); return null; }
-        var ids = new int[prefabViews.Length];
-        for (int i = 0; i < ids.Length; i++) ids[i] = AllocateViewID(ownerId);
+        var ids = givenIds ?? new int[prefabViews.Length];
+        for (int i = 0; givenIds == null && i < ids.Length; i++) ids[i] = AllocateViewID(ownerId);
         // Set on the prefab's views while it is copied, so that Awake of the copy already sees them.
         for (int i = 0; i < ids.Length; i++) { prefabViews[i].SetIdQuietly(ids[i]); prefabViews[i].instantiationData = data; }
         GameObject go;
@@ -559,6 +569,7 @@ public static class PhotonNetwork
             goViews[i].isRuntimeInstantiated = true;
         }
         instantiated.Add(go);
+        if (ownerId == 0 && room != null) room.roomObjects.Add(new RoomObject { prefab = prefabName, position = position, rotation = rotation, group = group, data = data, ids = ids, go = go });
         var info = new PhotonMessageInfo(player, time, goViews.Length > 0 ? goViews[0] : null);
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) Deliver(mb, "OnPhotonInstantiate", new object[] { info });
         return go;
@@ -594,6 +605,7 @@ public static class PhotonNetwork
         PhotonView view = targetGo.GetComponent<PhotonView>();
         if (view != null && !view.isMine) { Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient: " + view); return; }
         instantiated.Remove(targetGo);
+        if (room != null) room.roomObjects.RemoveAll(o => o.go == targetGo);
         UnityEngine.Object.Destroy(targetGo);
     }
 

@@ -69,6 +69,7 @@ public class Room : RoomInfo
     internal TypedLobby lobby = TypedLobby.Default;
     internal int nextActorNr = 1;
     internal float emptySince = -1f;
+    internal readonly List<PhotonNetwork.RoomObject> roomObjects = new List<PhotonNetwork.RoomObject>();
     public string[] PropertiesListedInLobby { get; internal set; } = new string[0];
     public int PlayerTtl { get; internal set; }
     public int EmptyRoomTtl { get; internal set; }

@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterADroppedConnectionThePlayerIsBackInTheRoomWithItsShipsState()
+        public void AfterADroppedConnectionThePlayerIsBackInTheRoomWithItsShipsStateTheScoresAndTheBots()
         {
             ToHangarWithRooms(Room("Held", GameModeEnum.TeamDeathmatch, 1500, ""));
             Run("tap Canvas/Windows/Main/PlayGame/CustomGameButton");
@@ -162,6 +162,9 @@ namespace Game.Tests
             var guns = NetworkManager.Instance.LocalPlayer.GetComponent<EquipmentController>().slots[0];
             guns.LastShootTimes = guns.LastShootTimes.Select(t => 7.25f).ToArray();
             var at = NetworkManager.Instance.LocalPlayer.transform.position;
+            CheckPointManager.instance.BluePointCount = 34;
+            CheckPointManager.instance.RedPointCount = 61;
+            int bots = Object.FindObjectsOfType<BaseBotNetWork>().Length;
 
             Run("call PhotonReconnector.EmulateDisconnect");
             Assert.True(Shown("Canvas/ConnectionLost"));
@@ -174,9 +177,14 @@ namespace Game.Tests
             Assert.Equal("Held", PhotonNetwork.room.Name);
             Assert.Equal(at, me.transform.position);
             Assert.All(me.GetComponent<EquipmentController>().slots[0].LastShootTimes, t => Assert.Equal(7.25f, t));
+            Assert.Equal((34, 61), (CheckPointManager.instance.BluePointCount, CheckPointManager.instance.RedPointCount));
+            var bot = Object.FindObjectsOfType<BaseBotNetWork>();
+            Assert.True(bots > 0 && bot.Length == bots);
+            var botAt = bot[0].transform.position;
             Run("tap Canvas/Controls/ThrottleUp");
             Run("frames 100");
             Assert.NotEqual(at, me.transform.position);
+            Assert.NotEqual(botAt, bot[0].transform.position);
         }
 
         [Fact]

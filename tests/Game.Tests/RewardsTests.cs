@@ -323,5 +323,30 @@ namespace Game.Tests
             Assert.True(Button("Canvas/Windows/Main/FleetButton").interactable);
             Assert.True(Button("Canvas/Windows/Main/ShipSlots/Slot2").interactable);
         }
+
+        [Fact]
+        public void TheFleetStepGoesOnFromTheFleetButtonThroughABoughtShipToTheTutorialsEnd()
+        {
+            const string Tutorial = "Canvas/Rewards/HangarTutorial/";
+            ToHangar(PlayerInfo.TutorialStage.WaitingClickToCamo);
+            Run("call PlayerInfo.AddPlayerStat TotalBattles 4 true");
+            Run("call HangarTutorialViewer.ShowTutorial");
+            Assert.Null(Find(Tutorial + "Briefing").transform.Find("Next"));
+            Assert.Equal(PlayerInfo.TutorialStage.OpenNewShip, PlayerInfo.Instance.CurrentTutorialStage);
+
+            Run("tap Canvas/Windows/Main/FleetButton");
+            Assert.Equal(PlayerInfo.TutorialStage.WaitingForBuyNewShip, PlayerInfo.Instance.CurrentTutorialStage);
+            Run("tap " + Tutorial + "MaskForNext/Next");
+            Run("tap Canvas/Windows/Fleet/Tabs/All");
+            Run("tap Canvas/Windows/Fleet/Content/ship_cl1");
+            Run("tap Canvas/Windows/Fleet/BuyButtons/SoftPrice");
+            Run("tap Canvas/MessageBox/Window/Buttons/OkButton");
+            Run("tap Canvas/Windows/PhotoMode/Buttons/Close");
+            Run("tap Canvas/Windows/Main/FleetButton");
+            Run("tap Canvas/Windows/Fleet/BackButton");
+            Assert.Equal(PlayerInfo.TutorialStage.goToMenuAfterFleet, PlayerInfo.Instance.CurrentTutorialStage);
+            for (int i = 0; i < 3; i++) Run("tap " + Tutorial + "MaskForSlots/Next");
+            Assert.Equal(PlayerInfo.TutorialStage.fin, PlayerInfo.Instance.CurrentTutorialStage);
+        }
     }
 }

@@ -75,6 +75,24 @@ namespace Game.Tests
             Assert.Equal("CRUISER EMDEN", Text("Canvas/Windows/Main/ShipSlots/Slot2/Name"));
         }
 
+        [Theory]
+        [InlineData(false, "ship_dd1,ship_bb1,")]
+        [InlineData(true, "ship_dd1,ship_cl1,ship_bb1")]
+        public void WithTheFreeSlotsFullABoughtShipTakesThePremiumSlotOnlyWithVip(bool vip, string fleet)
+        {
+            ToHangar();
+            if (vip) CurrencyManager.Instance.ActivatePremium(7);
+            Run("call CurrencyManager.AddCurrencyValue Soft 20000 true");
+            Open("Fleet");
+            Run("tap " + Fleet + "Tabs/All");
+            Buy(Fleet, "ship_cl1", "SoftPrice");
+            Open("Fleet");
+            Buy(Fleet, "ship_bb1", "SoftPrice");
+
+            Assert.NotNull(Owned("ship_bb1"));
+            Assert.Equal(fleet, string.Join(",", ShipSlotManager.Instance.Slots.Select(s => s.Item?.id)));
+        }
+
         [Fact]
         public void AShipBeyondThePlayersMoneyIsRefusedAndTheGoldShopOpens()
         {
