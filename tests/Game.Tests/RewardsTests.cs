@@ -345,7 +345,7 @@ namespace Game.Tests
             Run("tap Canvas/Windows/Main/FleetButton");
             Run("tap Canvas/Windows/Fleet/BackButton");
             Assert.Equal(PlayerInfo.TutorialStage.goToMenuAfterFleet, PlayerInfo.Instance.CurrentTutorialStage);
-            for (int i = 0; i < 3; i++) Run("tap " + Tutorial + "MaskForSlots/Next");
+            for (int i = 0; i < 2; i++) Run("tap " + Tutorial + "MaskForSlots/Next");
             Assert.Equal(PlayerInfo.TutorialStage.fin, PlayerInfo.Instance.CurrentTutorialStage);
         }
     }
