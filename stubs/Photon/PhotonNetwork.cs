@@ -464,10 +464,7 @@ public static class PhotonNetwork
         SendMonoMessage("OnJoinedRoom");
         // The room's own objects outlive the clients that left it: one who joins gets them made again.
         foreach (RoomObject o in r.roomObjects.ToArray())
-        {
-            r.roomObjects.Remove(o);
-            DoInstantiate(o.prefab, o.position, o.rotation, o.group, o.data, 0, o.ids);
-        }
+            o.go = DoInstantiate(o.prefab, o.position, o.rotation, o.group, o.data, 0, o.ids);
     }
 
     public static bool LeaveRoom(bool becomeInactive = true)
@@ -569,7 +566,7 @@ public static class PhotonNetwork
             goViews[i].isRuntimeInstantiated = true;
         }
         instantiated.Add(go);
-        if (ownerId == 0 && room != null) room.roomObjects.Add(new RoomObject { prefab = prefabName, position = position, rotation = rotation, group = group, data = data, ids = ids, go = go });
+        if (ownerId == 0 && givenIds == null && room != null) room.roomObjects.Add(new RoomObject { prefab = prefabName, position = position, rotation = rotation, group = group, data = data, ids = ids, go = go });
         var info = new PhotonMessageInfo(player, time, goViews.Length > 0 ? goViews[0] : null);
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) Deliver(mb, "OnPhotonInstantiate", new object[] { info });
         return go;
