@@ -53,7 +53,7 @@ public class DropDownMenuViewer : MonoBehaviour
 	{
 		if (isOpen == true)
 		{
-			if (panelTransform.anchoredPosition.y != startPos.y && menuCanvas.alpha != 1)
+			if (panelTransform.anchoredPosition.y != startPos.y || menuCanvas.alpha != 1)
 			{			
 				menuCanvas.UpdateAlpha(Mathf.Lerp(menuCanvas.alpha, 1, Time.deltaTime * alphaSpeed));
 				

@@ -75,13 +75,13 @@ public class IntLerpLabel : UnityEngine.MonoBehaviour
         {
             if (currentValue < nextValue)
             {
-                // Rounding up going upward and truncating going downward makes each step move at
+                // Rounding up going upward and down going downward makes each step move at
                 // least one unit, so the value reaches nextValue instead of stalling on a
                 // fraction.
                 currentValue = (int)System.Math.Ceiling(UnityEngine.Mathf.Lerp(currentValue, nextValue, UnityEngine.Time.deltaTime * lerpSpeed));
             } else if (currentValue > nextValue)
             {
-                currentValue = (int)(UnityEngine.Mathf.Lerp(currentValue, nextValue, UnityEngine.Time.deltaTime * lerpSpeed));
+                currentValue = (int)System.Math.Floor(UnityEngine.Mathf.Lerp(currentValue, nextValue, UnityEngine.Time.deltaTime * lerpSpeed));
             }
         } else
         {
@@ -89,8 +89,8 @@ public class IntLerpLabel : UnityEngine.MonoBehaviour
         }
 
         // The format persists from SetValueFormat; SetValue and SetPercentValue leave it
-        // unchanged.
-        if (format == CaharacteristicsFormat.percent)
+        // unchanged, and a value from SetPercentValue is shown as a percent.
+        if (isPercent || format == CaharacteristicsFormat.percent)
         {
             text.UpdateText(currentValue + "%");
         } else if (format == CaharacteristicsFormat.seconds)

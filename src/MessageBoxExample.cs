@@ -82,7 +82,7 @@ public class MessageBoxExample : MonoBehaviour
         SingletonObject<MessageBoxManager>.Instance.ShowInputFieldWindow("Edit nickame", "Please enter your nickname:", "Your new name..",
             (result) =>
             {
-                SetNewNickname(result);
+                SetNewNickname(tmpNickName);
             },
             null,
             CheckNewNickanem, "OK", "NO", new CurrencyCost(CurrencyType.Soft, 100));

@@ -125,8 +125,9 @@ public class MessageBoxManager : SingletonObject<MessageBoxManager>
     {
         ShowRequestMessage(caption, message, okAction, null, okButtonTerm, "common/CANCEL", null);
         // Runs after ShowRequestMessage so the one-button layout overrides the cancel button it
-        // enabled; the grid spacing was already computed with it shown.
+        // enabled; the window is then laid out again for the one button.
         noButtonText.transform.parent.gameObject.SwitchActive(false);
+        SetWindowObject(MessageBoxTypeEnum.Message, null);
     }
 
     public void ShowRequestMessage(string caption, string message, Action okAction, Action noAction, CurrencyCost cost, string okButtonTerm = "common/OK", string noButtonTerm = "common/CANCEL")
@@ -342,8 +343,8 @@ public class MessageBoxManager : SingletonObject<MessageBoxManager>
 
     public void NoButton()
     {
-        ExecuteAction(ref noAction);
         CloseWindow();
+        ExecuteAction(ref noAction);
     }
 
     /// <summary>
@@ -351,6 +352,7 @@ public class MessageBoxManager : SingletonObject<MessageBoxManager>
     /// </summary>
     public void CloseButton()
     {
+        CloseWindow();
         if (currentMessageType == MessageBoxTypeEnum.CurrencyReward)
         {
             // Closing a reward window still runs its OK callback, so the reward confirmation is
@@ -363,16 +365,17 @@ public class MessageBoxManager : SingletonObject<MessageBoxManager>
         {
             ExecuteAction(ref okAction);
         }
-        CloseWindow();
     }
 
     void ExecuteAction(ref Action action)
     {
         if (action != null)
         {
-            action();
-            // Cleared after running so a callback cannot fire twice for one window.
+            Action run = action;
+            // Cleared before running so a callback cannot fire twice for one window, and a box the
+            // callback opens keeps its own callbacks.
             action = null;
+            run();
         }
     }
 

@@ -14,7 +14,7 @@ public class PlayerStateDrawable : MonoBehaviour
         // The "Value" child is looked up once and cached; if it is missing, the stat is not drawn.
         if (value == null)
         {
-            value = transform.Find("Value").GetComponent<Text>();
+            value = transform.Find("Value")?.GetComponent<Text>();
         }
         if (SingletonObject<PlayerInfo>.Instance == null || value == null)
             return;

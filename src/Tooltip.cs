@@ -36,9 +36,9 @@ public class Tooltip : SingletonObject<Tooltip>
 		this.delay = timedelay;
 		this.text = settext;
 
-		// Texts longer than 100 characters get the wide layout, 560 px for the label inside 600
-		// px; otherwise 260 inside 300.
-		if (this.text.Length > 100) {
+		// Shown texts longer than 100 characters get the wide layout, 560 px for the label inside
+		// 600 px; otherwise 260 inside 300.
+		if ((localized ? ScriptLocalization.Get(text) : text).Length > 100) {
 			lable.rectTransform.SetSizeWithCurrentAnchors (RectTransform.Axis.Horizontal, 560);
 			((RectTransform)transform).SetSizeWithCurrentAnchors (RectTransform.Axis.Horizontal, 600);
 		} else {
@@ -125,7 +125,7 @@ public class Tooltip : SingletonObject<Tooltip>
 		if (sound)
 			SingletonObject<SoundManager>.Instance.PlayOneSound(sound);
 		
-		yield return new WaitForSeconds(time);
+		yield return new WaitForSecondsRealtime(time);
 		StartCoroutine("TooltipHideAnimation");
 	}
 

@@ -48,9 +48,12 @@ public class TopPanelViewer : MonoBehaviour
 
 	public GameObject debugPanel;
 
+	bool started;
+
 	// Use this for initialization
 	protected virtual void Start()
 	{
+		started = true;
 		// initialize event
 		SingletonObject<PlayerInfo>.Instance.eventSwitchNickname += SwitchNickname;
 		SingletonObject<CurrencyManager>.Instance.eventCurrencyValueChange += ChangeCurrency;
@@ -125,6 +128,17 @@ public class TopPanelViewer : MonoBehaviour
 	protected void SwitchNickname(string newNickname)
 	{
 		nicknameText.UpdateText(newNickname);
+	}
+
+	/// <summary>
+	/// Start subscribes first, once the managers are awake; each later enable subscribes again.
+	/// </summary>
+	private void OnEnable()
+	{
+		if (!started)
+			return;
+		SingletonObject<PlayerInfo>.Instance.eventSwitchNickname += SwitchNickname;
+		SingletonObject<CurrencyManager>.Instance.eventCurrencyValueChange += ChangeCurrency;
 	}
 
 	/// <summary>

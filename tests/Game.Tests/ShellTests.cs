@@ -206,6 +206,54 @@ namespace Game.Tests
             Run("tap Canvas/MessageBox/Window/CloseButton");
             Assert.Equal((0, 1), (yes, no));
             Assert.False(MessageBoxManager.Instance.MessageBoxIsActive);
+
+            // A cancel that asks again: the new box stays open and keeps its own answers.
+            MessageBoxManager.Instance.ShowRequestMessage("Leave", "Sure?", () => yes++, () => MessageBoxManager.Instance.ShowRequestMessage("Stay", "Really?", () => yes++, () => no++));
+            Run("tap Canvas/MessageBox/Window/Buttons/NoButton");
+            Assert.True(MessageBoxManager.Instance.MessageBoxIsActive);
+            Assert.Equal("Stay", TextAt("Canvas/MessageBox/Window/Caption"));
+            Run("tap Canvas/MessageBox/Window/Buttons/NoButton");
+            Assert.Equal((0, 2), (yes, no));
+        }
+
+        [Fact]
+        public void TopPanelShownAgainFollowsRenamesAndCurrency()
+        {
+            StartToHangar();
+            var panel = Play.Commands.Find("Canvas/TopPanel");
+            panel.SetActive(false);
+            panel.SetActive(true);
+            PlayerInfo.Instance.PlayerName = "Bosun";
+            CurrencyManager.Instance.AddCurrencyValue(CurrencyType.Soft, 100);
+            Run("frames 200");
+            Assert.Equal("Bosun", TextAt("Canvas/TopPanel/Nickname"));
+            Assert.Equal(((int)CurrencyManager.Instance.GetCurrency(CurrencyType.Soft).value).ToString(), TextAt("Canvas/TopPanel/Soft"));
+        }
+
+        [Theory]
+        [InlineData(false, -10, "-10")]
+        [InlineData(true, 50, "50%")]
+        public void LerpLabelReachesValuesBelowZeroAndShowsPercents(bool percent, int value, string shown)
+        {
+            StartToHangar();
+            var label = Play.Commands.Find("Canvas/TopPanel/Soft").GetComponent<IntLerpLabel>();
+            if (percent) label.SetPercentValue(value); else label.SetValue(value);
+            Run("frames 200");
+            Assert.Equal(shown, TextAt("Canvas/TopPanel/Soft"));
+        }
+
+        [Fact]
+        public void RegionMenuThatDoesNotSlideFadesInWhenOpenedAndGoesWhenClosed()
+        {
+            StartToHangar();
+            Run("frames 300");
+            Play.Commands.Find("Canvas/RegionSwitcher").GetComponent<DropDownMenuViewer>().openLerpMove = false;
+            Run("tap Canvas/RegionSwitcher/OpenButton");
+            Run("frames 50");
+            Assert.True(Play.Commands.Find("Canvas/RegionSwitcher/Menu").GetComponent<CanvasGroup>().alpha > 0.9f);
+            Run("tap Canvas/RegionSwitcher/OpenButton");
+            Run("frames 50");
+            Assert.False(Play.Commands.Find("Canvas/RegionSwitcher/Menu").activeSelf);
         }
 
         [Fact]
@@ -220,10 +268,14 @@ namespace Game.Tests
             Assert.False(Play.Commands.Find("Canvas/Notifications/Toast0").activeSelf);
         }
 
-        [Fact]
-        public void TooltipShowsTheLocalisedHintNearItsTarget()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TooltipShowsTheLocalisedHintNearItsTarget(bool paused)
         {
             StartToHangar();
+            // A paused game (time scale zero) still shows the hint and takes it away.
+            if (paused) Time.timeScale = 0;
             Run("tap Canvas/TopPanel/ExpProgress");
             Run("frames 20");
             var tooltip = Play.Commands.Find("Canvas/Tooltip");

@@ -46,12 +46,13 @@ namespace UnityEngine.UI.Extensions
 
         void Enable()
         {
-            // Text gets its own material instance, and the parent gets a Mask that is left
-            // disabled.
+            // Text gets its own material instance, made once, and the parent gets a Mask that is
+            // left disabled.
             var graphic = GetComponent<Text>();
             if (graphic != null)
             {
-                mat = new Material(Shader.Find("UI Extensions/SoftMaskShader"));
+                if (mat == maskMaterial)
+                    mat = new Material(Shader.Find("UI Extensions/SoftMaskShader"));
                 graphic.material = mat;
                 cachedCanvas = graphic.canvas;
                 cachedCanvasTransform = cachedCanvas.transform;
