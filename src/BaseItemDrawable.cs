@@ -91,7 +91,7 @@ public abstract class BaseItemDrawable : MonoBehaviour
             }
             else
             {
-                if(requiredLevelText)	requiredLevelText.gameObject.SwitchActive(false);
+                if(requiredLevelText)	requiredLevelText.gameObject.SwitchActive(item.IsLocalLocked());
 
                 if (item.IsLocalLocked())
                 {

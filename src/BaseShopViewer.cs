@@ -210,9 +210,8 @@ public class BaseShopViewer : BaseViewer
 
                 hidePrice = rank > currentRank;
 
-                // The rank art is updated only if the icon is already visible from an earlier
-                // call. It is toggled later in this method.
-                if (rankIcon.gameObject.activeSelf)
+                // The rank art is updated here; the icon is toggled later in this method.
+                if (rankIcon)
                 {
                     rankIcon.UpdateSprite(SingletonObject<CurrencyManager>.Instance.GetRankInfo(rank).icon);
                     rankValue.UpdateText(rank.ToString());
@@ -431,6 +430,9 @@ public class BaseShopViewer : BaseViewer
     public virtual void BuyHardButton()
     {
         CurrencyCost cost = currentItem.cost.GetCost(CurrencyType.Hard, 0);
+        // The hard slot shows the resource cost when there is no hard cost, as UpdatePrice draws it.
+        if (cost == null)
+            cost = currentItem.cost.GetResourceCost();
 
         if (SingletonObject<CurrencyManager>.Instance.HaveMoneyForCost(cost))
         {

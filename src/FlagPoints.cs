@@ -141,6 +141,8 @@ public class FlagPoints : MonoBehaviour
                 if (!exist.hasItem && hasItem)
                 {
                     exist.hasItem = true;
+                    if (lastSignalPoint == exist)
+                        lastSignalPoint = null;
                     return exist.go.transform;
                 }
 
@@ -169,9 +171,12 @@ public class FlagPoints : MonoBehaviour
                     free.flag = flag;
                     free.hasItem = hasItem;
 
-                    // An unowned signal is remembered as the preview so a later call can clear it.
+                    // An unowned signal is remembered as the preview so a later call can clear it;
+                    // an owned one on the preview's point ends the preview.
                     if (!hasItem)
                         lastSignalPoint = free;
+                    else if (lastSignalPoint == free)
+                        lastSignalPoint = null;
 
                     return free.go.transform;
                 }

@@ -27,12 +27,16 @@ public class GGUIPanel : MonoBehaviour
     {
         GGPrice.Draw(CurrencyType.Hard, (int)ShopManager.Instance.priceGGHard);
 
-        // Three GG is the cap; the button stays disabled once either condition fails, until the
-        // panel is enabled again.
+        // Three GG is the cap; the button is disabled while either condition fails.
         if (NetworkManager.Instance.LocalPlayer.GGcount >= 3 || !CurrencyManager.Instance.HaveMoneyForCost(CurrencyType.Hard, (int)ShopManager.Instance.priceGGHard))
         {
             BuyButton.interactable = false;
             GGPrice.Fade();
+        }
+        else
+        {
+            BuyButton.interactable = true;
+            GGPrice.FadeOut();
         }
     }
 

@@ -103,6 +103,7 @@ public class PhotoMode : SingletonObject<PhotoMode>
         screenshot.Apply();
 
         Save_Screenshot(screenshot);
+        Destroy(screenshot);
     }
 
     private void Save_Screenshot(Texture2D screenshot)

@@ -75,6 +75,7 @@ public class ShipItemDrawable : BaseItemDrawable
             else
             {
                 shipClassIconElite.gameObject.SwitchActive(false);
+                shipClassIcon.gameObject.SwitchActive(true);
             }
         } else if(iconElite&&baseShip!=null){
             iconElite.gameObject.SwitchActive(baseShip.IsEliteShip());

@@ -49,12 +49,15 @@ public class ShipLevelUp : BaseViewer
         var level = InventoryManager.Instance.GetLevelUpgradesInShip(ship.item);
         LevelText.text = level.ToString();
         string s = GetNewEquipForLevel(level);
-        // newEquipPanel is only switched on here, never off, so it stays visible from an earlier
-        // level that had unlocks.
+        // newEquipPanel shows only for a level that unlocks equipment.
         if (s != string.Empty)
         {
             newEquipPanel.SetActive(true);
             NewEquipText.text = s;
+        }
+        else
+        {
+            newEquipPanel.SetActive(false);
         }
         ShipShopItem shopItem = (ShipShopItem)ShopManager.Instance.ships.FirstOrDefault(x => x.item.id.Equals(ship.item.id));
         var newShip = ShopManager.Instance.GetAvailableShips().FirstOrDefault(x => x.IsNew(shopItem));
@@ -74,6 +77,7 @@ public class ShipLevelUp : BaseViewer
         else
         {
             newShipPanel.SetActive(false);
+            unlocedShip = null;
         }
     }
 
@@ -100,6 +104,7 @@ public class ShipLevelUp : BaseViewer
             }
         }
         var wis = ShopManager.Instance.GetAvailableWeapons(ship.item);
+        unlocedItem = null;
         foreach (var wi in wis)
         {
             var cc = wi.cost.GetCost(CurrencyType.ShipLevel);

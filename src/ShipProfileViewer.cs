@@ -373,8 +373,8 @@ public class ShipProfileViewer : BaseViewer
 
         ClassSpecText.text = SingletonObject<InventoryManager>.Instance.GetSpecForBranch(ship.item).ToString();
 
-        UpdateProgressFill(false);
         EndProgressBarUpdate();
+        UpdateProgressFill(false);
 
         UpdateLevelUpItemsList();
 

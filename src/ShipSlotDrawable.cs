@@ -78,7 +78,7 @@ public class ShipSlotDrawable : MonoBehaviour
         }
 
         // This resets the tint on every draw, because only DrawPremium changes flag color.
-        iconImage.color = Color.white;
+        flagImage.color = Color.white;
 
         if (levelUp)		levelUp.gameObject.SwitchActive(ship != null && ship.IsLevelUp());
         if (empty)			empty.SwitchActive(ship == null);
@@ -91,6 +91,7 @@ public class ShipSlotDrawable : MonoBehaviour
     public virtual void		DrawPremium(Sprite icon, byte alpha)
     {
         iconImage.gameObject.SwitchActive(false);
+        flagImage.gameObject.SwitchActive(true);
         flagImage.UpdateSprite(icon);
         flagImage.color = new Color32(255, 255, 255, alpha);
        

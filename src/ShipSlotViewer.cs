@@ -83,7 +83,7 @@ public class ShipSlotViewer : SingletonObject<ShipSlotViewer> {
     {
         if (!SingletonObject<ShipSlotManager>.Instance.Slots.Any(s => s.Item != null && s.Item.id == item.id))
         {
-            for (int i = 0; i < drawables.Length; i++)
+            for (int i = 0; i < SingletonObject<ShipSlotManager>.Instance.Slots.Length; i++)
             {
                 if (SingletonObject<ShipSlotManager>.Instance.Slots[i].Item == null &&
                     (!drawables[i].isPremiumSlot || SingletonObject<CurrencyManager>.Instance.PremiumIsActive))
@@ -126,7 +126,7 @@ public class ShipSlotViewer : SingletonObject<ShipSlotViewer> {
         }
         else
         {
-            for (int i = 0; i < drawables.Length; i++)
+            for (int i = 0; i < SingletonObject<ShipSlotManager>.Instance.Slots.Length; i++)
             {
                 if (SingletonObject<ShipSlotManager>.Instance.Slots[i].Item == null)
                 {

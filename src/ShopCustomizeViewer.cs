@@ -57,7 +57,7 @@ public class ShopCustomizeViewer : BaseShopViewer
 		InventoryInfoItem playerShip = SingletonObject<InventoryManager>.Instance.GetPlayerCurrentShipInfoItem();
 		bool hasCurrentShip = SingletonObject<InventoryManager>.Instance.HasItem(currentShip);
 
-		buyButtonsPanel.SwitchActive(!hasCurrentShip);
+		buyButtonsPanel.SwitchActive(hasCurrentShip);
 
 		BaseShopItem itemForSelect = null;
 
@@ -303,6 +303,7 @@ public class ShopCustomizeViewer : BaseShopViewer
 	{
 		if (resourceCurrency)
 		{
+			resourceCurrency.gameObject.SwitchActive(true);
 			if (currentType == ItemTypeEnum.Flag)
 			{
 				resourceCurrency.Draw(SingletonObject<CurrencyManager>.Instance.GetCurrency(CurrencyType.Flag));

@@ -80,10 +80,10 @@ public class ShopShipsViewer : BaseShopViewer
 	/// <summary>
 	/// Destroy
 	/// </summary>
-	protected virtual void OnDisable()
+	protected override void OnDestroy()
 	{
-		// Unsubscribing on disable keeps a disabled viewer from redrawing drawables on upgrade
-		// events.
+		base.OnDestroy();
+		// Start subscribes once, so the handler is removed only when the viewer is destroyed.
 		SingletonObject<UpgradesManager>.Instance.eventCompleteUpgrade -= CompleteUpgrade;
 	}
 

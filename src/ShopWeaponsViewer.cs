@@ -90,7 +90,7 @@ public class ShopWeaponsViewer : BaseShopViewer
 		bool hasShip = SingletonObject<InventoryManager>.Instance.HasItem(currentShip);
 
 		// Buy buttons are hidden when the current ship is not owned.
-		buyButtonsPanel.SwitchActive(!hasShip);
+		buyButtonsPanel.SwitchActive(hasShip);
 
 		BaseShopItem lastItem = null;
 		// Prepare drawables

@@ -180,8 +180,8 @@ public class TreeBranch : MonoBehaviour
                 return value;
             }
         }
-        // A level past every threshold gives zero, so a fully progressed line shows an empty bar.
-        return 0;
+        // A level past every threshold gives the line's full width, so the bar shows full.
+        return GetComponent<RectTransform>().sizeDelta.x;
     }
 
         public UILineConnector connector;

@@ -103,7 +103,7 @@ public class TreeViewer : BaseViewer
 	private void Update()
 	{
 		// Connectors and content size are done one frame after opening, once leaf positions exist.
-		// This assumes a branch with index 0.
+		// The scroll starts at the branch with index 0, or at the topmost one when none has it.
 		if (!firstUpdated)
 		{
 			foreach (TreeBranch t in branches)
@@ -128,7 +128,7 @@ public class TreeViewer : BaseViewer
 			// Viewport content is sized to the children's bounds plus fixed margins of 50 and 20.
 			lp0.sizeDelta = new Vector2(maxH - minH + 50, maxV - minV + 20);
 
-			var firstBranch = branches.FirstOrDefault(x => x.index == 0);
+			var firstBranch = branches.FirstOrDefault(x => x.index == 0) ?? branches.OrderBy(x => x.index).First();
 
 			var scroll = window.GetComponentInChildren<ScrollRect>();
 			scroll.verticalNormalizedPosition =  (-firstBranch.transform.localPosition.y + 400) / lp0.sizeDelta.y;

@@ -314,6 +314,13 @@ namespace Game.Tests
             Assert.Equal(1, Me.GGcount);
             Assert.Equal(1, PhotonNetwork.player.CustomProperties["player.gg"]);
             Assert.Equal(1, Me.GetPlayerCashedInfo().GGcount);
+
+            // Without the gold the button is off, and on again once the gold is there.
+            var button = Find("Canvas/Controls/GG/BuyButton").GetComponent<Button>();
+            Run("call CurrencyManager.SpendCurrencyValue Hard " + Hard + " true");
+            Assert.False(button.interactable);
+            Run("call CurrencyManager.AddCurrencyValue Hard 100 true");
+            Assert.True(button.interactable);
         }
 
         [Fact]

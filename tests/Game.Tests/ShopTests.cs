@@ -91,6 +91,20 @@ namespace Game.Tests
 
             Assert.NotNull(Owned("ship_bb1"));
             Assert.Equal(fleet, string.Join(",", ShipSlotManager.Instance.Slots.Select(s => s.Item?.id)));
+            // The VIP slot's flag is dimmed only while the slot is locked.
+            Assert.Equal(vip ? 255 : 186, ((Color32)Find("Canvas/Windows/Main/ShipSlots/Slot3/Nation").GetComponent<UnityEngine.UI.Image>().color).a);
+        }
+
+        [Fact]
+        public void AnEmptyVipSlotShowsItsLockAgainWhenVipEnds()
+        {
+            ToHangar();
+            CurrencyManager.Instance.ActivatePremium(7);
+            Run("tap Canvas/Windows/Main/ShipSlots/Slot1");
+            Assert.False(Shown("Canvas/Windows/Main/ShipSlots/Slot3/Nation"));
+            CurrencyManager.Instance.StopPremium();
+            Run("tap Canvas/Windows/Main/ShipSlots/Slot1");
+            Assert.True(Shown("Canvas/Windows/Main/ShipSlots/Slot3/Nation"));
         }
 
         [Fact]
@@ -200,6 +214,10 @@ namespace Game.Tests
             Assert.True(Fitted("ship_dd1", "signal_soft").isUsed);
             Assert.Equal(1.1f, ship.GetValueСharacteristics(CharacteristicsEnum.RewardExpBonus), 3);
             Assert.Equal(25, Balance(CurrencyType.Hard));
+
+            // Back on a resource tab, its balance shows again.
+            Run("tap " + Customize + "Tabs/Camo");
+            Assert.True(Shown(Customize + "Resource"));
         }
 
         [Fact]

@@ -112,7 +112,14 @@ namespace Game.Tests
             Grant(CurrencyType.FreeExp, 1000);
             Run("tap " + Main + "ShipProfileButton");
             BuySubsystem("up_engine");
-            BuySubsystem("up_armor");
+            Run("tap " + Profile + "Upgrades/Subsystems/up_armor");
+            Run("tap " + Actions + "Buy");
+            Run("tap " + Ok);
+            Run("frames 30");
+            // The bar runs again after the level-up: the profile stays locked while it does.
+            Assert.True(ShipProfileViewer.Instance.ProgressBarInProgress);
+            Assert.False(Find(Profile + "Ship/NextShip").GetComponent<UnityEngine.UI.Button>().interactable);
+            Run("frames 70");
 
             Assert.Equal(1, Count("ship_dd1", "ship_level"));
             Assert.True(Shown("Canvas/Windows/WindowLevelUp"));
@@ -124,6 +131,27 @@ namespace Game.Tests
             Assert.Equal("Subsystems for next level: 0/3", Text(Profile + "LevelUp/Subsystems"));
             var rows = Play.Commands.Find(Profile + "Levels/List").GetComponentsInChildren<ExpLevelUI>();
             Assert.Equal(new[] { false, false, false, false, true }, rows.Select(r => r.reachedMark.activeSelf));
+        }
+
+        [Fact]
+        public void ALevelUpShowsOnlyWhatItsOwnLevelUnlocks()
+        {
+            ToHangar();
+            var ship = InventoryManager.Instance.GetCurrentShip();
+            InventoryManager.Instance.AddUpgradeToShip(ship, ship.baseUpgrade, 2);
+            ShipLevelUp.Instance.firstOpen = true;
+            Run("call MainMenuWindowsExample.OpenWindow WindowLevelUp");
+            Assert.True(Shown("Canvas/Windows/WindowLevelUp/NewEquipment"));
+            Run("tap Canvas/Windows/WindowLevelUp/NewEquipment/ToArtillery");
+
+            // Level 3 brings a ship and no equipment; leaving for the fleet drops the window from the way back.
+            InventoryManager.Instance.AddUpgradeToShip(ship, ship.baseUpgrade, 1);
+            ShipLevelUp.Instance.firstOpen = true;
+            Run("call MainMenuWindowsExample.OpenWindow WindowLevelUp");
+            Assert.False(Shown("Canvas/Windows/WindowLevelUp/NewEquipment"));
+            Run("tap Canvas/Windows/WindowLevelUp/NewShip/ToFleet");
+            Run("tap Canvas/Windows/Fleet/BackButton");
+            Assert.False(Shown("Canvas/Windows/WindowLevelUp"));
         }
 
         [Fact]
@@ -202,6 +230,14 @@ namespace Game.Tests
             Assert.Equal("DESTROYER FALKE", Text(Tree + "Selected/Characteristics/Name"));
             Assert.Equal("ship_dd2", PreviewPlayer.GetCurrentShip().id);
             Assert.Equal("ship_dd1", InventoryManager.Instance.GetCurrentShip().id);
+
+            // A line whose level is past every ship's need shows a full bar.
+            var ship = InventoryManager.Instance.GetCurrentShip();
+            InventoryManager.Instance.AddUpgradeToShip(ship, ship.baseUpgrade, 5);
+            Run("tap " + Tree + "BackButton");
+            Run("tap Canvas/Windows/Fleet/TreeButton");
+            Run("frames 2");
+            Assert.Equal(1f, Find(Tree + "Scroll/Content/Branch(Clone)/Progress").GetComponent<UnityEngine.UI.Image>().fillAmount);
         }
 
         [Fact]
