@@ -489,7 +489,7 @@ public class CheckPointManager : Photon.MonoBehaviour
             {
                 checkPoint.CheckPointMark.SwitchActive(true);	
             }
-			if (!checkPoint.gameObject.activeSelf) {
+			if (!checkPoint.gameObject.activeSelf || checkPoint.CheckPointMark == null) {
 
 				checkPoint.CheckPointMark.SwitchActive(false);
 				continue;

@@ -125,10 +125,10 @@ public class EndMatch : MonoBehaviour
 	public void AddMatchStats(MatchResultEnum WinLooseQuit)
 	{
 
-        // Drops four characters from the front once the history exceeds 20. Entries are variable
-        // length, such as "W12_3", so cuts may not fall on entry edges.
+        // Drops the oldest entry once the history exceeds 20 characters. Entries are variable
+        // length, such as "W12_3", so the cut is made where the next entry's letter starts.
         if (PlayerInfo.Instance.LastMatchesStats.Length > 20)
-            PlayerInfo.Instance.LastMatchesStats = PlayerInfo.Instance.LastMatchesStats.Substring(4);
+            PlayerInfo.Instance.LastMatchesStats = PlayerInfo.Instance.LastMatchesStats.Substring(PlayerInfo.Instance.LastMatchesStats.IndexOfAny(new[] { 'W', 'L', 'Q', 'N' }, 1));
 
 
 		PlayerCachedInfo LocalPlayerCachedInfo = NetworkManager.Instance.LocalPlayer.GetPlayerCashedInfo();

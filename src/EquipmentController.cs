@@ -39,7 +39,7 @@ public class EquipmentController : BaseEquipmentController
             return this.CurrentMainMode == null ? -1 : this.CurrentMainMode.id;
         }
         set {
-            this.SwitchMode(this.slots.FirstOrDefault(s => s.id == value));
+            this.SwitchMode(this.slots.FirstOrDefault(s => s != null && s.id == value));
         }
     }
 
@@ -50,7 +50,9 @@ public class EquipmentController : BaseEquipmentController
         set {
             foreach (EquipmentRecovery equpRecovery in value)
             {
-                WeaponEquipmentSlot slot = this.slots.FirstOrDefault(s => s.inventoryItem.id == equpRecovery.itemId);
+                WeaponEquipmentSlot slot = this.slots.FirstOrDefault(s => s != null && s.inventoryItem.id == equpRecovery.itemId);
+                if (slot == null)
+                    continue;
                 slot.LastShootTimes = equpRecovery.lastShootTime;
                 for (int i = 0; i < equpRecovery.weaponAngle.Length; i++)
                 {

@@ -93,7 +93,7 @@ public class NetworkObjectManager : MonoBehaviour
                     }
                     else
                     {
-                        Friend2 = i;
+                        Friend2 = playerList.IndexOf(player);
                         Debug.Log("Friend2 = " + Friend2);
                         Friend2Team = TeamEnum.Blue;
                     }
@@ -114,7 +114,7 @@ public class NetworkObjectManager : MonoBehaviour
                     }
                     else
                     {
-                        Friend2 = i;
+                        Friend2 = playerList.IndexOf(player);
                         Debug.Log("Friend2 = " + Friend2);
                         Friend2Team = TeamEnum.Red;
                     }

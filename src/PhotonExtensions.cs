@@ -127,8 +127,15 @@ public static class PhotonExtensions
                 if (availableRegions.Any(r => r == PhotonNetwork.networkingPeer.AvailableRegions[i].Code))
                 {
                     Ping ping = new Ping(PhotonNetwork.networkingPeer.AvailableRegions[i].HostAndPort.Split(':')[0]);
-                    while (!ping.isDone)
+                    pingTime = 0;
+                    while (!ping.isDone && pingTime < timeOut)
+                    {
+                        pingTime += Time.deltaTime;
                         yield return null;
+                    }
+                    // A host that does not answer in time is left out of the results.
+                    if (!ping.isDone)
+                        continue;
                     pingList.Add(PhotonNetwork.networkingPeer.AvailableRegions[i].Code, ping.time);
                     if (debug)
                         Debug.Log("Region " + PhotonNetwork.networkingPeer.AvailableRegions[i].Code + ": ip " + ping.ip + ", ping " + ping.time);

@@ -41,12 +41,14 @@ public class PhotonHotReconnection : SingletonObject<PhotonHotReconnection>
         int attemptCount = reconnectAttemptCount;
         while (attemptCount >= 0)
         {
-            if (PhotonNetwork.ReconnectAndRejoin() && PhotonNetwork.networkingPeer.State == ClientState.Joined)
+            // The rejoin answers later, so each pass checks what the previous attempt brought.
+            if (PhotonNetwork.networkingPeer.State == ClientState.Joined)
             {
                 RecconectingInProgress = false;
                 attemptCount = 0;
                 break;
             }
+            PhotonNetwork.ReconnectAndRejoin();
             attemptCount--;
             yield return new WaitForSeconds(0.5f);
         }

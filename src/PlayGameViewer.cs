@@ -24,10 +24,10 @@ public class PlayGameViewer:MonoBehaviour
     }
 
     /// <summary>
-    /// Handlers are removed on disable but only added in Start, so after the object is re-enabled
-    /// they are not registered again.
+    /// Handlers added in Start stay until the object is destroyed, so the buttons follow the
+    /// connection also while the viewer is hidden and after it is shown again.
     /// </summary>
-    protected virtual void OnDisable()
+    protected virtual void OnDestroy()
     {
         SingletonObject<PhotonStableConnection>.Instance.connectionDropped -= ConnectionDroped;
         SingletonObject<PhotonStableConnection>.Instance.connectionRestored -= ConnectionRestored;

@@ -516,6 +516,7 @@ public  class RespawnManager : SingletonObject<RespawnManager>
             return;
         }
 
+        myPlayerSaveData.isSpectator = false;
         myPlayerSaveData.team = (int) player.Team;
         myPlayerSaveData.position = player.gameObject.transform.position;
         myPlayerSaveData.rotation = player.gameObject.transform.rotation;

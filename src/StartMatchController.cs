@@ -10,6 +10,8 @@ public class StartMatchController : SingletonObject<StartMatchController>
 
     public UIAnimationTypewriter InfoTextTypewriter;
 
+    private Coroutine hideInfoText;
+
     public void ShowText(string text, bool anim = false, int time = -1)
     {
         StartMatchText.enabled = true;
@@ -75,6 +77,9 @@ public class StartMatchController : SingletonObject<StartMatchController>
             InfoTextTypewriter.StartEffect(text);
         }
 
-        StartCoroutine(WaitAndHideInfoText(5f));
+        // A newer text gets its own five seconds: the previous text's hide is dropped.
+        if (hideInfoText != null)
+            StopCoroutine(hideInfoText);
+        hideInfoText = StartCoroutine(WaitAndHideInfoText(5f));
     }
 }

@@ -268,11 +268,11 @@ public class StrategicMap : SingletonObject<StrategicMap>
         SingletonObject<RespawnManager>.Instance.Respawn(NetworkManager.Instance.LocalPlayer, curtmpSpawnPoint);
 
         // With more than one ship, the ship just used is flagged for repair and the first
-        // unflagged slot becomes current. The flags are never cleared here.
+        // unflagged slot with a usable ship becomes current. The flags are never cleared here.
         if (SingletonObject<ShipSlotManager>.Instance.Slots.Where(s => s != null && s.Item != null).Count() > 1)
         {
             OnRepairSelectSlotByIndex[SingletonObject<ShipSlotManager>.Instance.CurrentSlotIndex] = true;
-            var item = drawables.FirstOrDefault(d => !OnRepairSelectSlotByIndex[d.slotIndex]);
+            var item = drawables.FirstOrDefault(d => !OnRepairSelectSlotByIndex[d.slotIndex] && SingletonObject<ShipSlotManager>.Instance.Slots[d.slotIndex].Item != null && (!d.isPremiumSlot || SingletonObject<CurrencyManager>.Instance.PremiumIsActive));
             if (item != null)
                 SingletonObject<ShipSlotManager>.Instance.SwitchCurrentSlot(item.slotIndex);
             else
@@ -294,7 +294,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
         if (SingletonObject<ShipSlotManager>.Instance.Slots.Where(s => s != null && s.Item != null).Count() > 1)
         {
             OnRepairSelectSlotByIndex[SingletonObject<ShipSlotManager>.Instance.CurrentSlotIndex] = true;
-            var item = drawables.FirstOrDefault(d => !OnRepairSelectSlotByIndex[d.slotIndex]);
+            var item = drawables.FirstOrDefault(d => !OnRepairSelectSlotByIndex[d.slotIndex] && SingletonObject<ShipSlotManager>.Instance.Slots[d.slotIndex].Item != null && (!d.isPremiumSlot || SingletonObject<CurrencyManager>.Instance.PremiumIsActive));
             if (item != null)
                 SingletonObject<ShipSlotManager>.Instance.SwitchCurrentSlot(item.slotIndex);
             else

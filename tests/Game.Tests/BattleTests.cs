@@ -81,7 +81,9 @@ namespace Game.Tests
         [Fact]
         public void SpawnsAtTheStartPointAndRespawnsFromTheMapAfterSinking()
         {
-            EnterBattle();
+            // A second ship in the fleet, so each respawn passes on to the next ship; the third slot stays empty.
+            EnterBattle("call MainMenuWindowsExample.OpenWindow Fleet", "tap Canvas/Windows/Fleet/Tabs/All", "tap Canvas/Windows/Fleet/Content/ship_cl1",
+                "tap Canvas/Windows/Fleet/BuyButtons/SoftPrice", "tap Canvas/MessageBox/Window/Buttons/OkButton", "call MainMenuWindowsExample.GoMain");
             var point = Me.CurrentSpawnPoint.transform.position;
             Run("tap Canvas/StrategicMap/RespawnButton");
             Assert.True(Me.isLife);
@@ -98,6 +100,7 @@ namespace Game.Tests
             Run("tap Canvas/StrategicMap/RespawnButton");
             Assert.True(Me.isLife);
             Assert.Equal(1, Me.Deaths);
+            Assert.NotNull(ShipSlotManager.Instance.CurrentSlot.Item);
         }
 
         [Fact]
@@ -267,8 +270,16 @@ namespace Game.Tests
             bool captured = false;
             GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerCapture, p => captured = true);
             var point = Object.FindObjectsOfType<CheckPoint>().First(c => c.PointName == "A");
+            // Four unlettered points there too: they take the three marks in turn and the fourth finds none.
+            for (int i = 1; i <= 4; i++)
+            {
+                var extra = new GameObject("CheckPoint" + i, typeof(PhotonView));
+                extra.transform.position = point.transform.position;
+                extra.AddComponent<CheckPoint>().PointName = i.ToString();
+            }
             Me.transform.position = point.transform.position;
             Run("frames 600");
+            Assert.True(Shown("Canvas/Score/Capture"));
             Assert.Equal(Me.Team.ToString(), point.Status.ToString());
             Assert.True(captured);
             Assert.True(int.Parse(Text("Canvas/Score/BlueScore")) > 0);

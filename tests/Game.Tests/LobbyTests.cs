@@ -165,6 +165,9 @@ namespace Game.Tests
             CheckPointManager.instance.BluePointCount = 34;
             CheckPointManager.instance.RedPointCount = 61;
             int bots = Object.FindObjectsOfType<BaseBotNetWork>().Length;
+            // A bot may come back on another ship; the repair ability it shares keeps its state.
+            foreach (var b in Object.FindObjectsOfType<BaseBotNetWork>())
+                b.equipmentController.slots[2].LastShootTimes = b.equipmentController.slots[2].LastShootTimes.Select(t => 7.25f).ToArray();
 
             Run("call PhotonReconnector.EmulateDisconnect");
             Assert.True(Shown("Canvas/ConnectionLost"));
@@ -180,6 +183,7 @@ namespace Game.Tests
             Assert.Equal((34, 61), (CheckPointManager.instance.BluePointCount, CheckPointManager.instance.RedPointCount));
             var bot = Object.FindObjectsOfType<BaseBotNetWork>();
             Assert.True(bots > 0 && bot.Length == bots);
+            Assert.All(bot, b => Assert.All(b.equipmentController.slots[2].LastShootTimes, t => Assert.Equal(7.25f, t)));
             var botAt = bot[0].transform.position;
             Run("tap Canvas/Controls/ThrottleUp");
             Run("frames 100");
