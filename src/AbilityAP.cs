@@ -43,8 +43,10 @@ public class AbilityAP : Ability
     protected override void Deactivate()
     {
         base.Deactivate();
-        // Runs for every owner, not only the local player, unlike the switch-on in Activate.
-        CriticalZonesSetActive(false);
+        if (SingletonObject<NetworkManager>.Instance.LocalPlayer == owner)
+        {
+            CriticalZonesSetActive(false);
+        }
         foreach (MainCannon mc in ((EquipmentController)ownerEquipmentController).GetSlotByWeaponType(EquipmentTypes.MainCannon).weapons)
         {
             // Multipliers of 1 return the cannons to normal damage.

@@ -111,9 +111,9 @@ public class AbilityDive : Ability
         {
             if (CurrentOxygenSupplies <= 0)
             {
-                // Out of oxygen forces ascent by clearing active directly, without Deactivate, so
-                // buffs and reload are not handled here.
-                active = false;
+                // Out of oxygen forces ascent through Deactivate, which removes the buffs and starts
+                // the reload.
+                if (active) Deactivate();
                 if (owner == SingletonObject<NetworkManager>.Instance.LocalPlayer)
                 {
                     SingletonObject<StartMatchController>.Instance.InfoText.text = ScriptLocalization.Get("EmergencyAscent").ToUpper();

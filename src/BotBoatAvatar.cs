@@ -478,7 +478,7 @@ public class BotBoatAvatar : BoatAvatar
         // для отключения активности, переводим бота в состояние пробросов  
         if (BotIIDelayTimer > 0.25f)
         {
-            BotII(MoveTarget, OrbitTarger);
+            BotII(MoveTarget, BotTactics == BotTacticsMode.Orbit ? OrbitTarger : null);
             BotIIDelayTimer = 0f;
         }
 
@@ -932,7 +932,6 @@ public class BotBoatAvatar : BoatAvatar
 
 
         // IA: 
-        TurnBotIntention = Mathf.Clamp(TurnBotIntention, -MAX_TURN_INTENTION, MAX_TURN_INTENTION);
 
         // Если целью дост ижения является -  нет перенос и нет препятсвий вперед 
         if (!TargerWall)
@@ -972,6 +971,7 @@ public class BotBoatAvatar : BoatAvatar
             TurnBotIntention = 0;
             ForwardBotIntention = 1f;
         }
+        TurnBotIntention = Mathf.Clamp(TurnBotIntention, -MAX_TURN_INTENTION, MAX_TURN_INTENTION);
     }
 
     /// <summary>
@@ -1024,8 +1024,6 @@ public class BotBoatAvatar : BoatAvatar
 
         // IA:
 
-        TurnBotIntention = Mathf.Clamp(TurnBotIntention, -MAX_TURN_INTENTION, MAX_TURN_INTENTION);
-
 
         // Если препятсвие с любой стороны идем по какомуто пути и не обращаем внимание на цель.
         if (TurnSign != 0)
@@ -1058,6 +1056,7 @@ public class BotBoatAvatar : BoatAvatar
                 ForwardBotIntention = MaxForwardSpeedIntension;
             }
         }
+        TurnBotIntention = Mathf.Clamp(TurnBotIntention, -MAX_TURN_INTENTION, MAX_TURN_INTENTION);
     }
 
     /// <summary>

@@ -435,7 +435,7 @@ public class CameraControl : SingletonObject<CameraControl>
     {
         // This also matches direct children of the locked transform, such as colliders on child
         // objects.
-        return tr == lockTarget || tr.parent == lockTarget;
+        return lockTarget != null && (tr == lockTarget || tr.parent == lockTarget);
     }
 
 	/// <summary>
@@ -923,7 +923,8 @@ public class CameraControl : SingletonObject<CameraControl>
         // ship.
         float bz = transform.position.z - PlayerTransform.position.z - kz * (transform.position.x - PlayerTransform.position.x);
         float x = (bz) / (kx - kz);
-        float z = (kx * x);
+        // At a heading of exactly 0 the heading line is the z axis itself.
+        float z = float.IsInfinity(kx) ? bz : (kx * x);
         Vector3 MagnetPoint = new Vector3(x, CameraFocusY, z);
 
         Vector2 VectorFromCenterPointToBack = new Vector2(Mathf.Sin(PlayerAngle * Mathf.Deg2Rad), Mathf.Cos(PlayerAngle * Mathf.Deg2Rad));

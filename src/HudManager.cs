@@ -197,9 +197,9 @@ public class HudManager : SingletonObject<HudManager>
 	        var shakeTween = LeanTween.moveLocal(sniperZoomUI, new Vector3(shakeSize, 0,0), time);
 			if (shakeTween != null)
 	        {
-				// The repeat of -1 loops forever. The decaying value tween below shrinks its
-				// target toward zero, but does not stop the loop.
-				shakeTween.setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(-1);
+				// Enough loops to outlast the decaying value tween below, which shrinks its target
+				// toward zero; the last loop ends back at the start.
+				shakeTween.setEase(LeanTweenType.easeShake).setLoopClamp().setRepeat(Mathf.CeilToInt(duration / time));
 	        }
 	 
 	        LeanTween.value(sniperZoomUI, delta, 0, duration).setOnUpdate((float val) =>

@@ -65,8 +65,8 @@ public class MountController : MonoBehaviour
         {
             if (point.allowedTypes.Contains(equip.equipmentType))
             {
-                // The weapon is created before the level check, so locked points still receive an
-                // instance that is never added to the lists.
+                // The weapon is created before the level check; a locked point's instance is
+                // destroyed again.
                 Weapon weapon = Instantiate(equip, point.transform, false) as Weapon;
                 weapon.transform.localRotation = Quaternion.Euler(0, point.angleDefault, 0);
                 weapon.OwnerInfoItem = itemInfo;
@@ -79,6 +79,7 @@ public class MountController : MonoBehaviour
                     {
                         point.defaultVisual.SwitchActive(false);
                     }
+                    Destroy(weapon.gameObject);
                     continue;
                 }
 

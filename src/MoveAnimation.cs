@@ -132,7 +132,7 @@ public class MoveAnimation : MonoBehaviour
         transform.Rotate(Vector3.forward, localTimer * 2);
 
         // Sinking speeds up over time, because speedMult grows by 0.35 per second.
-        speedMult += Time.deltaTime * 0.35f;
+        speedMult += localTimer * 0.35f;
 
         // Destroying the parent ship also removes this component, which ends the sinking.
         if (transform.position.y < -30)

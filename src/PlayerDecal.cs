@@ -88,13 +88,13 @@ public class PlayerDecal : MonoBehaviour
 
     private void LerpHP(BaseNetworkPlayer player)
     {
-        // Computed before the first-frame reset, so on the very first call this delta is huge and
-        // negative; it only reaches SummDamage if HP already differs from MaxHp on that frame.
-        DeltaDamage = (int)player.CurrentHp - OldHP;
+        // Computed after the first-frame reset, so on the very first call this delta is the HP
+        // already lost from MaxHp; it only reaches SummDamage if HP differs from MaxHp on that frame.
         if (OldHP == int.MaxValue)
         {
             OldHP = player.MaxHp;
         }
+        DeltaDamage = (int)player.CurrentHp - OldHP;
 
         // Any HP change restarts the delay, so hits arriving within 0.75 s of each other are
         // summed into one damage number.

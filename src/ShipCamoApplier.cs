@@ -31,7 +31,7 @@ public class ShipCamoApplier : MonoBehaviour
 
     private Vector3 damagePaint;
     private Vector3 damageFire;
-    private Shader defaultShader;
+    private Dictionary<string, Shader> defaultShaders = new Dictionary<string, Shader>();
 
     private Dictionary<string, Material> Materials = new Dictionary<string, Material>();
     private Dictionary<string, Material> CamoMaterials = new Dictionary<string, Material>();
@@ -312,19 +312,18 @@ public class ShipCamoApplier : MonoBehaviour
         {
             foreach (var m in Materials)
             {
-                // Only the last material's shader is remembered, and turning off restores it to
-                // all materials.
-                defaultShader = m.Value.shader;
+                // Each material's own shader is remembered once, so turning on twice keeps it.
+                if (m.Value.shader != BLINK_SHADER_Shader) defaultShaders[m.Key] = m.Value.shader;
                 m.Value.shader = BLINK_SHADER_Shader;
                 m.Value.SetFloat("_BlinkSpeed", SingletonObject<ShopManager>.Instance.draftBlinkSpeed);
                 m.Value.SetVector("_BlinkColor", SingletonObject<ShopManager>.Instance.draftColor);
             }
         }
-        else if (defaultShader != null)
+        else
         {
             foreach (var m in Materials)
             {
-                m.Value.shader = defaultShader;
+                if (defaultShaders.TryGetValue(m.Key, out var shader)) m.Value.shader = shader;
             }
         }
     }

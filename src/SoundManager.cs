@@ -372,9 +372,7 @@ public class SoundManager : SingletonObject<SoundManager>
         torpedoSignalSource.pitch = pitch;
         if (!torpedoSignalSource.isPlaying)
         {
-            // Multiplies the current volume instead of setting it, so each restart of the tone
-            // lowers it again whenever Volume is below 1.
-            torpedoSignalSource.volume *= Settings.Instance.Volume;
+            torpedoSignalSource.volume = Settings.Instance.Volume;
             torpedoSignalSource.Play();
         }
     }

@@ -29,8 +29,8 @@ public class TorpedoDecal : MonoBehaviour
 
 
     /// <summary>
-    /// The trail renderer is looked up only once, so when the decal is reused from the pool it
-    /// keeps the first torpedo's trail.
+    /// The trail renderer is looked up on every Init, so a decal reused from the pool switches the
+    /// new torpedo's trail.
     /// </summary>
     public void Init(GameObject topredo, Color color)
     {
@@ -45,10 +45,7 @@ public class TorpedoDecal : MonoBehaviour
 
         torpedoBullet = torpedo.GetComponent<TorpedoBullet>();
 
-        if (torpedoTrailRenderer == null)
-        {
-            torpedoTrailRenderer = torpedoBullet.deattachableTrail.GetComponent<TrailRenderer>();
-        }
+        torpedoTrailRenderer = torpedoBullet.deattachableTrail.GetComponent<TrailRenderer>();
         
         torpedoRenderer = torpedo.GetComponent<MeshRenderer>();
 

@@ -43,14 +43,13 @@ public class TouchControl : BaseAxisControl
     {
       Touch[] touches = UnityEngine.Input.touches;
       RectTransform transform = (RectTransform) this.transform;
-      // Rect takes x, y, width, height, so the anchorMax products land in the size slots; the area
-      // is measured from the anchorMin corner.
-      Rect touchArea = new Rect(transform.anchorMin.x * (float) Screen.width, transform.anchorMin.y * (float) Screen.height, transform.anchorMax.x * (float) Screen.width, transform.anchorMax.y * (float) Screen.height);
+      // Rect takes x, y, width, height; the area runs from the anchorMin corner to the anchorMax one.
+      Rect touchArea = new Rect(transform.anchorMin.x * (float) Screen.width, transform.anchorMin.y * (float) Screen.height, (transform.anchorMax.x - transform.anchorMin.x) * (float) Screen.width, (transform.anchorMax.y - transform.anchorMin.y) * (float) Screen.height);
       foreach (Touch touch in touches)
       {
-        // Only one finger is tracked; new touches are ignored while touchId is set, and the
-        // tracked finger is only processed, never re-registered.
-        if (touch.phase == TouchPhase.Began && touchArea.Contains(touch.position) && this.touchId == -1)
+        // Only one finger is tracked; other fingers' touches are ignored while touchId is set, and
+        // the tracked finger touching again before its reset delay is registered anew.
+        if (touch.phase == TouchPhase.Began && touchArea.Contains(touch.position) && (this.touchId == -1 || touch.fingerId == this.touchId))
         {
           // Leaves this frame's scan when the first touch has just started over a selected UI
           // object, so taps on UI do not grab the stick.
@@ -71,6 +70,8 @@ public class TouchControl : BaseAxisControl
 
   protected virtual void RegisterTouch(Touch touch)
   {
+    if (this.resetPositionCoroutine != null)
+      this.StopCoroutine(this.resetPositionCoroutine);
     this.touchId = touch.fingerId;
     this.touchOrigin = touch.position;
     this.TouchInfo.touchID = touch.fingerId;

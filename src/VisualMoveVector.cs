@@ -45,8 +45,9 @@ public class VisualMoveVector : MonoBehaviour
 
             if (!act) continue;
 
-            float x = 0.3f + i * distanceZ;
-            // Arrows sit on a circle of radius visRad; z is the sideways drift at distance x.
+            // Arrows sit on a circle of radius visRad, so none goes farther ahead than the radius; z is
+            // the sideways drift at distance x.
+            float x = Mathf.Min(0.3f + i * distanceZ, visRad);
             float z = Mathf.Abs(turnSpeed)<0.01 ? 0 : visRad - Mathf.Sqrt(visRad * visRad - x * x);
 
             float ang = Mathf.Abs(turnSpeed) < 0.01 ? 0 : Mathf.Asin(x / visRad) * Mathf.Rad2Deg * Mathf.Sign(turnSpeed);
