@@ -98,6 +98,9 @@ namespace Game.Tests
             Run("tap Canvas/StrategicMap/RespawnButton");
             Assert.True(Me.isLife);
             Assert.Equal(1, Me.Deaths);
+            // The aft mount of a ship not yet upgraded stays locked and empty.
+            Run("frames 2");
+            Assert.Equal(Me.equipmentController.slots[0].weapons.Count, Me.GetComponentsInChildren<MainCannon>(true).Length);
         }
 
         [Fact]
@@ -111,6 +114,11 @@ namespace Game.Tests
             for (int i = 0; i < 200 && !Me.isLife; i++) Run("frames 10");
             Assert.True(Me.isLife);
             Assert.False(NetworkObjectManager.instance.GameHasBegun);
+            // The close-up before the start keeps looking at a ship heading due north.
+            Me.transform.rotation = Quaternion.identity;
+            Run("frames 100");
+            var view = CameraControl.Instance.transform;
+            Assert.True(Vector3.Angle(view.forward, Me.transform.position - view.position) < 30);
         }
 
         [Fact]

@@ -49,6 +49,13 @@ namespace Game.Tests
             Assert.Equal(BattleHudTypeEnum.SniperMode, HudManager.Instance.CurrentHudMode);
             Assert.True(Find("Canvas/SniperScope").activeSelf);
             Assert.True(camera.fieldOfView < fov);
+            // A shake of the scope ends: the scope stays where it is put afterwards.
+            Run("call HudManager.ShakeSniperUI");
+            Run("frames 100");
+            var scope = Find("Canvas/SniperScope").transform;
+            scope.localPosition = new Vector3(5, 0, 0);
+            Run("frames 1");
+            Assert.Equal(new Vector3(5, 0, 0), scope.localPosition);
 
             Run("tap Canvas/Controls/Zoom");
             Assert.Equal(BattleHudTypeEnum.Default, HudManager.Instance.CurrentHudMode);
@@ -145,6 +152,13 @@ namespace Game.Tests
             Run("tap Canvas/SettingsPanel/Close");
             Assert.Equal(11, Settings.Instance.Sensetivity);
             Assert.Equal(ControlTypeEnum.Swap, Settings.Instance.ControlType);
+            // The torpedo warning, started again and again, keeps the volume set.
+            for (int i = 0; i < 3; i++)
+            {
+                SoundManager.Instance.TorpedoSignalDistance = 100;
+                Run("frames 2");
+            }
+            Assert.Equal(0.9f, SoundManager.Instance.torpedoSignalSource.volume, 3);
 
             Run("tap Canvas/Controls/SettingsButton");
             Assert.Equal("5.5", Text("Canvas/SettingsPanel/Sensetivity"));
