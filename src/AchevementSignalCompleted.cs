@@ -15,7 +15,7 @@ public class AchevementSignalCompleted : AchievementSignalBase {
     public override bool CheckConditions(List<AchievementSingalParameters> parameters) {
         foreach (AchievementSingalParameters param in parameters) {
             // Parameter names are compared case-insensitively.
-            if (param.name.ToLower() == "type".ToLower()) {
+            if (param.name.ToLower() == "type".ToLower() && (param.comparator == AchievementSingalParameters.Comparator.equals) != ((int)type == param.valueInt)) {
                 return false;
             }
         }

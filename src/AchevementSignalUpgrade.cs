@@ -18,7 +18,7 @@ public class AchevementSignalUpgrade : AchievementSignalBase {
     public override bool CheckConditions(List<AchievementSingalParameters> parameters) {
         foreach (AchievementSingalParameters param in parameters) {
             // Parameter names are compared case-insensitively.
-            if (param.name.ToLower() == "upgradeName".ToLower()) {
+            if (param.name.ToLower() == "upgradeName".ToLower() && (param.comparator == AchievementSingalParameters.Comparator.equals) != upgradeName.ToLower().Equals(param.valueString.ToLower())) {
                 return false;
             }
         }

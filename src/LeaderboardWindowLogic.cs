@@ -115,6 +115,11 @@ public class LeaderboardWindowLogic : MonoBehaviour
                     loadingError.SetActive(false);
                     
                     RebuildWindow(leaderboardAsJSON, AnimationType.ON_WINDOW_OPEN);
+                    // A reply that failed to parse left no records, and the error panel is up.
+                    if (playerRecords == null)
+                    {
+                        return;
+                    }
                     
                     // check if this player have a record in received leaderboard. In this case no need to request aditional GET_POSITION_IN_ELO_LEADERBOARD_FOR_SEASON request
                     int  localPlayerIndex = 1;

@@ -1,6 +1,7 @@
 using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -96,6 +97,7 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 	public void SeasonCompleteImplementation()
 	{
 		Debug.Log("<color=green>Season changed, getting rewards and wiping elo if we need</color>");
+		int queuedBefore = RewardForLeagueQueue.Count;
 		SingletonPersistent<LeaguesManager>.Instance.ForEachLeague(delegate(LeagueSettings leagueSettings, int leagueIndex)
 		{
 			// Every seasonal tier up to the best one reached gets paid, including the lower ones
@@ -123,14 +125,14 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 		{
 			SingletonObject<PlayerInfo>.Instance.Elo_v2 = Mathf.Min(SingletonObject<PlayerInfo>.Instance.Elo_v2, highestNonSeasonalEloRequired);
 		}
-		if (RewardForLeagueQueue.Count > 0)
+		if (RewardForLeagueQueue.Count > queuedBefore)
 		{
 			StartCoroutine(ReceiveRewards(RewardForLeagueQueue));
 		}
 		else
 		{
-			// When nothing is owed, the season is marked as changed right away. Otherwise this
-			// happens when a reward that changes the season is opened.
+			// When no seasonal reward is owed, the season is marked as changed right away.
+			// Otherwise this happens when the last reward that changes the season is opened.
 			LeaguesManager.BestReachedSeasonalLeague = 0;
 			SingletonPersistent<SeasonsManager>.Instance.MarkSeasonAsChanged();
 			Debug.Log("Reward is Empty!");
@@ -169,6 +171,8 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 		LeagueIcon.sprite = leagueSettings.icon;
 		LeagueName.text = ScriptLocalization.Get(leagueSettings.name).ToUpper();
 		RewardInfoText.text = ScriptLocalization.Get(leagueSettings.seasonal ? "END_SEASON_TEXT" : "GET_LEAGUE_TEXT").ToUpper();
+		SoftAmount.text = "0";
+		HardAmount.text = "0";
 		foreach (CurrencyCost reward in leagueSettings.rewards)
 		{
 			if (reward.type == CurrencyType.Soft)
@@ -183,10 +187,10 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 			// pressed.
 			SingletonObject<CurrencyManager>.Instance.AddCurrencyValue(reward.type, (int)reward.cost, true);
 		}
-		if (currentLeagueSettingsWithMarker.changeSeasonAfterClaim)
+		if (currentLeagueSettingsWithMarker.changeSeasonAfterClaim && !RewardForLeagueQueue.Any(x => x.changeSeasonAfterClaim))
 		{
-			// This runs for every seasonal reward, so the season is marked as changed once per
-			// reward opened.
+			// This runs for the last seasonal reward queued, so the season is marked as changed
+			// only once all of them are opened.
 			LeaguesManager.BestReachedSeasonalLeague = 0;
 			SingletonPersistent<SeasonsManager>.Instance.MarkSeasonAsChanged();
 		}

@@ -13,9 +13,10 @@ public class QuestEmptyUIItem : MonoBehaviour
 
     void Update()
     {
-        // The refill check in QuestManager compares against the local clock, so the countdown
-        // does too.
-        TimeSpan left = SingletonDontDestroy<QuestManager>.Instance.GetTimeForSlot(slotId) - DateTime.Now;
+        // The refill check in QuestManager compares against the server clock, so the countdown
+        // does too once that clock is known.
+        ServerTiming timing = SingletonDontDestroy<ServerTiming>.Instance;
+        TimeSpan left = SingletonDontDestroy<QuestManager>.Instance.GetTimeForSlot(slotId) - (timing != null && timing.isInitilized ? timing.dateTime : DateTime.Now);
         timerText.UpdateText(left.GetStringLeft(true));
     }
 }

@@ -182,6 +182,7 @@ public class ResultsViewer : BaseViewer
         {
             normalReward.gameObject.SwitchActive(false);
             adsReward.gameObject.SwitchActive(false);
+            premiumReward.gameObject.SwitchActive(true);
             premiumClaimButton.gameObject.SwitchActive(true);
             premiumVIPButton.gameObject.SwitchActive(false);
             // Premium rewards are drawn at full strength here, while the VIP upsell below fades
@@ -309,8 +310,9 @@ public class ResultsViewer : BaseViewer
                 SingletonDontDestroy<WindowRotator>.Instance.ShowRotate();
             }
         }
-        // Reset so the next battle rolls a fresh offer.
+        // Reset so the next battle rolls a fresh offer and opens the window again.
         offer = OfferType.none;
+        shown = false;
     }
 
     public void OpenPremium()

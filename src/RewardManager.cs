@@ -220,11 +220,12 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
                 results.Add(curRR);
             }
 
-            // A type missing from the rewards table still leaves an empty entry in results but
-            // adds nothing.
+            // A type missing from the rewards table adds nothing, and its empty entry leaves the
+            // results.
             if (curRR.type == null)
             {
                 Debug.LogError($"WTF? curRR.type = null, reward.type = {reward.type}, reward.shipId = {reward.shipId}");
+                results.Remove(curRR);
                 continue;
             }
 
@@ -294,7 +295,7 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
         bonusMult = GetGGMult() - 1f + (isWin ? winMult - 1f : 0f);
         if (PlayerInfo.Instance.DevPlay)
         {
-            bonusMult *= 10f; // Test x10 exp fot devs
+            bonusMult = (1f + bonusMult) * 10f - 1f; // Test x10 exp fot devs
         }
 
         // Tutorial hardcap replaces all totals with fixed amounts on the first entry, creating one
@@ -334,12 +335,12 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
     }
 
     /// <summary>
-    /// Events for this ship whose type is flagged for the results screen; an unknown type throws
-    /// here because GetRewardType returns null.
+    /// Events for this ship whose type is flagged for the results screen; a type missing from the
+    /// rewards table is left out.
     /// </summary>
     public RewardEvent[] GetBagesForShip(InventoryItem ship)
     {
-        return lastRewards.Where(x => x.shipId == ship.id && GetRewardType(x.type).showInResults).ToArray();
+        return lastRewards.Where(x => x.shipId == ship.id && GetRewardType(x.type)?.showInResults == true).ToArray();
     }
 
     public Sprite GetIcon(RewardTypeEnum type)

@@ -47,6 +47,7 @@ public class RewardShipUI : MonoBehaviour
         {
             var rw = Instantiate(baseRibbon, ribbonPanel.transform, true);
             rw.transform.localScale = Vector3.one;
+            rw.gameObject.SwitchActive(true);
             rw.Create(SingletonDontDestroy<RewardManager>.Instance.GetRewardType(groupPair.Key), groupPair.Count() );
             spawnedRibbons.Add(rw.gameObject);
         }

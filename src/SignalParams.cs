@@ -122,7 +122,7 @@ public class SignalParams
 			{
 				// For strings and enums, equals requires a match and any other comparator requires
 				// a mismatch. Strings are compared after ToLower, so "Ship" matches "ship".
-				result = result && ( (parameter.comparator == AchievementSingalParameters.Comparator.equals)  == ((string)value).ToLower().Equals(parameter.valueString.ToLower()));
+				result = result && ( (parameter.comparator == AchievementSingalParameters.Comparator.equals)  == (value != null && ((string)value).ToLower().Equals(parameter.valueString.ToLower())));
 			}
 			else if ( field.FieldType.IsEnum )
 			{

@@ -144,7 +144,7 @@ namespace Achievements {
             int count = this.questSlots.Count;
             // The bound uses the count taken before the loop, because questSlots grows inside it.
             for (int i = 0; i < this.maxQuests - count; i++) {
-                if (this.timedQuestsDate == DateTime.MinValue || this.timedQuestsDate.AddHours(hoursStep) <= DateTime.Now) {
+                if (this.timedQuestsDate == DateTime.MinValue || this.timedQuestsDate.AddHours(hoursStep) <= SingletonDontDestroy<ServerTiming>.Instance.dateTime) {
                     var template = this.GenerateQuest();
                     this.AddNewQuest(template);
                     // Advances one step per quest added, so several elapsed periods fill several

@@ -10,14 +10,15 @@ namespace Achievements {
 
         protected override void Start() {
             base.Start();
-            // Subscribing here means the game event listener is attached on every scene load, not
-            // once; the scene already loaded gets it at once.
+            // The game event listener is attached on every scene load, taken off first so that an
+            // event manager kept across loads holds it once; the scene already loaded gets it at once.
             SceneManager.sceneLoaded += OnSceneLoaded;
             OnSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
         }
 
         private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
             if (SingletonObject<GameEventManager>.Instance) {
+                SingletonObject<GameEventManager>.Instance.RemoveUniversalListener(SignalListener);
                 SingletonObject<GameEventManager>.Instance.AddUniversalListener(SignalListener);
             }
 

@@ -1,4 +1,5 @@
 // Rewards, quests, achievements, leagues, leaderboard and the tutorials, through the hangar the start builds.
+using System.Collections.Generic;
 using System.Linq;
 using Achievements;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -56,6 +57,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SignalConditionsCompareTheStoredValuesAndAnUnsetTextMatchesNothing()
+        {
+            var upgrade = new List<AchievementSingalParameters> { new AchievementSingalParameters { name = "upgradeName", valueString = "Gun_DD_1" } };
+            Assert.True(new AchevementSignalUpgrade("gun_dd_1").CheckConditions(upgrade));
+            Assert.False(new AchevementSignalUpgrade("torp_dd_1").CheckConditions(upgrade));
+
+            var template = new GameObject("Template").AddComponent<AchievementTemplate>();
+            template.type = AchievementTemplate.AchType.challenge;
+            var type = new List<AchievementSingalParameters> { new AchievementSingalParameters { name = "type", valueInt = (int)AchievementTemplate.AchType.challenge } };
+            Assert.True(new AchevementSignalCompleted(new AchievementBase(template)).CheckConditions(type));
+            template.type = AchievementTemplate.AchType.achievement;
+            Assert.False(new AchevementSignalCompleted(new AchievementBase(template)).CheckConditions(type));
+
+            var killer = new List<AchievementSingalParameters> { new AchievementSingalParameters { name = "killerName", valueString = "Bot" } };
+            Assert.False(new SignalDieParams().CheckConditions(killer));
+            Assert.True(new SignalDieParams { killerName = "bot" }.CheckConditions(killer));
+        }
+
+        [Fact]
         public void QuestsComeAtTheUnlockRankProgressAndAreClaimed()
         {
             ToHangar();
@@ -76,6 +96,13 @@ namespace Game.Tests
             Assert.Equal(soft + (int)quest.template.progressionConfigs[0].rewards[0].cost, Soft);
             Assert.Equal(2, QuestManager.Instance.questSlots.Count);
             Assert.Matches(@"^0[78]:[0-5][0-9]:[0-5][0-9]$", Text("Canvas/Rewards/Quests/List/EmptyTemplate(Clone)/Timer"));
+
+            // Eight hours pass on the server's clock, and the freed slot takes a new quest.
+            Time.fixedDeltaTime = 8 * 3600;
+            Run("frames 1");
+            Time.fixedDeltaTime = 0.02f;
+            Run("frames 1");
+            Assert.Equal(3, QuestManager.Instance.questSlots.Count);
         }
 
         [Fact]
@@ -110,13 +137,17 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void TheMatchRewardsShowInTheResultsAndAreClaimed()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheMatchRewardsShowInTheResultsAndAreClaimed(bool deathMissingFromTable)
         {
             ToHangar();
             string ship = ShipSlotManager.Instance.Slots[0].Item.id;
+            if (deathMissingFromTable) RewardManager.Instance.rewards = RewardManager.Instance.rewards.Where(r => r.type != RewardManager.RewardTypeEnum.Death).ToArray();
             SceneManager.LoadScene("Antilles");
             Run("frames 5");
+            Raise(new SignalDieParams { shipId = ship });
             Raise(new SignalKillParams { isEnemy = true, targetLvl = 1, shipId = ship });
             Raise(new SignalCaptureParams { shipId = ship });
             Raise(new SignalWinParams());
@@ -126,6 +157,11 @@ namespace Game.Tests
             Assert.Equal("Victory", Text("Canvas/Windows/Results/Header"));
             int shown = int.Parse(Text("Canvas/Windows/Results/NormalReward/Soft/Text"));
             Assert.True(shown > 0);
+            // The VIP offer's shop and back draw the results again, with the ship's two ribbons.
+            Run("tap Canvas/Windows/Results/PremiumReward/GetVIP");
+            Run("tap Canvas/Windows/Shop/BackButton");
+            Assert.True(Shown("Canvas/Windows/Results"));
+            Assert.Equal(2, Find("Canvas/Windows/Results/Ships").GetComponentsInChildren<RibbonDecal>().Length);
             int soft = Soft, freeExp = FreeExp + int.Parse(Text("Canvas/Windows/Results/FreeExp/Text"));
             Run("tap Canvas/Windows/Results/NormalReward/Claim");
             Assert.Equal(soft + shown, Soft);
@@ -152,8 +188,10 @@ namespace Game.Tests
         {
             ToHangar();
             PlayerInfo.Instance.Elo_v2 = 1650;
+            ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
             ReloadHangar();
             ToMainWindow();
+            Assert.Equal(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
             Run("call HangarTutorialViewer.ShowTutorial");
             int soft = Soft;
             Run("frames 150");
@@ -171,10 +209,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASeasonEndPaysTheSeasonalLeagueAndCapsTheRating()
+        public void ASeasonEndPaysTheSeasonalLeaguesAndCapsTheRating()
         {
             ToHangar();
-            PlayerInfo.Instance.Elo_v2 = 2400;
+            PlayerInfo.Instance.Elo_v2 = 2700;
             LeaguesManager.BestReachedCommonLeague = 3;
             ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
             ReloadHangar();
@@ -185,6 +223,20 @@ namespace Game.Tests
             Assert.Equal("REWARD AT THE END OF THE SEASON", Text("Canvas/Windows/EndSeasonRewardWindow/Info"));
             Assert.Equal(hard + 60, Hard);
             Assert.Equal(2000, PlayerInfo.Instance.Elo_v2);
+
+            // The session ends with the second seasonal reward still owed; the next one pays it.
+            Assert.NotEqual(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
+            ReloadHangar();
+            Run("call HangarTutorialViewer.ShowTutorial");
+            MainMenuWindowsBase.Instance.GoMain();
+            bool admiral = false;
+            for (int i = 0; i < 300; i++)
+            {
+                Run("frames 1");
+                admiral |= Shown("Canvas/Windows/EndSeasonRewardWindow") && Text("Canvas/Windows/EndSeasonRewardWindow/LeagueName") == "ADMIRAL LEAGUE";
+                if (Shown("Canvas/Windows/EndSeasonRewardWindow")) Run("tap Canvas/Windows/EndSeasonRewardWindow/Claim");
+            }
+            Assert.True(admiral);
             Assert.Equal(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
         }
 
