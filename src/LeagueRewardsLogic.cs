@@ -1,7 +1,6 @@
 using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -132,7 +131,7 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 		else
 		{
 			// When no seasonal reward is owed, the season is marked as changed right away.
-			// Otherwise this happens when the last reward that changes the season is opened.
+			// Otherwise this happens when a reward that changes the season is opened.
 			LeaguesManager.BestReachedSeasonalLeague = 0;
 			SingletonPersistent<SeasonsManager>.Instance.MarkSeasonAsChanged();
 			Debug.Log("Reward is Empty!");
@@ -187,10 +186,10 @@ public class LeagueRewardsLogic : SingletonObject<LeagueRewardsLogic>
 			// pressed.
 			SingletonObject<CurrencyManager>.Instance.AddCurrencyValue(reward.type, (int)reward.cost, true);
 		}
-		if (currentLeagueSettingsWithMarker.changeSeasonAfterClaim && !RewardForLeagueQueue.Any(x => x.changeSeasonAfterClaim))
+		if (currentLeagueSettingsWithMarker.changeSeasonAfterClaim)
 		{
-			// This runs for the last seasonal reward queued, so the season is marked as changed
-			// only once all of them are opened.
+			// This runs for every seasonal reward, so the season is marked as changed once per
+			// reward opened.
 			LeaguesManager.BestReachedSeasonalLeague = 0;
 			SingletonPersistent<SeasonsManager>.Instance.MarkSeasonAsChanged();
 		}

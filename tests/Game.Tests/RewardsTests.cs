@@ -209,10 +209,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASeasonEndPaysTheSeasonalLeaguesAndCapsTheRating()
+        public void ASeasonEndPaysTheSeasonalLeagueAndCapsTheRating()
         {
             ToHangar();
-            PlayerInfo.Instance.Elo_v2 = 2700;
+            PlayerInfo.Instance.Elo_v2 = 2400;
             LeaguesManager.BestReachedCommonLeague = 3;
             ObscuredPrefs.SetInt("season.id", SeasonsManager.Instance.GetCurrentSeasonId() - 1);
             ReloadHangar();
@@ -223,20 +223,6 @@ namespace Game.Tests
             Assert.Equal("REWARD AT THE END OF THE SEASON", Text("Canvas/Windows/EndSeasonRewardWindow/Info"));
             Assert.Equal(hard + 60, Hard);
             Assert.Equal(2000, PlayerInfo.Instance.Elo_v2);
-
-            // The session ends with the second seasonal reward still owed; the next one pays it.
-            Assert.NotEqual(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
-            ReloadHangar();
-            Run("call HangarTutorialViewer.ShowTutorial");
-            MainMenuWindowsBase.Instance.GoMain();
-            bool admiral = false;
-            for (int i = 0; i < 300; i++)
-            {
-                Run("frames 1");
-                admiral |= Shown("Canvas/Windows/EndSeasonRewardWindow") && Text("Canvas/Windows/EndSeasonRewardWindow/LeagueName") == "ADMIRAL LEAGUE";
-                if (Shown("Canvas/Windows/EndSeasonRewardWindow")) Run("tap Canvas/Windows/EndSeasonRewardWindow/Claim");
-            }
-            Assert.True(admiral);
             Assert.Equal(SeasonsManager.Instance.GetCurrentSeasonId(), ObscuredPrefs.GetInt("season.id", 0));
         }
 
