@@ -263,7 +263,7 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
                     if (SingletonObject<CurrencyManager>.Instance.HaveMoneyForCost(SingletonObject<UpgradesManager>.Instance.CurrentUpgrade.AccelerateCost))
                     {
                         SingletonObject<CurrencyManager>.Instance.SpendCurrencyCost(SingletonObject<UpgradesManager>.Instance.CurrentUpgrade.AccelerateCost, true);
-                        SingletonObject<UpgradesManager>.Instance.ComplteCurrentUpgrade();
+                        SingletonObject<UpgradesManager>.Instance.CompleteCurrentUpgrade();
                     }
                 },
                 () => { },
@@ -288,7 +288,7 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
                 () =>
                 {
                     SingletonObject<CurrencyManager>.Instance.SpendCurrencyCost(SingletonObject<UpgradesManager>.Instance.CurrentUpgrade.AccelerateCost, true);
-                    SingletonObject<UpgradesManager>.Instance.ComplteCurrentUpgrade();
+                    SingletonObject<UpgradesManager>.Instance.CompleteCurrentUpgrade();
                     SelectUpgrade(currentUpgrade, true);
                 },
                 () => { },

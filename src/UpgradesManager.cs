@@ -98,7 +98,7 @@ public class UpgradesManager : SingletonObject<UpgradesManager>
     /// <summary>
     /// Ends the running upgrade now; the caller has already paid its AccelerateCost.
     /// </summary>
-    public void ComplteCurrentUpgrade()
+    public void CompleteCurrentUpgrade()
     {
         if (!UpgradeInProcess)
             return;
@@ -114,7 +114,7 @@ public class UpgradesManager : SingletonObject<UpgradesManager>
     void Update()
     {
         if (UpgradeInProcess && ServerTiming.Instance != null && ServerTiming.Instance.isInitilized && CurrentUpgrade.TimeLeft <= TimeSpan.Zero)
-            ComplteCurrentUpgrade();
+            CompleteCurrentUpgrade();
     }
 
     /// <summary>
