@@ -126,8 +126,8 @@ public class ShipProfileViewer : BaseViewer
         // the bottom, where the scroll is reset.
         for (int i = upType.levels.Length; i > 0; i--)
         {
-            var lui = Instantiate(levelUiItem, expLevelPanel.transform, true);
-            lui.transform.localScale = Vector3.one;
+            var levelUi = Instantiate(levelUiItem, expLevelPanel.transform, true);
+            levelUi.transform.localScale = Vector3.one;
             string s = string.Empty;
             for (int j = 0; j < 4; j++)
             {
@@ -138,18 +138,18 @@ public class ShipProfileViewer : BaseViewer
                     s += "+" + num + " " + I2.Loc.ScriptLocalization.Get("items/" + ((EquipmentTypes)j));
                 }
             }
-            var wis = ShopManager.Instance.GetAvailableWeapons(ship.item);
-            foreach (var wi in wis)
+            var weapons = ShopManager.Instance.GetAvailableWeapons(ship.item);
+            foreach (var weapon in weapons)
             {
-                var cc = wi.cost.GetCost(CurrencyType.ShipLevel);
-                if (cc != null && (int)cc.cost == i)
+                var levelCost = weapon.cost.GetCost(CurrencyType.ShipLevel);
+                if (levelCost != null && (int)levelCost.cost == i)
                 {
                     if (s != String.Empty) s += "\n";
-                    s += string.Format(I2.Loc.ScriptLocalization.Get("UNLOCK"), I2.Loc.ScriptLocalization.Get("common/" + ((Weapon)wi.item).equipmentType) + " '" + wi.item.DisplayName + "'");
+                    s += string.Format(I2.Loc.ScriptLocalization.Get("UNLOCK"), I2.Loc.ScriptLocalization.Get("common/" + ((Weapon)weapon.item).equipmentType) + " '" + weapon.item.DisplayName + "'");
                 }
             }
-            lui.Draw(i, s, level >= i);
-            levels.Add(lui);
+            levelUi.Draw(i, s, level >= i);
+            levels.Add(levelUi);
         }
     }
 
@@ -284,7 +284,7 @@ public class ShipProfileViewer : BaseViewer
 
     public virtual void UpdateProgressFill(bool lvlup = false)
     {
-        int upg = InventoryManager.Instance.GetTechUpgradesInCurrentShip();
+        int techUpgrades = InventoryManager.Instance.GetTechUpgradesInCurrentShip();
         ship = SingletonObject<InventoryManager>.Instance.GetPlayerCurrentShipInfoItem();
         upType = ((ShipInventoryItem)ship.item).baseUpgrade;
         var curShip = InventoryManager.Instance.GetCurrentShip();
@@ -302,10 +302,10 @@ public class ShipProfileViewer : BaseViewer
         }
         // Subsystems counted toward the next level only. For example, 7 installed with 5 needed
         // before this level shows 2/3 when the level needs 3.
-        int nextLevel = upg - curShip.GetNeedSubsystemCountBeforeCurrentLevel(curTargetLevel);
+        int nextLevel = techUpgrades - curShip.GetNeedSubsystemCountBeforeCurrentLevel(curTargetLevel);
         curLevelText.text = I2.Loc.ScriptLocalization.Get("SubsystemForNextLevel") + ": " + nextLevel + "/" + upType.levels[curTargetLevel].subsystemLevel;
         // A zero requirement would divide by zero, so the bar is left empty.
-        if (upg == 0 || (int)upType.levels[curTargetLevel].subsystemLevel == 0)
+        if (techUpgrades == 0 || (int)upType.levels[curTargetLevel].subsystemLevel == 0)
         {
             progressImage.fillAmount = 0;
             if ((int)upType.levels[curTargetLevel].subsystemLevel == 0)
@@ -315,7 +315,7 @@ public class ShipProfileViewer : BaseViewer
         }
         else
         {
-            var f = 1.0f * nextLevel / (int)upType.levels[curTargetLevel].subsystemLevel;
+            var fill = 1.0f * nextLevel / (int)upType.levels[curTargetLevel].subsystemLevel;
             // Navigation, close and buy are locked while the bar animates. Every path ends in
             // EndProgressBarUpdate or LevelUp, which unlocks them.
             ProgressBarInProgress = true;
@@ -326,19 +326,19 @@ public class ShipProfileViewer : BaseViewer
             BuySoftButton.interactable = false;
             if (lvlup)
             {
-                progressBarDrawable.UpdateTo(f, () => { Instance.LevelUp(); });
+                progressBarDrawable.UpdateTo(fill, () => { Instance.LevelUp(); });
             }
             else
             {
                 // A full bar chains straight into LevelUp. That calls UpdateProgressFill again, so
                 // several levels can be gained in a row.
-                if (f >= 1.0f)
+                if (fill >= 1.0f)
                 {
-                    progressBarDrawable.UpdateTo(f, () => { Instance.LevelUp(); });
+                    progressBarDrawable.UpdateTo(fill, () => { Instance.LevelUp(); });
                 }
                 else
                 {
-                    progressBarDrawable.UpdateTo(f, () => { Instance.EndProgressBarUpdate(); });
+                    progressBarDrawable.UpdateTo(fill, () => { Instance.EndProgressBarUpdate(); });
                 }
             }
         }
@@ -368,8 +368,8 @@ public class ShipProfileViewer : BaseViewer
         PreviewPlayer.RestoreAll();
 
         var curTargetLevel = InventoryManager.Instance.GetLevelUpgradesInShip(ship.item);
-        var mlevel = ((LevelUpgradeItem)newInfo.item).levels.Length;
-        curLevelText.text = curTargetLevel + "/" + mlevel;
+        var maxLevel = ((LevelUpgradeItem)newInfo.item).levels.Length;
+        curLevelText.text = curTargetLevel + "/" + maxLevel;
 
         ClassSpecText.text = SingletonObject<InventoryManager>.Instance.GetSpecForBranch(ship.item).ToString();
 
@@ -387,7 +387,7 @@ public class ShipProfileViewer : BaseViewer
         {
             upgradeType = SignalUpgradeCompleteParams.UpgradeType.shipLevel,
             level = curTargetLevel,
-            topLevel = curTargetLevel == mlevel
+            topLevel = curTargetLevel == maxLevel
         });
         OnSelectUpgrade();
 
@@ -424,8 +424,8 @@ public class ShipProfileViewer : BaseViewer
     private void UpdateExpText()
     {
         var ship = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
-        var ipi = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(ship);
-        ShipExpText.text = ipi.exp.ToString();
+        var shipInfo = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(ship);
+        ShipExpText.text = shipInfo.exp.ToString();
 
     }
 

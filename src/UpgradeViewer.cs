@@ -159,8 +159,8 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
                 SingletonObject<InventoryManager>.Instance.GetTechUpgradesInCurrentShip(), 
                 currentShip);
 
-            InventoryInfoItem iii = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
-            int currentPlayerExp = (int)iii.exp;
+            InventoryInfoItem shipInfo = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
+            int currentPlayerExp = (int)shipInfo.exp;
 
             ExpUpgradeCostText.text = currentPlayerExp + " / " + currentExpCost;
             SoftUpgradeCostText.text = currentCost.cost.ToString();
@@ -189,8 +189,8 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
         ShipInventoryItem currentShip = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
 
         int ExpCost = SingletonObject<ShopManager>.Instance.GetSubsystemExpCost( SingletonObject<InventoryManager>.Instance.GetTechUpgradesInCurrentShip(), currentShip); 
-        InventoryInfoItem iii = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
-        int currentPlayerExp = (int)iii.exp;
+        InventoryInfoItem shipInfo = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
+        int currentPlayerExp = (int)shipInfo.exp;
         if (currentPlayerExp >= ExpCost)
         {
             SingletonObject<MessageBoxManager>.Instance.ShowRequestMessage(
@@ -198,7 +198,7 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
                 string.Format(ScriptLocalization.Get("common/REALLY_UPGRADE"), currentUpgrade.DisplayName),
                 () =>
                 {
-                    iii.exp -= ExpCost;
+                    shipInfo.exp -= ExpCost;
                     DoUpgrade(currentShip, currentCost);
                 },
                 () => { },
@@ -219,7 +219,7 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
                 () =>
                 {
                     ShipProfileViewer.Instance.TransformFreeExpToShipExp(currentShip, CostDelta);
-                    iii.exp -= ExpCost;
+                    shipInfo.exp -= ExpCost;
                     DoUpgrade(currentShip, currentCost);
                 },
                 () => { },
@@ -355,10 +355,10 @@ public class UpgradeViewer : SingletonObject<UpgradeViewer>
         ship = SingletonObject<InventoryManager>.Instance.GetPlayerCurrentShipInfoItem();
         upType = ((ShipInventoryItem)ship.item).baseUpgrade;
         ShipInventoryItem currentShip = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
-        InventoryInfoItem temp = ship.GetInsideItem(upType);
+        InventoryInfoItem levelInfo = ship.GetInsideItem(upType);
         int upgradecount = 0;
-        if (temp != null)
-            upgradecount = (int)temp.count;
+        if (levelInfo != null)
+            upgradecount = (int)levelInfo.count;
         SelectUpgrade(currentUpgrade, true);
 
         for (int i = 0; i < upgradeDrawables.Length; i++)
