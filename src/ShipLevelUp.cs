@@ -24,9 +24,9 @@ public class ShipLevelUp : BaseViewer
 
     private InventoryInfoItem ship;
 
-    private ShipShopItem unlocedShip;
+    private ShipShopItem unlockedShip;
 
-    private WeaponShopItem unlocedItem;
+    private WeaponShopItem unlockedWeapon;
 
     private void Awake()
     {
@@ -59,7 +59,7 @@ public class ShipLevelUp : BaseViewer
         {
             newEquipPanel.SetActive(false);
         }
-        ShipShopItem shopItem = (ShipShopItem)ShopManager.Instance.ships.FirstOrDefault(x => x.item.id.Equals(ship.item.id));
+        ShipShopItem shopItem = ShopManager.Instance.ships.FirstOrDefault(x => x.item.id.Equals(ship.item.id));
         var newShip = ShopManager.Instance.GetAvailableShips().FirstOrDefault(x => x.IsNew(shopItem));
         if (newShip != null)
         {
@@ -72,12 +72,12 @@ public class ShipLevelUp : BaseViewer
             }
             newShipPanel.SetActive(true);
             ShipDrawable.DrawShip((ShipInventoryItem)newShip.item);
-            unlocedShip = (ShipShopItem)newShip;
+            unlockedShip = newShip;
         }
         else
         {
             newShipPanel.SetActive(false);
-            unlocedShip = null;
+            unlockedShip = null;
         }
     }
 
@@ -89,31 +89,31 @@ public class ShipLevelUp : BaseViewer
     private string GetNewEquipForLevel(int level)
     {
         InventoryInfoItem ship = InventoryManager.Instance.GetPlayerCurrentShipInfoItem();
-        var pc = PreviewPlayer.GetCurrentEquipment();
-        var mps = pc.mountController.GetMountPoints();
+        var equipment = PreviewPlayer.GetCurrentEquipment();
+        var mountPoints = equipment.mountController.GetMountPoints();
         string s = string.Empty;
         // Only equipment types 0 to 3 are counted. The same bound is used by the profile list and
         // by the factor of 4 in the full-upgrade check.
         for (int i = 0; i < 4; i++)
         {
-            var num = mps.Count(x => x.levelRequire == level && x.allowedTypes.Contains((EquipmentTypes)i));
+            var num = mountPoints.Count(x => x.levelRequire == level && x.allowedTypes.Contains((EquipmentTypes)i));
             if (num > 0)
             {
                 if (s != String.Empty) s += "\n";
                 s += "+" + num + " " + I2.Loc.ScriptLocalization.Get("items/" + ((EquipmentTypes)i));
             }
         }
-        var wis = ShopManager.Instance.GetAvailableWeapons(ship.item);
-        unlocedItem = null;
-        foreach (var wi in wis)
+        var weapons = ShopManager.Instance.GetAvailableWeapons(ship.item);
+        unlockedWeapon = null;
+        foreach (var weapon in weapons)
         {
-            var cc = wi.cost.GetCost(CurrencyType.ShipLevel);
-            if (cc != null && (int)cc.cost == level)
+            var levelCost = weapon.cost.GetCost(CurrencyType.ShipLevel);
+            if (levelCost != null && (int)levelCost.cost == level)
             {
                 if (s != String.Empty) s += "\n";
-                s += wi.item.DisplayName;
+                s += weapon.item.DisplayName;
                 // With several matching weapons, only the last one is kept for ToEquipWindow.
-                unlocedItem = (WeaponShopItem)wi;
+                unlockedWeapon = weapon;
             }
         }
         return s;
@@ -123,8 +123,8 @@ public class ShipLevelUp : BaseViewer
     {
         // The unlock references are cleared so the next level-up does not reuse this one's
         // selections.
-        unlocedItem = null;
-        unlocedShip = null;
+        unlockedWeapon = null;
+        unlockedShip = null;
         MainMenuWindowsBase.Instance.GoMain(true);
         MainMenuWindowsBase.Instance.OpenWindow("ShipProfile");
     }
@@ -133,25 +133,25 @@ public class ShipLevelUp : BaseViewer
     {
         // With no ship unlocked, the level-up window is dropped from history, so going back skips
         // it.
-        if (unlocedShip == null) MainMenuWindowsBase.Instance.ForgetLast();
+        if (unlockedShip == null) MainMenuWindowsBase.Instance.ForgetLast();
         MainMenuWindowsBase.Instance.OpenWindow("Artillery");
         HangarTutorialViewer.Instance.OpenArtillery();
-        if (unlocedItem != null)
+        if (unlockedWeapon != null)
         {
             ShopShipsViewer.Instance.Selected(ShopManager.Instance.GetAvailableShips().FirstOrDefault(x => x.item.id.Equals(ship.item.id)), false);
             // The weapon tab is chosen from the first slot type of the unlocked weapon.
-            ShopWeaponsViewer.Instance.SelectCurrentType((int)unlocedItem.slots[0]);
-            ShopWeaponsViewer.Instance.Selected(unlocedItem, false);
+            ShopWeaponsViewer.Instance.SelectCurrentType((int)unlockedWeapon.slots[0]);
+            ShopWeaponsViewer.Instance.Selected(unlockedWeapon, false);
         }
     }
 
     public void ToFleetWindow()
     {
-        if (unlocedItem == null || PlayerInfo.Instance.CurrentTutorialStage == PlayerInfo.TutorialStage.OpenNewShip) MainMenuWindowsBase.Instance.ForgetLast();
+        if (unlockedWeapon == null || PlayerInfo.Instance.CurrentTutorialStage == PlayerInfo.TutorialStage.OpenNewShip) MainMenuWindowsBase.Instance.ForgetLast();
         MainMenuWindowsBase.Instance.OpenWindow("Fleet");
-        if (unlocedShip != null)
+        if (unlockedShip != null)
         {
-            ShopShipsViewer.Instance.Selected(unlocedShip, false);
+            ShopShipsViewer.Instance.Selected(unlockedShip, false);
         }
     }
 }
