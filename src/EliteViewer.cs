@@ -31,10 +31,10 @@ public class EliteViewer : BaseViewer
 	{
 		foreach (GameObject go in slotPanels)
 		{
-			InventoryItemDrawable[] drs = go.GetComponentsInChildren<InventoryItemDrawable>();
-			foreach (InventoryItemDrawable fb in drs)
+			InventoryItemDrawable[] drawables = go.GetComponentsInChildren<InventoryItemDrawable>();
+			foreach (InventoryItemDrawable drawable in drawables)
 			{
-				slots.Add(fb);
+				slots.Add(drawable);
 			}
 		}
 
@@ -112,18 +112,18 @@ public class EliteViewer : BaseViewer
 		titleText.text = I2.Loc.ScriptLocalization.Get("ElitProgress").ToUpper() + " " + currentShip.GetElitePercent() + "%";
 	}
 
-	private void SetWeapon(int id, int upsMax, SlotTypes st, InventoryInfoItem ship)
+	private void SetWeapon(int id, int upsMax, SlotTypes slot, InventoryInfoItem ship)
 	{
-		InventoryInfoItem ii1 = ship.containsItems
-		.Where(x => x.item.itemType == ItemTypeEnum.Weapon && x.Slot == st)
+		InventoryInfoItem weapon = ship.containsItems
+		.Where(x => x.item.itemType == ItemTypeEnum.Weapon && x.Slot == slot)
 			.OrderByDescending(x => x.containsItems.Sum(y => (int)y.count)).FirstOrDefault();
-		if (ii1 == null)
+		if (weapon == null)
 		{
-			ii1 = ship.containsItems
-				.Where(x => x.item.itemType == ItemTypeEnum.Weapon && x.Slot == st && x.isUsed).FirstOrDefault();
+			weapon = ship.containsItems
+				.Where(x => x.item.itemType == ItemTypeEnum.Weapon && x.Slot == slot && x.isUsed).FirstOrDefault();
 		}
 
-		slots[id].Draw(ii1, this);
+		slots[id].Draw(weapon, this);
 	}
 
 	public void OnSubsystemsClick()
