@@ -58,9 +58,9 @@ public class TreeBranch : MonoBehaviour
         // Width covers first to last ship plus half a step of tail. Example: positions 1..4, step
         // 200 gives 600 + 100 = 700.
         GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, maxPos - minPos + owner.horizontalStep * 0.5f);
-        var lp1 = transform.localPosition;
-        lp1.x = minPos;
-        transform.localPosition = lp1;
+        var position = transform.localPosition;
+        position.x = minPos;
+        transform.localPosition = position;
 
         int baseLimit = 0;
         currentLevel = 0;

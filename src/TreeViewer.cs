@@ -50,7 +50,7 @@ public class TreeViewer : BaseViewer
 
 		// Lowest branch id, so that negative ids still lay out downward from topOffset. Throws if
 		// no ship passes the filter.
-		int minLevel = SingletonObject<ShopManager>.Instance.GetAvailableShips(-1).Where(x => x.isEnabled || showUnreleased || SingletonObject<CurrencyManager>.Instance.devDisablePriceCheck).Min(x => x.branchId);
+		int minBranchId = SingletonObject<ShopManager>.Instance.GetAvailableShips(-1).Where(x => x.isEnabled || showUnreleased || SingletonObject<CurrencyManager>.Instance.devDisablePriceCheck).Min(x => x.branchId);
 
 		foreach (var shopItem in SingletonObject<ShopManager>.Instance.GetAvailableShips(-1))
 		{
@@ -67,9 +67,9 @@ public class TreeViewer : BaseViewer
 
 				var targetPos = Vector3.zero;
 
-				// Each line sits verticalStep lower per index. Example: minLevel -1, index 1, step
+				// Each line sits verticalStep lower per index. Example: minBranchId -1, index 1, step
 				// 150, offset 40 gives y = -340.
-				targetPos.y = -(branch.index + Mathf.Abs(minLevel)) * verticalStep - topOffset;
+				targetPos.y = -(branch.index + Mathf.Abs(minBranchId)) * verticalStep - topOffset;
 
 				branch.transform.GetComponent<RectTransform>().localPosition = targetPos;
 			}
@@ -79,7 +79,7 @@ public class TreeViewer : BaseViewer
 
 		slotedList.Clear();
 
-		var slotedShip = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
+		var currentShip = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
 		foreach (var branch in branches)
 		{
 			branch.Draw(this);
@@ -87,7 +87,7 @@ public class TreeViewer : BaseViewer
 			{
 				// The equipped ship is selected only when nothing is selected, so reopening keeps
 				// the previous choice.
-				if (lastSelected == null && item.item.item.id.Equals(slotedShip.id))
+				if (lastSelected == null && item.item.item.id.Equals(currentShip.id))
 				{
 					Select(item);
 				}
@@ -111,7 +111,7 @@ public class TreeViewer : BaseViewer
 				t.DrawArrow(branches);
 			}
 
-			var lp0 = (RectTransform)viewport.transform;
+			var content = (RectTransform)viewport.transform;
 			float minV = 0;
 			float maxV = 0;
 			float minH = 0;
@@ -126,12 +126,12 @@ public class TreeViewer : BaseViewer
 			}
 
 			// Viewport content is sized to the children's bounds plus fixed margins of 50 and 20.
-			lp0.sizeDelta = new Vector2(maxH - minH + 50, maxV - minV + 20);
+			content.sizeDelta = new Vector2(maxH - minH + 50, maxV - minV + 20);
 
 			var firstBranch = branches.FirstOrDefault(x => x.index == 0) ?? branches.OrderBy(x => x.index).First();
 
 			var scroll = window.GetComponentInChildren<ScrollRect>();
-			scroll.verticalNormalizedPosition =  (-firstBranch.transform.localPosition.y + 400) / lp0.sizeDelta.y;
+			scroll.verticalNormalizedPosition =  (-firstBranch.transform.localPosition.y + 400) / content.sizeDelta.y;
 			scroll.horizontalNormalizedPosition = 0;
 
 			firstUpdated = true;
