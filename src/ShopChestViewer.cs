@@ -49,8 +49,8 @@ public class ShopChestViewer : MonoBehaviour
         //visual animation count specials and not
         foreach (WeightedLootResultElement r in result.content)
         {
-            WeightedLootBase rewrad = r.GetContent();
-            if (rewrad.ShowAsSpecial())
+            WeightedLootBase reward = r.GetContent();
+            if (reward.ShowAsSpecial())
             {
                 SpecialContentCount++;
             }
@@ -62,30 +62,30 @@ public class ShopChestViewer : MonoBehaviour
         
         foreach (WeightedLootResultElement r in result.content)
         {
-            WeightedLootBase rewrad = r.GetContent();
+            WeightedLootBase reward = r.GetContent();
 
             // The reward is granted right away for every element; only the sound and display are
             // deferred, so closing the window early does not lose rewards.
-            rewrad.GiveReward((int)r.amount);
+            reward.GiveReward((int)r.amount);
 
             // The lambda captures this iteration's reward and element, so each deferred call shows
             // its own reward.
             this.Invoke(() =>
             {
-                if (rewrad.ShowAsSpecial())
+                if (reward.ShowAsSpecial())
                 {
                     SingletonObject<SoundManager>.Instance.PlayOneSound(AddBigLootSound);
-                    ChestOpenWindowViewer.Instance.ShowBigItemLoot(rewrad.GetIcon(), rewrad.GetDescription(), SpecialContentCount);
+                    ChestOpenWindowViewer.Instance.ShowBigItemLoot(reward.GetIcon(), reward.GetDescription(), SpecialContentCount);
                 }
                 else
                 {
                     SingletonObject<SoundManager>.Instance.PlayOneSound(AddLootSound);
-                    ChestOpenWindowViewer.Instance.ShowLoot(rewrad.GetIcon(), (int)r.amount, SimpleContentCount);
+                    ChestOpenWindowViewer.Instance.ShowLoot(reward.GetIcon(), (int)r.amount, SimpleContentCount);
                 }
             }, DelayTime);
             // Special rewards get a longer gap before the next one: with a base delay of 1, a
             // special then two simple rewards show at 1, 1.8 and 2.3 seconds.
-            DelayTime += rewrad.ShowAsSpecial() ? 0.8f : 0.5f;
+            DelayTime += reward.ShowAsSpecial() ? 0.8f : 0.5f;
             
         }
     }
@@ -134,11 +134,11 @@ public class ShopChestViewer : MonoBehaviour
                 row.transform.localPosition = table.GetTablePosition(r.content.ShowAsSpecial());
                 //Icon from reward
                 row.FindInChildren("Icon").GetComponentInChildren<UnityEngine.UI.Image>().sprite = icon;
-                //procent
-                float propsent = (100f / sumDropChance) * r.DropChance;
+                //percent
+                float percent = (100f / sumDropChance) * r.DropChance;
                 // Below 3% two decimals are kept so small chances do not round to zero, for
                 // example 2.456 shows 2.46% while 12.34 shows 12.3%.
-                row.GetComponentInChildren<UnityEngine.UI.Text>().text = propsent < 3 ? Math.Round(propsent, 2) + "%" : Math.Round(propsent, 1) + "%";
+                row.GetComponentInChildren<UnityEngine.UI.Text>().text = percent < 3 ? Math.Round(percent, 2) + "%" : Math.Round(percent, 1) + "%";
                 //name
                 row.FindInChildren("NameText").GetComponent<UnityEngine.UI.Text>().text = r.content.GetName();
                 //for tooltip of a row
@@ -158,9 +158,9 @@ public class ShopChestViewer : MonoBehaviour
                 row.transform.localPosition = table.GetTablePosition(false);
                 //currecy sprite
                 row.FindInChildren("Icon").GetComponentInChildren<UnityEngine.UI.Image>().sprite = icon;
-                //procent
-                float procent = (100f / sumDropChance) * r.DropChance;
-                row.GetComponentInChildren<UnityEngine.UI.Text>().text = procent < 3 ? Math.Round(procent, 2) + "%" : Math.Round(procent, 1) + "%";
+                //percent
+                float percent = (100f / sumDropChance) * r.DropChance;
+                row.GetComponentInChildren<UnityEngine.UI.Text>().text = percent < 3 ? Math.Round(percent, 2) + "%" : Math.Round(percent, 1) + "%";
             }
             else
             {
