@@ -65,17 +65,17 @@ public class InventoryItemDrawable : MonoBehaviour {
         {
             SingletonObject<MainMenuWindowsBase>.Instance.OpenWindow("Customize");
             // Fixed tab indices in the Customize window: 3 camo, 4 horn, 5 flag.
-            ShopCustomizeViewer.Instance.SelectCurrentType(3);
+            ShopCustomizeViewer.Instance.SelectCurrentType((int)ItemTypeEnum.Camo);
         }
         else if (itemType == ItemTypeEnum.Horn)
         {
             SingletonObject<MainMenuWindowsBase>.Instance.OpenWindow("Customize");
-            ShopCustomizeViewer.Instance.SelectCurrentType(4);
+            ShopCustomizeViewer.Instance.SelectCurrentType((int)ItemTypeEnum.Horn);
         }
         else if (itemType == ItemTypeEnum.Flag)
         {
             SingletonObject<MainMenuWindowsBase>.Instance.OpenWindow("Customize");
-            ShopCustomizeViewer.Instance.SelectCurrentType(5);
+            ShopCustomizeViewer.Instance.SelectCurrentType((int)ItemTypeEnum.Flag);
         }
     }
 

@@ -175,7 +175,7 @@ public class ShopShipsViewer : BaseShopViewer
 	{
 		// Switching to "all" (-1) first makes the list include the target ship even when the
 		// active filter hides it.
-		SelectCurrentType(-1);
+		SelectCurrentType((int)ShopShipCategory.all);
 
 		foreach(var drawable in shipDrawables)
 		{
