@@ -80,12 +80,12 @@ public class BaseShopViewer : BaseViewer
     }
 
     /// <summary>
-    /// Reselecting the same item does nothing unless forse is set, for example to refresh after a
+    /// Reselecting the same item does nothing unless force is set, for example to refresh after a
     /// purchase.
     /// </summary>
-    public virtual void Selected(BaseShopItem item, bool forse = false)
+    public virtual void Selected(BaseShopItem item, bool force = false)
     {
-        if (currentItem == item && !forse)
+        if (currentItem == item && !force)
         {
             return;
         }

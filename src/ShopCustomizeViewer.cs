@@ -96,8 +96,8 @@ public class ShopCustomizeViewer : BaseShopViewer
 			// Only the first used item of the current ship is kept as the selection.
 			if (hasCurrentShip && itemForSelect == null)
 			{
-				InventoryInfoItem invi = playerShip.containsItems.Find(x => x.item == shopItem.item);
-				if (invi != null && invi.isUsed)
+				InventoryInfoItem itemInfo = playerShip.containsItems.Find(x => x.item == shopItem.item);
+				if (itemInfo != null && itemInfo.isUsed)
 				{
 					itemForSelect = shopItem;
 				}
@@ -138,10 +138,10 @@ public class ShopCustomizeViewer : BaseShopViewer
 		descriptionText.text = I2.Loc.ScriptLocalization.Get("items/" + currentType + "_desc");
 	}
 
-	public override void Selected(BaseShopItem item, bool forse = false)
+	public override void Selected(BaseShopItem item, bool force = false)
 	{
 		bool signal = (currentType == ItemTypeEnum.Signal);
-		base.Selected(item, forse);
+		base.Selected(item, force);
 		currentItem = item;
 
 		foreach (BaseItemDrawable drawable in drawables)
@@ -185,8 +185,8 @@ public class ShopCustomizeViewer : BaseShopViewer
 		statsPanel.SwitchActive((currentType == ItemTypeEnum.Flag || currentType == ItemTypeEnum.Signal) && !currentItem.isDefault && (currentItem.item as FlagInventoryItem).values.Length > 0);
 		if (statsPanel.activeInHierarchy)
 		{
-			FlagInventoryItem f = currentItem.item as FlagInventoryItem;
-			characteristicViewer.CreateAutoCounters(SingletonObject<InventoryManager>.Instance.GetPlayerCurrentShipInfoItem(), f.values);
+			FlagInventoryItem flag = currentItem.item as FlagInventoryItem;
+			characteristicViewer.CreateAutoCounters(SingletonObject<InventoryManager>.Instance.GetPlayerCurrentShipInfoItem(), flag.values);
 		}
 
 		if (currentType == ItemTypeEnum.Horn)
@@ -252,7 +252,7 @@ public class ShopCustomizeViewer : BaseShopViewer
 	protected override void CompleteBuy(CurrencyCost cost)
 	{
 		InventoryInfoItem playerShip = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(SingletonObject<InventoryManager>.Instance.GetCurrentShip());
-		InventoryInfoItem non = SingletonObject<InventoryManager>.Instance.AddItemToShip(SingletonObject<InventoryManager>.Instance.GetCurrentShip(), currentItem.item);
+		InventoryInfoItem boughtItem = SingletonObject<InventoryManager>.Instance.AddItemToShip(SingletonObject<InventoryManager>.Instance.GetCurrentShip(), currentItem.item);
 
 		// Other types keep a single used item per ship, so the previous one is cleared before the
 		// new one is marked used.
@@ -266,7 +266,7 @@ public class ShopCustomizeViewer : BaseShopViewer
 				}
 			}
 		}
-		non.isUsed = true;
+		boughtItem.isUsed = true;
 
 		UpdatePrice(currentItem);
 		base.CompleteBuy(cost);
@@ -292,10 +292,10 @@ public class ShopCustomizeViewer : BaseShopViewer
 	{
 		if (currentType == ItemTypeEnum.Horn)
 		{
-			HornInventoryItem temp = currentItem.item as HornInventoryItem;
-			if (temp)
+			HornInventoryItem horn = currentItem.item as HornInventoryItem;
+			if (horn)
 			{
-				SingletonObject<SoundManager>.Instance.PlayOneSourceSound(temp.sound);
+				SingletonObject<SoundManager>.Instance.PlayOneSourceSound(horn.sound);
 			}
 		}
 	}

@@ -171,7 +171,7 @@ public class ShopShipsViewer : BaseShopViewer
 	/// <summary>
 	/// Select ship by item
 	/// </summary>
-	public void Select(InventoryItem iitem)
+	public void Select(InventoryItem item)
 	{
 		// Switching to "all" (-1) first makes the list include the target ship even when the
 		// active filter hides it.
@@ -179,7 +179,7 @@ public class ShopShipsViewer : BaseShopViewer
 
 		foreach(var drawable in shipDrawables)
 		{
-			if(drawable.ShopItem.item == iitem)
+			if(drawable.ShopItem.item == item)
 			{
 				drawable.SelectButton();
 				Debug.Log("select");
@@ -188,7 +188,7 @@ public class ShopShipsViewer : BaseShopViewer
 		}
 	}
 
-	public override void Selected(BaseShopItem item, bool forse = false)
+	public override void Selected(BaseShopItem item, bool force = false)
 	{
 		if(item == null)
 			return;
@@ -216,7 +216,7 @@ public class ShopShipsViewer : BaseShopViewer
 		}
 
 		// update prices
-		base.Selected(item, forse);
+		base.Selected(item, force);
 		if(descriptionPanel)
 		{
 			bool isLocalized = ScriptLocalization.IsLocalized(string.Format("items/{0}_desc", item.item.name));
@@ -241,7 +241,7 @@ public class ShopShipsViewer : BaseShopViewer
 		// set weapon info titles
 		for(int i = 0; i < 3; i++)
 		{
-			var availableWeapons = SingletonObject<ShopManager>.Instance.GetAvailableWeapons((InventoryItem)(this.currentItem.item), (SlotTypes)i);
+			var availableWeapons = SingletonObject<ShopManager>.Instance.GetAvailableWeapons(this.currentItem.item, (SlotTypes)i);
 
 			if(!availableWeapons.Any())
 				continue;
@@ -305,12 +305,12 @@ public class ShopShipsViewer : BaseShopViewer
 
 		InventoryInfoItem shipInfoItem = SingletonObject<InventoryManager>.Instance.AddPlayerItem(currentItem.item, 1, 1, false, true);
 
-		foreach(var ddi in ((currentItem as ShipShopItem).GetDefaultItems()))
+		foreach(var defaultItem in ((currentItem as ShipShopItem).GetDefaultItems()))
 		{
-			InventoryInfoItem infoItem = SingletonObject<InventoryManager>.Instance.AddItemToShip(shipInfoItem.item, ddi.item, 1, 1);
+			InventoryInfoItem infoItem = SingletonObject<InventoryManager>.Instance.AddItemToShip(shipInfoItem.item, defaultItem.item, 1, 1);
 			infoItem.isUsed = true;
-			if(ddi.item is Weapon)
-				infoItem.Slot = ddi.slot;
+			if(defaultItem.item is Weapon)
+				infoItem.Slot = defaultItem.slot;
 		}
 
 		var drawable = shipDrawables.FirstOrDefault(s => s.ShopItem.item.id == currentItem.item.id);

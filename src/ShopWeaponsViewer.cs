@@ -189,18 +189,18 @@ public class ShopWeaponsViewer : BaseShopViewer
 		InventoryInfoItem shipInfo = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(SingletonObject<InventoryManager>.Instance.GetCurrentShip());
 
 		// buy item: add to player
-		InventoryInfoItem sameTypeWeapon = SingletonObject<InventoryManager>.Instance.AddItemToShip(SingletonObject<InventoryManager>.Instance.GetCurrentShip(), currentItem.item, 1, 1);
+		InventoryInfoItem boughtWeapon = SingletonObject<InventoryManager>.Instance.AddItemToShip(SingletonObject<InventoryManager>.Instance.GetCurrentShip(), currentItem.item, 1, 1);
 
 		// remove from  exist item same type
-		foreach(InventoryInfoItem pi in shipInfo.containsItems)
+		foreach(InventoryInfoItem weapon in shipInfo.containsItems)
 		{
-			if(pi.isUsed && pi.item.itemType == ItemTypeEnum.Weapon && pi.Slot == ShopWeaponsViewer.Instance.currentType)
-				pi.isUsed = false;
+			if(weapon.isUsed && weapon.item.itemType == ItemTypeEnum.Weapon && weapon.Slot == ShopWeaponsViewer.Instance.currentType)
+				weapon.isUsed = false;
 		}
 
 		// select current weapon
-		sameTypeWeapon.isUsed = true;
-		sameTypeWeapon.Slot = ShopWeaponsViewer.Instance.currentType;
+		boughtWeapon.isUsed = true;
+		boughtWeapon.Slot = ShopWeaponsViewer.Instance.currentType;
 
 		// update prices
 		UpdatePrice(currentItem);
@@ -296,12 +296,12 @@ public class ShopWeaponsViewer : BaseShopViewer
 		var currentShip = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
 		for(int i = 0; i < slotsHeaders.Length; i++)
 		{
-			var availabeWeapons = SingletonObject<ShopManager>.Instance.GetAvailableWeapons(currentShip, (SlotTypes)i);
+			var availableWeapons = SingletonObject<ShopManager>.Instance.GetAvailableWeapons(currentShip, (SlotTypes)i);
 			if(slotsHeaders[i] != null)
 			{
 				// Each slot header requires at least one available weapon for that slot type, or
 				// First() throws.
-				var weapon = availabeWeapons.First().item as Weapon;
+				var weapon = availableWeapons.First().item as Weapon;
 				slotsHeaders[i].text = weapon.GetCategoryLocalizedString().ToUpper();
 			}
 		}
