@@ -210,13 +210,13 @@ public class InventoryManager : SingletonObject<InventoryManager>, ISerializable
                             // The ship is matched by reference in AddItemToShip, so this uses the
                             // same item object that AddPlayerItem just stored. Each call also
                             // saves.
-                            var forship = AddItemToShip(ship.item, itemInShip.item, 1);
+                            var fittedItem = AddItemToShip(ship.item, itemInShip.item, 1);
                             // Default items start fitted, so GetUseEquipmentFromItem returns them
                             // without having to pick one.
-                            forship.isUsed = true;
+                            fittedItem.isUsed = true;
                             if (itemInShip.item is Weapon)
                             {
-                                forship.Slot = itemInShip.slot;
+                                fittedItem.Slot = itemInShip.slot;
                             }
                         }
                     }
@@ -246,7 +246,7 @@ public class InventoryManager : SingletonObject<InventoryManager>, ISerializable
         CloudSaveManager.CreateNewSave();
     }
 
-    public virtual InventoryInfoItem AddPlayerItem(InventoryItem item, int count, int maxCount = 1, bool ovverideMaxCount = false, bool save = true)
+    public virtual InventoryInfoItem AddPlayerItem(InventoryItem item, int count, int maxCount = 1, bool overrideMaxCount = false, bool save = true)
     {
         InventoryInfoItem result = null;
         if (item == null)
@@ -258,10 +258,10 @@ public class InventoryManager : SingletonObject<InventoryManager>, ISerializable
         if (playerInfoItem != null)
         {
             result = playerInfoItem;
-            // The cap is the stored entry's own maxCount unless ovverideMaxCount is set. Removing
+            // The cap is the stored entry's own maxCount unless overrideMaxCount is set. Removing
             // more than is owned stops at 0, for example 3 + (-5) gives 0, and the entry stays in
             // the list.
-            playerInfoItem.count = Mathf.Clamp(playerInfoItem.count + count, 0, ovverideMaxCount ? maxCount : playerInfoItem.maxCount);
+            playerInfoItem.count = Mathf.Clamp(playerInfoItem.count + count, 0, overrideMaxCount ? maxCount : playerInfoItem.maxCount);
         }
         else if (count > 0)
         {
@@ -286,7 +286,7 @@ public class InventoryManager : SingletonObject<InventoryManager>, ISerializable
             Debug.LogError("Error: ItemInfo == null. Return");
             return null;
         }
-        // ovverideMaxCount is always false here, so maxCount only applies when a new entry is
+        // overrideMaxCount is always false here, so maxCount only applies when a new entry is
         // created.
         return AddPlayerItem(itemInfo.item, count, maxCount, false, save);
     }
@@ -326,14 +326,14 @@ public class InventoryManager : SingletonObject<InventoryManager>, ISerializable
     {
         if (item != null && item.containsItems != null)
         {
-            var upg = item.containsItems.Where(i => i.item.itemType == ItemTypeEnum.Upgrade);
+            var upgrades = item.containsItems.Where(i => i.item.itemType == ItemTypeEnum.Upgrade);
 
-            if (upg == null)
+            if (upgrades == null)
             {
                 return null;
             }
 
-            return upg.FirstOrDefault(u => u.item.id == upgrade.id);
+            return upgrades.FirstOrDefault(u => u.item.id == upgrade.id);
         }
         return null;
     }
