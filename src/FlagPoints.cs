@@ -53,9 +53,9 @@ public class FlagPoints : MonoBehaviour
         {
             if (cur.tag == "FlagMountPoint")
             {
-                var go = new Point();
-                go.go = cur.gameObject;
-                flagFilledPoints.Add(go);
+                var point = new Point();
+                point.go = cur.gameObject;
+                flagFilledPoints.Add(point);
 
                 MeshRenderer renderer = cur.GetComponent<MeshRenderer>();
                 // The mount point's own marker mesh is hidden; only spawned flags stay visible.
@@ -68,9 +68,9 @@ public class FlagPoints : MonoBehaviour
         {
             if (cur.tag == "SignalMountPoint")
             {
-                var go = new Point();
-                go.go = cur.gameObject;
-                signalFilledPoints.Add(go);
+                var point = new Point();
+                point.go = cur.gameObject;
+                signalFilledPoints.Add(point);
 
                 MeshRenderer renderer = cur.GetComponent<MeshRenderer>();
                 if (renderer != null)
