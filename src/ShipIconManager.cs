@@ -126,8 +126,8 @@ public class ShipIconManager : MonoBehaviour {
     string TimeFormater(float timer)
     {
         // For example, 125.7 gives 2 minutes and 5 seconds, shown as "2:05".
-        int minuts = Mathf.FloorToInt(timer / 60F);
-        int seconds = Mathf.FloorToInt(timer - minuts * 60);
-        return string.Format("{0:0}:{1:00}", minuts, seconds);
+        int minutes = Mathf.FloorToInt(timer / 60F);
+        int seconds = Mathf.FloorToInt(timer - minutes * 60);
+        return string.Format("{0:0}:{1:00}", minutes, seconds);
     }
 }

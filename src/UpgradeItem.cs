@@ -42,9 +42,9 @@ public class UpgradeItem : InventoryItem
         if (overrideValuesByType == null || overrideValuesByType.Length == 0)
             return GetValue(type, count);
 
-        UpgradeInfoSpec overriteValues = overrideValuesByType.FirstOrDefault(x => x.shipType == shipType);
-        if (overriteValues != null)
-            return GetValue(overriteValues.values, type, count);
+        UpgradeInfoSpec overrideValues = overrideValuesByType.FirstOrDefault(x => x.shipType == shipType);
+        if (overrideValues != null)
+            return GetValue(overrideValues.values, type, count);
 
         return GetValue(type, count);
     }
