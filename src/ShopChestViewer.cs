@@ -188,7 +188,7 @@ public class ShopChestViewer : MonoBehaviour
     public class FloatTable
     {
         public const int SMALL_HEIGHT = 120, BIG_HEIGHT = 152;
-        public const int SMALL_WIGHT = 240, BIG_WIGHT = 460;
+        public const int SMALL_WIDTH = 240, BIG_WIDTH = 460;
 
         Vector3 SmallIconPosition;
         public FloatTable()
@@ -197,10 +197,10 @@ public class ShopChestViewer : MonoBehaviour
         }
         Vector3 StartPosition = new Vector3(10, -10, 0);
         Vector3 NewRowPosition;
-        float DopWidth = 0;
+        float FilledWidth = 0;
 
         /// <summary>
-        /// Small cells pack two per line, the second offset by SMALL_WIGHT; a big cell always
+        /// Small cells pack two per line, the second offset by SMALL_WIDTH; a big cell always
         /// starts a new line and takes a full BIG_HEIGHT line. From the start (10,-10): small,
         /// small, big give (10,-10), (250,-10), (10,-130), and the next line starts at y = -282.
         /// </summary>
@@ -212,24 +212,24 @@ public class ShopChestViewer : MonoBehaviour
             //is big or not and next position to draw
             if (!isBig)
             {
-                if (DopWidth == 0)
+                if (FilledWidth == 0)
                 {
                     result = NewRowPosition;
-                    DopWidth += SMALL_WIGHT;
+                    FilledWidth += SMALL_WIDTH;
                 }
                 else
                 {
-                    result = NewRowPosition + new Vector3(DopWidth, 0, 0);
-                    DopWidth = 0;
+                    result = NewRowPosition + new Vector3(FilledWidth, 0, 0);
+                    FilledWidth = 0;
                     NewRowPosition -= new Vector3(0, SMALL_HEIGHT, 0);
                 }
             }
             else
             {
                 // A pending lone small cell closes its line before a big cell is placed.
-                if (DopWidth > 0)
+                if (FilledWidth > 0)
                 {
-                    DopWidth = 0;
+                    FilledWidth = 0;
                     NewRowPosition -= new Vector3(0, SMALL_HEIGHT, 0);
                 }
                 result = NewRowPosition;
@@ -246,7 +246,7 @@ public class ShopChestViewer : MonoBehaviour
         {
             // Counts a half-filled small line, then returns the positive height including the
             // starting 10 offset. Calling it twice with a pending small cell would subtract twice.
-            if (DopWidth != 0)
+            if (FilledWidth != 0)
                 NewRowPosition -= new Vector3(0, SMALL_HEIGHT, 0);
 
             return -NewRowPosition.y;
