@@ -456,10 +456,10 @@ public class InventoryInfoItem: ISerializableObjectJson
 		{
 				if (this.item is ShipInventoryItem)
 				{
-						ShipInventoryItem it = this.item as ShipInventoryItem;
+						ShipInventoryItem ship = this.item as ShipInventoryItem;
 						// Every upgrade child counts toward the total, whatever its slot.
 						int res = containsItems.Where(x => x.item.itemType == ItemTypeEnum.Upgrade).Sum(x => (int)x.count);
-						return res / ((float)(it.subsystemMaxLevel + 1) * 4);
+						return res / ((float)(ship.subsystemMaxLevel + 1) * 4);
 				}
 
 				return 0;
@@ -503,12 +503,12 @@ public class InventoryInfoItem: ISerializableObjectJson
 		{
 				if (this.item is ShipInventoryItem)
 				{
-						ShipInventoryItem it = this.item as ShipInventoryItem;
-						float _res = 0;
-						_res += 0.34f * GetOneWeaponElite(SlotTypes.first) / it.subsystemMaxLevel;
-						_res += 0.33f * GetOneWeaponElite(SlotTypes.second) / it.subsystemMaxLevel;
-						_res += 0.33f * GetOneWeaponElite(SlotTypes.third) / it.subsystemMaxLevel;
-						return _res;
+						ShipInventoryItem ship = this.item as ShipInventoryItem;
+						float result = 0;
+						result += 0.34f * GetOneWeaponElite(SlotTypes.first) / ship.subsystemMaxLevel;
+						result += 0.33f * GetOneWeaponElite(SlotTypes.second) / ship.subsystemMaxLevel;
+						result += 0.33f * GetOneWeaponElite(SlotTypes.third) / ship.subsystemMaxLevel;
+						return result;
 
 				}
 				return 0;
