@@ -139,7 +139,7 @@ public class HangarTutorialViewer : MonoBehaviour
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage++;
             SingletonObject<MainMenuWindowsBase>.Instance.GoMain();
             SetButtonState(CategoryShipProfile, true);
-            ShowMessegeText(5);
+            ShowMessageText(5);
             setMaskActive(MaskGO,true);
             TutorialAutoArrow.Instance.ShowArrow(CategoryShipProfile.transform, 0.3f);
             return true;
@@ -149,7 +149,7 @@ public class HangarTutorialViewer : MonoBehaviour
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.WeaponNeedUpgrade;
             SingletonObject<MainMenuWindowsBase>.Instance.GoMain();
             SetButtonState(CategoryArtillery, true);
-            ShowMessegeText(7);
+            ShowMessageText(7);
             setMaskActive(Mask2GO, true);
             TutorialAutoArrow.Instance.ShowArrow(CategoryArtillery.transform, 0.3f);
             return true;
@@ -159,7 +159,7 @@ public class HangarTutorialViewer : MonoBehaviour
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.WaitingClickToCamo;
             SingletonObject<MainMenuWindowsBase>.Instance.GoMain();
             SetButtonState(CategoryCamo, true);
-            ShowMessegeText(9);
+            ShowMessageText(9);
             setMaskActive(MaskCamoGO, true);
             TutorialAutoArrow.Instance.ShowArrow(CategoryCamo.transform, 0.3f);
             return true;
@@ -171,7 +171,7 @@ public class HangarTutorialViewer : MonoBehaviour
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.OpenNewShip;
             SingletonObject<MainMenuWindowsBase>.Instance.GoMain();
             SetButtonState(CategoryFleet, true);
-            ShowMessegeText(24);
+            ShowMessageText(24);
             setMaskActive(MaskForFleet, true);
             TutorialAutoArrow.Instance.ShowArrow(CategoryFleet.transform, 0.3f);
             return true;
@@ -182,10 +182,10 @@ public class HangarTutorialViewer : MonoBehaviour
     }
     #endregion
 
-    public void ShowTutorialPanel(int MessageNumber,Vector2 NewPosition)
+    public void ShowTutorialPanel(int messageNumber,Vector2 newPosition)
     {
         // Guards only the upper bound. A negative index still throws.
-        if (MessageNumber >= MessagesKeyList.Length)
+        if (messageNumber >= MessagesKeyList.Length)
         {
             Debug.LogWarning("Not exist message number!");
             return;
@@ -194,11 +194,11 @@ public class HangarTutorialViewer : MonoBehaviour
         TutorialPanel.transform.SetAsLastSibling();
         // Vector2.zero means "keep the current position", so the panel can never be placed at the
         // exact origin.
-        if (NewPosition != Vector2.zero)
+        if (newPosition != Vector2.zero)
         {
-            TutorialPanel.transform.position = NewPosition;
+            TutorialPanel.transform.position = newPosition;
         }
-        MessageText.text = ScriptLocalization.Get(MessagesKeyList[MessageNumber]);
+        MessageText.text = ScriptLocalization.Get(MessagesKeyList[messageNumber]);
     }
     public void CloseMessage()
     {
@@ -239,7 +239,7 @@ public class HangarTutorialViewer : MonoBehaviour
         {
             MaskGO.SetActive(false);
             BlockPanel.SetActive(true);
-            ShowMessegeText(6);
+            ShowMessageText(6);
             SetBlock(true);
             TutorialAutoArrow.Instance.HideArrow();
             ShipInventoryItem currentship = SingletonObject<InventoryManager>.Instance.GetCurrentShip();
@@ -289,7 +289,7 @@ public class HangarTutorialViewer : MonoBehaviour
         if (SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage == PlayerInfo.TutorialStage.WaitingClickToCamo)
         {
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.ClickedToCamo;
-            ShowMessegeText(10);
+            ShowMessageText(10);
             setMaskActive(MaskCamoGO, false);
             TutorialAutoArrow.Instance.HideArrow();
         }
@@ -304,18 +304,18 @@ public class HangarTutorialViewer : MonoBehaviour
     /// Index must be within MessagesKeyList. Unlike ShowTutorialPanel, there is no bounds check
     /// here.
     /// </summary>
-    private void ShowMessegeText(int messegaNumber)
+    private void ShowMessageText(int messageNumber)
     {
-        string messege = ScriptLocalization.Get(MessagesKeyList[messegaNumber]);
+        string message = ScriptLocalization.Get(MessagesKeyList[messageNumber]);
         MissionBriefingPanel.SetActive(true);
-        textTypeEffect.StartEffect(messege);
+        textTypeEffect.StartEffect(message);
     }
 
-    private void ShowSmallMessegeText(int messegaNumber)
+    private void ShowSmallMessageText(int messageNumber)
     {
-        string messege = ScriptLocalization.Get(MessagesKeyList[messegaNumber]);
+        string message = ScriptLocalization.Get(MessagesKeyList[messageNumber]);
         MissionBriefingPanelSmall.SetActive(true);
-        textTypeEffectForSmall.StartEffect(messege);
+        textTypeEffectForSmall.StartEffect(message);
     }
 
     public void ClickToUpgrade()
@@ -354,7 +354,7 @@ public class HangarTutorialViewer : MonoBehaviour
 
     public void ShowMessageAboutNewShip()
     {
-        ShowMessegeText(25);
+        ShowMessageText(25);
         setMaskActive(MaskForNewShip, true);
         SetBlock(true);
         TutorialAutoArrow.Instance.ShowArrow(this.NewShipButton.transform, 0.3f);
@@ -373,7 +373,7 @@ public class HangarTutorialViewer : MonoBehaviour
         }
     }
 
-    private void ArtilleryWindowOpen(int MessageNumber)
+    private void ArtilleryWindowOpen(int messageNumber)
     {
         // Every entry grants 1000 soft currency. Reaching this again before the stage advances
         // grants it again.
@@ -381,11 +381,11 @@ public class HangarTutorialViewer : MonoBehaviour
         SingletonObject<CurrencyManager>.Instance.AddCurrency(new CurrencyCost(CurrencyType.Soft, 1000), 1, true);
         // Message 8 is the guided path and points the arrow at the upgrade button. Message 11
         // points it at the buy soft button instead.
-        if (MessageNumber == 8)
+        if (messageNumber == 8)
         {
             TutorialAutoArrow.Instance.ShowArrow(WeaponUpgradeButton.transform, 0.3f);
         }
-        if (MessageNumber == 11)
+        if (messageNumber == 11)
         {
             TutorialAutoArrow.Instance.ShowArrow(BuySoftButton.transform, 0.3f);
         }
@@ -395,7 +395,7 @@ public class HangarTutorialViewer : MonoBehaviour
         // this button.
         ArtilleryCloseButton.interactable = false;
         Mask2GO.SetActive(false);
-        ShowMessegeText(MessageNumber);
+        ShowMessageText(messageNumber);
     }
 
     public void BuyAbility()
@@ -429,7 +429,7 @@ public class HangarTutorialViewer : MonoBehaviour
         if (SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage == PlayerInfo.TutorialStage.OpenNewShip)
         {
             SingletonObject<PlayerInfo>.Instance.CurrentTutorialStage = PlayerInfo.TutorialStage.WaitingForBuyNewShip;
-            ShowMessegeText(26);
+            ShowMessageText(26);
             setMaskActive(MaskForNewShip, false);
             setMaskActive(MaskForFleet, false);
             setMaskActive(MaskForNext, true);
@@ -441,7 +441,7 @@ public class HangarTutorialViewer : MonoBehaviour
 
     public void Next()
     {
-        ShowMessegeText(27);
+        ShowMessageText(27);
 
         setMaskActive(MaskForNext, false);
     }
@@ -463,7 +463,7 @@ public class HangarTutorialViewer : MonoBehaviour
     /// </summary>
     public void NextMessage()
     {
-        ShowMessegeText(27+MessageNumber);
+        ShowMessageText(27+MessageNumber);
 
         if(MessageNumber>2)
         {
@@ -510,7 +510,7 @@ public class HangarTutorialViewer : MonoBehaviour
             TutorialAutoArrow.Instance.ShowArrow(BattleButton.transform, 0);
             TutorialAutoArrow.Instance.TutorialArrowGO.transform.rotation = Quaternion.Euler(0,0,-240);
             TutorialAutoArrow.Instance.TutorialArrowGO.transform.position += Vector3.right * 80;
-            ShowSmallMessegeText(31);
+            ShowSmallMessageText(31);
             // Cleared so the arrow appears only once per finished step, not on every later window
             // close.
             EndTutorStep = false;
