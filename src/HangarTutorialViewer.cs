@@ -250,7 +250,7 @@ public class HangarTutorialViewer : MonoBehaviour
             int count = infoItem == null ? 0 : (int) infoItem.count;
             CurrencyCost  SoftCost =
                 SingletonObject<ShopManager>.Instance.GetSubsystemCurrencyCost(upItem.id, CurrencyType.Soft,
-                    (int) count, currentship);
+                    count, currentship);
             int expcost =
                 SingletonObject<ShopManager>.Instance.GetSubsystemExpCost(
                     SingletonObject<InventoryManager>.Instance.GetTechUpgradesInCurrentShip(), currentship);

@@ -70,7 +70,7 @@ public class LogManager : SingletonObject<LogManager>
 		LogIcon icon = GetTypeDesc(type);
 		if (icon.onlyAudio == false)
 		{
-			var messageGO = Instantiate(logMessagePrefab.gameObject, Vector3.zero, Quaternion.identity, rectObject) as GameObject;
+			var messageGO = Instantiate(logMessagePrefab.gameObject, Vector3.zero, Quaternion.identity, rectObject);
 			messageGO.SwitchActive(true);
 			messageGO.transform.localScale = new Vector3 (1, 1, 1);
 

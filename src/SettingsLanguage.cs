@@ -14,7 +14,7 @@ public class SettingsLanguage : MonoBehaviour
 	{
 		foreach (string language in LocalizationManager.GetAllLanguages())
 		{
-			GameObject item = Instantiate(LanguageItem.gameObject, ScrollContent.transform.position, ScrollContent.transform.rotation) as GameObject;
+			GameObject item = Instantiate(LanguageItem.gameObject, ScrollContent.transform.position, ScrollContent.transform.rotation);
 			// Passing false keeps the clone's local layout values under the scroll content.
 			item.transform.SetParent(ScrollContent.transform, false);
 			item.gameObject.SetActive(true);
