@@ -18,75 +18,75 @@ public class SettingsLanguage : MonoBehaviour
 			// Passing false keeps the clone's local layout values under the scroll content.
 			item.transform.SetParent(ScrollContent.transform, false);
 			item.gameObject.SetActive(true);
-			SettingsLanguageDrawable side = item.GetComponent<SettingsLanguageDrawable>();
+			SettingsLanguageDrawable drawable = item.GetComponent<SettingsLanguageDrawable>();
 			
-			if(side != null) 
+			if(drawable != null) 
 			{
-				side.gameObject.SetActive(true);
+				drawable.gameObject.SetActive(true);
 				// Only the current language starts highlighted.
-				side.highlight.sprite = ((language == LocalizationManager.CurrentLanguage) ? side.selectedSprite : side.noSelectedSprite);
+				drawable.highlight.sprite = ((language == LocalizationManager.CurrentLanguage) ? drawable.selectedSprite : drawable.noSelectedSprite);
 
 				// systemName keeps the manager's language name, while name.text shows the
 				// language's own name.
-				side.systemName = language;
+				drawable.systemName = language;
 
 				Debug.Log ("Added " + language);
 				
 				switch (language)
 				{
 				case "English":
-					side.name.text = "English";
+					drawable.name.text = "English";
 					break;
 				case "Russian":
-					side.name.text = "Русский";
+					drawable.name.text = "Русский";
 					break;
 				case "French":
-					side.name.text = "Français";
+					drawable.name.text = "Français";
 					break;
 				case "German":
-					side.name.text = "Deutsch";
+					drawable.name.text = "Deutsch";
 					break;
 				case "Italian":
-					side.name.text = "Italiano";
+					drawable.name.text = "Italiano";
 					break;
 				case "Japanese":
-					side.name.text = "日本語";
+					drawable.name.text = "日本語";
 					break;
 				case "Korean":
-					side.name.text = "한국어";
+					drawable.name.text = "한국어";
 					break;
 				case "Polish":
-					side.name.text = "Polski";
+					drawable.name.text = "Polski";
 					break;
 				case "Spanish":
-					side.name.text = "Español";
+					drawable.name.text = "Español";
 					break;
 				case "Turkish":
-					side.name.text = "Türkçe";
+					drawable.name.text = "Türkçe";
 					break;
 				case "Thai":
-					side.name.text = "ภาษาไทย";
+					drawable.name.text = "ภาษาไทย";
 					break;
 				case "Portuguese":
-					side.name.text = "Português";
+					drawable.name.text = "Português";
 					break;
 				// Both Portuguese and Portugal display the same label.
 				case "Portugal":
-					side.name.text = "Português";
+					drawable.name.text = "Português";
 					break;
 				case "Czech":
-					side.name.text = "Čeština";
+					drawable.name.text = "Čeština";
 					break;
 				case "Chinese":
-					side.name.text = "中文";
+					drawable.name.text = "中文";
 					break;
 				case "Arabic":
-					side.name.text = "اللغة العربية";
+					drawable.name.text = "اللغة العربية";
 					break;
 
 				// Languages not listed here show their system name.
 				default:
-					side.name.text = language;
+					drawable.name.text = language;
 					break;
 				}
 

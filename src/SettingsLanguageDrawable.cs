@@ -16,9 +16,9 @@ public class SettingsLanguageDrawable : MonoBehaviour
 	{
 		// Clears the highlight on every sibling entry, this one included, before marking the new
 		// choice.
-		foreach (SettingsLanguageDrawable i in transform.parent.GetComponentsInChildren<SettingsLanguageDrawable>())
+		foreach (SettingsLanguageDrawable entry in transform.parent.GetComponentsInChildren<SettingsLanguageDrawable>())
 		{
-			i.highlight.sprite = noSelectedSprite;
+			entry.highlight.sprite = noSelectedSprite;
 		}
 
 		if (LocalizationManager.HasLanguage(systemName, true, true))
