@@ -15,14 +15,14 @@ public class Tooltip : SingletonObject<Tooltip>
 	public AudioClip sound;
     
 	private CanvasGroup canvasGroup;
-	private ContentSizeFitter csf;
+	private ContentSizeFitter sizeFitter;
 
 	protected override void Awake()
 	{
 		base.Awake();
 		canvasGroup = GetComponent<CanvasGroup>();
 		gameObject.SwitchActive(false);
-		csf = lable.transform.GetComponent<ContentSizeFitter>();
+		sizeFitter = lable.transform.GetComponent<ContentSizeFitter>();
 	}
 
 	public void OnDisable ()
@@ -110,9 +110,9 @@ public class Tooltip : SingletonObject<Tooltip>
 
 		// Toggling the size fitter across frames makes it measure the new text again.
 		yield return new WaitForEndOfFrame();
-		csf.enabled = false;
+		sizeFitter.enabled = false;
 		yield return new WaitForEndOfFrame();
-		csf.enabled = true;
+		sizeFitter.enabled = true;
 
 		while (canvasGroup.alpha < 1)
 		{

@@ -32,7 +32,7 @@ public class TooltipStarter : MonoBehaviour, IPointerClickHandler {
         SingletonObject<Tooltip>.Instance.Show (delay, text, transform, align, isLocalized);
 	}
 
-	public void OnPointerClick(PointerEventData evd)
+	public void OnPointerClick(PointerEventData eventData)
 	{
 		if (ShowOnClick)
 			Show();
