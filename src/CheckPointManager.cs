@@ -110,7 +110,7 @@ public class CheckPointManager : Photon.MonoBehaviour
 	    }
 
 	    // The room setting "P2" overrides the win score; without it the limit is MAX_VALUE.
-	    max_value = PhotonNetwork.room.CustomProperties.GetValue<int>("P2",MAX_VALUE); // CheckPointManager MAX point
+	    max_value = PhotonNetwork.room.CustomProperties.GetValue<int>(RoomProperty.WinScoreLimit,MAX_VALUE); // CheckPointManager MAX point
 	    PointList = new List<CheckPoint>();
 		PointFlagsList = new List<UICheckPoint>();
 	}

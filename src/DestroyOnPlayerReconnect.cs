@@ -8,7 +8,7 @@ public class DestroyOnPlayerReconnect : Photon.MonoBehaviour
     public void OnPhotonPlayerConnected(PhotonPlayer connectedPlayer)
     {
         string connectedPlayerNickname = connectedPlayer.NickName;
-        string connectedPlayerDeviceId = connectedPlayer.GetPropertyDef("player.id", string.Empty) as string;
+        string connectedPlayerDeviceId = connectedPlayer.GetPropertyDef(PlayerProperty.PlayerId, string.Empty) as string;
 
         // Both the device id and nickname must match; a missing device id is compared as an empty
         // string.

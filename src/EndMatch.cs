@@ -189,18 +189,18 @@ public class EndMatch : MonoBehaviour
 		// player needs an "ELo" property.
 		foreach (var player in PhotonNetwork.playerList) 
 		{
-			if(player.CustomProperties.ContainsKey("Team"))
+			if(player.CustomProperties.ContainsKey(PlayerProperty.Team))
 			{
-				if ((TeamEnum)player.CustomProperties["Team"] == TeamEnum.Blue  )
+				if ((TeamEnum)player.CustomProperties[PlayerProperty.Team] == TeamEnum.Blue  )
 				{
 					BlueTeamCount++;
-					BlueTeamElo += (int)player.CustomProperties["ELo"];
+					BlueTeamElo += (int)player.CustomProperties[PlayerProperty.Elo];
 				}
 						
 				else
 				{
 					RedTeamCount++;
-					RedTeamElo += (int)player.CustomProperties["ELo"];
+					RedTeamElo += (int)player.CustomProperties[PlayerProperty.Elo];
 				}
 						
 			}

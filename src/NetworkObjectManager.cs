@@ -52,7 +52,7 @@ public class NetworkObjectManager : MonoBehaviour
         var r = (TeamEnum)(Random.value > 0.5f ? 0 : 1);
         foreach (var player in PhotonNetwork.playerList)
         {
-            player.SetProperty("Team", (int)r);
+            player.SetProperty(PlayerProperty.Team, (int)r);
         }
     }
 
@@ -62,13 +62,13 @@ public class NetworkObjectManager : MonoBehaviour
         var playerList = new List<PhotonPlayer>(PhotonNetwork.playerList);
         foreach (var player in playerList)
         {
-            if (!player.CustomProperties.ContainsKey("ELo"))
+            if (!player.CustomProperties.ContainsKey(PlayerProperty.Elo))
             {
-                player.SetProperty("ELo", 1500);
+                player.SetProperty(PlayerProperty.Elo, 1500);
 				Debug.Log("<color=red>SET ELO FORSE FOR " + player.NickName + "</color>");
 			}
         }
-        playerList.Sort((PhotonPlayer p1, PhotonPlayer p2) => ((int)p1.CustomProperties["ELo"]).CompareTo((int)p2.CustomProperties["ELo"]));
+        playerList.Sort((PhotonPlayer p1, PhotonPlayer p2) => ((int)p1.CustomProperties[PlayerProperty.Elo]).CompareTo((int)p2.CustomProperties[PlayerProperty.Elo]));
 
         int Friend1 = -1;
         TeamEnum Friend1Team = TeamEnum.None;
@@ -83,7 +83,7 @@ public class NetworkObjectManager : MonoBehaviour
 
             if (i == 0 || i == 3 || i == 4)
             {
-                if (player.CustomProperties.ContainsKey("Friend") && (int)player.CustomProperties["Friend"] == 1)
+                if (player.CustomProperties.ContainsKey(PlayerProperty.Friend) && (int)player.CustomProperties[PlayerProperty.Friend] == 1)
                 {
                     if (Friend1 == -1)
                     {
@@ -98,13 +98,13 @@ public class NetworkObjectManager : MonoBehaviour
                         Friend2Team = TeamEnum.Blue;
                     }
                 }
-                player.SetProperty("Team", 0);
+                player.SetProperty(PlayerProperty.Team, 0);
                 i++;
                 continue;
             }
             if (i == 1 || i == 2)
             {
-                if (player.CustomProperties.ContainsKey("Friend") && (int)player.CustomProperties["Friend"] == 1)
+                if (player.CustomProperties.ContainsKey(PlayerProperty.Friend) && (int)player.CustomProperties[PlayerProperty.Friend] == 1)
                 {
                     if (Friend1 == -1)
                     {
@@ -119,7 +119,7 @@ public class NetworkObjectManager : MonoBehaviour
                         Friend2Team = TeamEnum.Red;
                     }
                 }
-                player.SetProperty("Team", 1);
+                player.SetProperty(PlayerProperty.Team, 1);
                 i++;
                 continue;
             }
@@ -127,7 +127,7 @@ public class NetworkObjectManager : MonoBehaviour
 
         if (Friend1Team != TeamEnum.None && Friend2Team != TeamEnum.None && Friend1Team != Friend2Team)
         {
-            playerList[Friend2].SetProperty("Team", Friend1Team);
+            playerList[Friend2].SetProperty(PlayerProperty.Team, Friend1Team);
             Debug.Log("Friend1Team != Friend2Team");
         }
     }

@@ -28,7 +28,7 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
     /// <summary>
     /// Player property keys that affect the scoreboard. A change to any of them triggers a redraw.
     /// </summary>
-    protected string[] followersProperty = { "player.shipinfo", "player.kills", "player.deaths", "player.assists", "player.gg"};
+    protected string[] followersProperty = { PlayerProperty.PlayerShipInfo, PlayerProperty.Kills, PlayerProperty.Deaths, PlayerProperty.Assists, PlayerProperty.GG};
 	private BattleHudTypeEnum PreviewMode;
 
 	/*

@@ -156,9 +156,9 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 		// so calling AddBots twice counts the same players again.
 		foreach(var player in PhotonNetwork.playerList) 
 				{
-					if(player.CustomProperties.ContainsKey("Team"))
+					if(player.CustomProperties.ContainsKey(PlayerProperty.Team))
 					{
-					var team  = (TeamEnum)player.CustomProperties["Team"];
+					var team  = (TeamEnum)player.CustomProperties[PlayerProperty.Team];
 					
 					if (team == TeamEnum.Blue)
 					{
@@ -284,10 +284,10 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 	
 	private TeamEnum GetTeamOnStart()
 	{
-		Debug.Log("has key PlayerProperty.Team = " + PhotonNetwork.player.CustomProperties.ContainsKey("Team"));
-		if(PhotonNetwork.player.CustomProperties.ContainsKey("Team"))
+		Debug.Log("has key PlayerProperty.Team = " + PhotonNetwork.player.CustomProperties.ContainsKey(PlayerProperty.Team));
+		if(PhotonNetwork.player.CustomProperties.ContainsKey(PlayerProperty.Team))
 		{
-			TeamEnum team =  (TeamEnum)PhotonNetwork.player.CustomProperties["Team"];
+			TeamEnum team =  (TeamEnum)PhotonNetwork.player.CustomProperties[PlayerProperty.Team];
 			Debug.Log("GetTeamOnStart team = " + team);
 			return team;
 		}
@@ -306,7 +306,7 @@ public  class RespawnManager : SingletonObject<RespawnManager>
     public void CreateLocalPlayer(TeamEnum team)
     {
         // устанавливаем команду у сетевого игрока
-        PhotonNetwork.player.SetCustomPropertieValue("player.team", (int) team);
+        PhotonNetwork.player.SetCustomPropertieValue(PlayerProperty.PlayerTeam, (int) team);
 
         // создание экземляра на сервере
         object[] data = new object[] {(int)team};
@@ -319,7 +319,7 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 		
 		// "player.loaded" is set only after the network instance exists, so other clients reading
 		// it can rely on the avatar having been created.
-		PhotonNetwork.player.SetCustomPropertieValue("player.loaded", true);
+		PhotonNetwork.player.SetCustomPropertieValue(PlayerProperty.IsLoaded, true);
 
         // имя в окне карты и окне счёта
         go.name = PhotonNetwork.playerName;
@@ -356,8 +356,8 @@ public  class RespawnManager : SingletonObject<RespawnManager>
         string shipJSON = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(SingletonObject<ShipSlotManager>.Instance.CurrentSlot.Item).GetDataInJson();
 		// Ship and buff data are written to the owner's custom properties before the PlayerSpawn
 		// RPC, so clients handling the RPC can read them.
-		SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue("player.shipinfo", shipJSON);
-		SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue("player.buffinfo", BuffsManager.Instance.GetBuffInJson());
+		SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue(PlayerProperty.PlayerShipInfo, shipJSON);
+		SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue(PlayerProperty.PlayerBuffInfo, BuffsManager.Instance.GetBuffInJson());
 		SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.RPC("PlayerSpawn", PhotonTargets.All, shipJSON, position, rotation);
   } 
   
@@ -371,15 +371,15 @@ public  class RespawnManager : SingletonObject<RespawnManager>
   public void TutorialRespawn (BaseNetworkPlayer networkPlayer,  SpawnPoint spawnPoint, int CurrentSlot, bool withBuffs = true)
 		{
 		    string shipJSON = TutorialController.Instance.createPlayerShip(CurrentSlot).GetDataInJson();
-			SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue("player.shipinfo", shipJSON);
+			SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue(PlayerProperty.PlayerShipInfo, shipJSON);
 			if (withBuffs)
 			{
-				SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue("player.buffinfo", BuffsManager.Instance.GetBuffInJson());
+				SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue(PlayerProperty.PlayerBuffInfo, BuffsManager.Instance.GetBuffInJson());
 			}
 			else
 			{
 				// "[]" is an empty JSON array, meaning no buffs.
-				SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue("player.buffinfo", "[]");
+				SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.owner.SetCustomPropertieValue(PlayerProperty.PlayerBuffInfo, "[]");
 			}
 			SingletonObject<NetworkManager>.Instance.LocalPlayer.photonView.RPC("PlayerSpawn", 
 			PhotonTargets.All, shipJSON,
@@ -454,7 +454,7 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 
         // The team is restored before instantiation so that the new avatar and other clients see
         // it immediately.
-        PhotonNetwork.player.SetCustomPropertieValue("player.team", team);
+        PhotonNetwork.player.SetCustomPropertieValue(PlayerProperty.PlayerTeam, team);
 
         // создание экземляра на сервере
         object[] data = new object[] { team };

@@ -18,16 +18,16 @@ public class RoomRowDrawable : MonoBehaviour
 	public virtual void Draw(int number, RoomInfo room)
 	{
 		currentRoom = room;
-		needPassword = room.CustomProperties.GetValue("C3", string.Empty) != string.Empty;
+		needPassword = room.CustomProperties.GetValue(RoomProperty.RoomPasword, string.Empty) != string.Empty;
 
 		ExtensionMethods.UpdateText(numberText,number.ToString());
 		roomNameText.text = room.Name;
-		string gt = string.Format("common/{0}", (GameModeEnum)room.CustomProperties.GetValue("C1", 0));
+		string gt = string.Format("common/{0}", (GameModeEnum)room.CustomProperties.GetValue(RoomProperty.Mode, 0));
 		gameTypeText.text = ScriptLocalization.Get(gt);
-		mapText.text = room.CustomProperties.GetValue("C0", string.Empty);
+		mapText.text = room.CustomProperties.GetValue(RoomProperty.Map, string.Empty);
 		playersText.text = string.Format("{0}/{1}", room.PlayerCount, room.MaxPlayers);
 		ExtensionMethods.SwitchActive(passwordIcon.gameObject, needPassword);
-		customText.text = room.CustomProperties.GetValue("C2", 0).ToString();
+		customText.text = room.CustomProperties.GetValue(RoomProperty.RoomElo, 0).ToString();
 	}
 
 	public virtual void JoinRoom()
@@ -70,7 +70,7 @@ public class RoomRowDrawable : MonoBehaviour
 	
 	protected bool CheckRoomPassword(string code, out string error)
 	{
-		if (code == currentRoom.CustomProperties.GetValue("C3", string.Empty))
+		if (code == currentRoom.CustomProperties.GetValue(RoomProperty.RoomPasword, string.Empty))
 		{
 			error = string.Empty;
 			return true;
