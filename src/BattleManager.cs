@@ -117,7 +117,7 @@ public class BattleManager : SingletonObject<BattleManager> {
 		// hasAdded keeps the rating bonus from applying twice within this manager.
 		if (ShipIconManager.Instance.EloHasSub && !hasAdded)
 		{
-			PlayerInfo.Instance.Elo_v2 += 5;
+			PlayerInfo.Instance.Elo_v2 += EndMatch.LEAVE_RATING_PENALTY;
 
 			hasAdded = true;
 		}
@@ -158,7 +158,7 @@ public class BattleManager : SingletonObject<BattleManager> {
                 // then no loss is shown.
                 if (ShipIconManager.Instance.EloHasSub)
                 {
-                    PlayerInfo.Instance.DeltaElo = -5;
+                    PlayerInfo.Instance.DeltaElo = -EndMatch.LEAVE_RATING_PENALTY;
 
                     if (PlayerInfo.Instance.Elo_v2 < 1000)
                     {

@@ -313,7 +313,7 @@ public class CheckPointManager : Photon.MonoBehaviour
 			count = CAPTURE_POINT_LIMIT;
 		}
 		// Fill = |count| / 10. For example, count -4 gives a red-side colour filled to 0.4.
-		float t = (float)count / (float)10;
+		float t = (float)count / CAPTURE_POINT_LIMIT;
 		uiFlagIcon.color = color;
 		uiFlagIcon.fillAmount = t;
 
@@ -579,8 +579,8 @@ public class CheckPointManager : Photon.MonoBehaviour
 
 		// Converts steps into panel units: 10 steps fill CAPTURE_MAX_VALUE (300). For example, 4
 		// gives 120.
-		float RightValueInUnits = RightValue * CAPTURE_MAX_VALUE / 10f;
-		float LeftValueInUnits = LeftValue * CAPTURE_MAX_VALUE / 10f;
+		float RightValueInUnits = RightValue * CAPTURE_MAX_VALUE / CAPTURE_POINT_LIMIT;
+		float LeftValueInUnits = LeftValue * CAPTURE_MAX_VALUE / CAPTURE_POINT_LIMIT;
 
 		RightFill.transform.localScale = new Vector3(LeftValueInUnits, 1, 1); // потому что синий захватывает от разделителя к правому краю панели
 		LeftFill.transform.localScale = new Vector3(RightValueInUnits, 1, 1);

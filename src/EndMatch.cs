@@ -171,10 +171,10 @@ public class EndMatch : MonoBehaviour
 
 
 		if (BlueShipCount <=0)
-			CheckPointManager.instance.RedPointCount = 1000;
+			CheckPointManager.instance.RedPointCount = CheckPointManager.MAX_VALUE;
 
 		if (RedShipCount<=0)
-			CheckPointManager.instance.BluePointCount = 1000;
+			CheckPointManager.instance.BluePointCount = CheckPointManager.MAX_VALUE;
 	}
 		
 

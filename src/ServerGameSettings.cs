@@ -33,7 +33,7 @@ public static class ServerGameSettings
             roomOptions.CustomRoomProperties.Add(RoomProperty.RoomPasword, password);
             roomOptions.CustomRoomProperties.Add(RoomProperty.MapLevelRequired, level.requiredLevel);
             roomOptions.CustomRoomProperties.Add(RoomProperty.WaitForBattleStart, SingletonDontDestroy<Constants>.Instance.battleStartTime);
-            roomOptions.CustomRoomProperties.Add(RoomProperty.WinScoreLimit, 1000);
+            roomOptions.CustomRoomProperties.Add(RoomProperty.WinScoreLimit, CheckPointManager.MAX_VALUE);
             roomOptions.CustomRoomProperties.Add(RoomProperty.WaitPlayersTime, SingletonDontDestroy<Constants>.Instance.battleStartWaitForOtherPlayers);
             roomOptions.CustomRoomProperties.Add(RoomProperty.MasterName, PhotonNetwork.player.NickName);
             roomOptions.CustomRoomProperties.Add(RoomProperty.VSBot, VSbot );
