@@ -117,7 +117,6 @@ public class CheckPointManager : Photon.MonoBehaviour
 
 	void Start ()
 	{
-        RectTransform BlueRectTransform = BlueBar.transform.GetComponent<RectTransform>();
         // Fixed bar width used by UpdateValue to keep each bar anchored at one edge while it
         // scales.
         BackGroundWidth = 256;
@@ -435,14 +434,13 @@ public class CheckPointManager : Photon.MonoBehaviour
         BlueText.text = localTeampoints.ToString();
         RedText.text = enemyTeampoints.ToString();
 
-	    int res = max_value;
         // Final music starts at 80% of the limit. With 1000, the value at 800 is 1 - 200/201 ≈
         // 0.005 and reaches 1 at 1000.
         int res2 = (max_value*4)/5;
         
         
         if(BluePointCount >= res2 || RedPointCount >=res2 )
-            SoundManager.Instance.StartFinalMusic(1 - (res - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + res - res2));
+            SoundManager.Instance.StartFinalMusic(1 - (max_value - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + max_value - res2));
 	    
             // Only the master decides a score win; tutorial matches never end on score.
             if (!PhotonNetwork.isMasterClient) return;
@@ -469,7 +467,6 @@ public class CheckPointManager : Photon.MonoBehaviour
 		Plane frustumPlane = new Plane (Camera.main.transform.forward, Camera.main.transform.position);
 		BaseNetworkPlayer localPlayer = NetworkManager.Instance.LocalPlayer;
 		Vector2 offsetForIcon = new Vector2 (20, 66);
-		Vector2 offsetForCheck = new Vector2 (1, 100);
 		foreach (var checkPoint in PointList) {
 			Vector3 point_change = checkPoint.transform.position;
 

@@ -270,7 +270,6 @@ public class NetworkObjectManager : MonoBehaviour
         Debug.Log("Call MasterSpawner");
         foreach (var player in NetworkManager.Instance.Players)
         {
-            var index = 0;
             foreach (var spawnPoint in RespawnManager.Instance.points)
             {
                 if (spawnPoint.team == player.Team && !spawnPoint.isBusy)
@@ -307,8 +306,6 @@ public class NetworkObjectManager : MonoBehaviour
 
         chatMessage = ProfanityFilter.Filter(chatMessage, "***");
         Color messageColor = Color.white;
-        BaseNetworkPlayer sender = NetworkManager.Instance.GetPlayerFromPhoton(player);
-        messageColor = Color.white;
 
         ChatController.Instance.ShowChatMessage(senderName + ": " + chatMessage, messageColor);
 

@@ -181,7 +181,6 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
     /// </summary>
     private void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
     {
-        var playerPhotonView = playerAndUpdatedProps[0]  as PhotonPlayer;
         ExitGames.Client.Photon.Hashtable props = playerAndUpdatedProps[1] as ExitGames.Client.Photon.Hashtable;
         
         if(props.Any(p=> followersProperty.Contains(p.Key)))

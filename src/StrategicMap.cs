@@ -106,8 +106,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
         }
         // Random.Range with ints excludes the max, so any index in the list can be picked. An
         // empty list throws here when no point of the team is selectable.
-        var tmpRandomIndex = tmpSpawnPointIndexList[UnityEngine.Random.Range(0, tmpSpawnPointIndexList.Count)];
-        return tmpRandomIndex;
+        return tmpSpawnPointIndexList[UnityEngine.Random.Range(0, tmpSpawnPointIndexList.Count)];
     }
 
     /// <summary>
