@@ -175,17 +175,17 @@ public class EloSkillManager : MonoBehaviour
 
     public int CalcEloDelta(int MyElo, int EnemyElo, bool winOrLoose)
     {
-        float FactActioC = winOrLoose ? 1.0f : 0.0f;
+        float actualScore = winOrLoose ? 1.0f : 0.0f;
 
         // Standard Elo expectation with K = 40: equal ratings give 0.5, so a win yields +20 and a
         // loss -20 before scaling by percent.
-        float fMinExpActioC_exponent = (EnemyElo - MyElo) / 400.0f;
-        float fMinExpActioC = 1.0f / (1.0f + Mathf.Pow(10.0f, fMinExpActioC_exponent));
+        float exponent = (EnemyElo - MyElo) / 400.0f;
+        float expectedScore = 1.0f / (1.0f + Mathf.Pow(10.0f, exponent));
         
-        float KoeffShaga = 40;
+        float kFactor = 40;
 
         // Truncation toward zero, so e.g. 19.6 becomes 19.
-        int DeltaPointsRating = (int)(KoeffShaga * (FactActioC - fMinExpActioC));
+        int DeltaPointsRating = (int)(kFactor * (actualScore - expectedScore));
 
         return DeltaPointsRating;
     }
@@ -200,7 +200,7 @@ public class EloSkillManager : MonoBehaviour
         DeltaChange += DeltaPointsRating;
         if (DeltaChange > 1.0f || DeltaChange < -1.0f)
         {
-            var RoundingModifierValue = SingletonObject<PlayerInfo>.Instance.TrueElo;
+            var eloBefore = SingletonObject<PlayerInfo>.Instance.TrueElo;
             // Applies the whole part, floors the rating at 1000, then subtracts only what was
             // actually applied, so the remainder or the part lost to the floor stays in
             // DeltaChange.
@@ -209,7 +209,7 @@ public class EloSkillManager : MonoBehaviour
             {
                 SingletonObject<PlayerInfo>.Instance.TrueElo = 1000;
             }
-            DeltaChange -= SingletonObject<PlayerInfo>.Instance.TrueElo - RoundingModifierValue;
+            DeltaChange -= SingletonObject<PlayerInfo>.Instance.TrueElo - eloBefore;
         }
     }
 
