@@ -32,7 +32,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
     protected bool[] OnRepairSelectSlotByIndex = new bool[3];
 
     protected int prevSelectSlotIndex = -1;
-    protected int currentSpawnPointIntex = -1;
+    protected int currentSpawnPointIndex = -1;
 
     // Use this for initialization
     protected virtual void Start()
@@ -75,45 +75,45 @@ public class StrategicMap : SingletonObject<StrategicMap>
         {
             // Before the match starts, the button waits out the lobby wait time plus three extra
             // seconds.
-            StartCoroutine(ResapwnProcess((int)NetworkObjectManager.instance.WaitForOtherPlayers + 3));
+            StartCoroutine(RespawnProcess((int)NetworkObjectManager.instance.WaitForOtherPlayers + 3));
         }
         else
         {
-            StartCoroutine(ResapwnProcess(SingletonObject<RespawnManager>.Instance.respawnDelaySecond));
+            StartCoroutine(RespawnProcess(SingletonObject<RespawnManager>.Instance.respawnDelaySecond));
             // After the match has begun, each opening of the window picks a random selectable
             // point of the local team.
-            SelectRespawnPoint(setRandSpawnPoint());
+            SelectRespawnPoint(RandomSpawnPointIndex());
         }
 
         // Any previous auto-respawn countdown is stopped so only one is ever running.
         if (AutoRespawnCoroutine != null)
             StopCoroutine(AutoRespawnCoroutine);
-        AutoRespawnCoroutine = StartCoroutine(AutoResapwn());
+        AutoRespawnCoroutine = StartCoroutine(AutoRespawn());
     }
 
-    int setRandSpawnPoint()
+    int RandomSpawnPointIndex()
     {
-        var tmpSpawnPointIndexList = new System.Collections.Generic.List<int>();
+        var selectableIndexes = new System.Collections.Generic.List<int>();
         // select available spawnpoints
-        var tmpIndex = 0;
+        var index = 0;
         foreach (SpawnPoint point in SingletonObject<RespawnManager>.Instance.points)
         {
             if (point.team == NetworkManager.Instance.LocalPlayer.Team && !point.DisableForSelect)
             {
-                tmpSpawnPointIndexList.Add(tmpIndex);
+                selectableIndexes.Add(index);
             }
-            tmpIndex++;
+            index++;
         }
         // Random.Range with ints excludes the max, so any index in the list can be picked. An
         // empty list throws here when no point of the team is selectable.
-        return tmpSpawnPointIndexList[UnityEngine.Random.Range(0, tmpSpawnPointIndexList.Count)];
+        return selectableIndexes[UnityEngine.Random.Range(0, selectableIndexes.Count)];
     }
 
     /// <summary>
     /// Locks the respawn button for RespDelay seconds and shows the seconds left on it. With a
     /// delay of zero or less, it unlocks at once.
     /// </summary>
-    protected virtual IEnumerator ResapwnProcess(int RespDelay)
+    protected virtual IEnumerator RespawnProcess(int RespDelay)
     {
         respawnButton.interactable = false;
         for (int i = RespDelay; i > 0; i--)
@@ -126,7 +126,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
         respawnButton.interactable = true;
     }
 
-    protected virtual IEnumerator AutoResapwn()
+    protected virtual IEnumerator AutoRespawn()
     {
         // Counts from the moment the match hands out the spawn points (at once after a death).
         while (!NetworkObjectManager.instance.WaitingTimeComplited)
@@ -200,12 +200,12 @@ public class StrategicMap : SingletonObject<StrategicMap>
                 if (SingletonObject<RespawnManager>.Instance.points[i].team == NetworkManager.Instance.LocalPlayer.Team)
                 {
                     var button = respawnDecals[i].gameObject.AddComponent<Button>();
-                    int tmpIndex = i;
+                    int pointIndex = i;
                     // The copy keeps each listener bound to its own index and not the loop's final
                     // value.
-                    button.onClick.AddListener(() => SelectRespawnPoint(tmpIndex));
+                    button.onClick.AddListener(() => SelectRespawnPoint(pointIndex));
 
-                    if (currentSpawnPointIntex == -1)
+                    if (currentSpawnPointIndex == -1)
                         SelectRespawnPoint(i);
                 }
             }
@@ -214,7 +214,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
 
     public virtual void SelectRespawnPoint(int indexPoint)
     {
-        currentSpawnPointIntex = indexPoint;
+        currentSpawnPointIndex = indexPoint;
 
         // The index is stored even before Start has built the decals, so a later redraw still
         // highlights it.
@@ -238,8 +238,8 @@ public class StrategicMap : SingletonObject<StrategicMap>
         if (NetworkObjectManager.instance != null && NetworkObjectManager.instance.TestMode)
         {
             // In test mode with nothing chosen, point 1 is used.
-            if (currentSpawnPointIntex < 0)
-                currentSpawnPointIntex = 1;
+            if (currentSpawnPointIndex < 0)
+                currentSpawnPointIndex = 1;
         }
         else
         if (RespawnManager.Instance.PreSpawnPoint == null)
@@ -247,10 +247,10 @@ public class StrategicMap : SingletonObject<StrategicMap>
 
         // With no point chosen, nothing happens, but the auto-respawn countdown has already been
         // stopped.
-        if (currentSpawnPointIntex < 0)
+        if (currentSpawnPointIndex < 0)
             return;
 
-        SpawnPoint curtmpSpawnPoint = SingletonObject<RespawnManager>.Instance.points[currentSpawnPointIntex];
+        SpawnPoint spawnPoint = SingletonObject<RespawnManager>.Instance.points[currentSpawnPointIndex];
         // The first respawn ignores the chosen point and uses PreSpawnPoint, or points[0] if that
         // is null.
         if (FirstTime)
@@ -258,13 +258,13 @@ public class StrategicMap : SingletonObject<StrategicMap>
             FirstTime = false;
             Debug.Log("<color=green>NetworkManager.Instance.LocalPlayer.Team = " + NetworkManager.Instance.LocalPlayer.Team + "</color>");
             if (RespawnManager.Instance.PreSpawnPoint != null)
-                curtmpSpawnPoint = RespawnManager.Instance.PreSpawnPoint;
+                spawnPoint = RespawnManager.Instance.PreSpawnPoint;
             else
-                curtmpSpawnPoint = SingletonObject<RespawnManager>.Instance.points[0];
+                spawnPoint = SingletonObject<RespawnManager>.Instance.points[0];
         }
 
         SingletonObject<BattleManager>.Instance.StartFadeScreen();
-        SingletonObject<RespawnManager>.Instance.Respawn(NetworkManager.Instance.LocalPlayer, curtmpSpawnPoint);
+        SingletonObject<RespawnManager>.Instance.Respawn(NetworkManager.Instance.LocalPlayer, spawnPoint);
 
         // With more than one ship, the ship just used is flagged for repair and the first
         // unflagged slot with a usable ship becomes current. The flags are never cleared here.
@@ -288,8 +288,8 @@ public class StrategicMap : SingletonObject<StrategicMap>
     {
         Debug.Log("TutorialRespawn");
         // Tutorial respawns always use point 0 and leave FirstTime unchanged.
-        SpawnPoint curtmpSpawnPoint = SingletonObject<RespawnManager>.Instance.points[0];
-        SingletonObject<RespawnManager>.Instance.TutorialRespawn(NetworkManager.Instance.LocalPlayer, curtmpSpawnPoint, ShipNumber, withBuffs);
+        SpawnPoint spawnPoint = SingletonObject<RespawnManager>.Instance.points[0];
+        SingletonObject<RespawnManager>.Instance.TutorialRespawn(NetworkManager.Instance.LocalPlayer, spawnPoint, ShipNumber, withBuffs);
         if (SingletonObject<ShipSlotManager>.Instance.Slots.Where(s => s != null && s.Item != null).Count() > 1)
         {
             OnRepairSelectSlotByIndex[SingletonObject<ShipSlotManager>.Instance.CurrentSlotIndex] = true;
@@ -336,7 +336,7 @@ public class StrategicMap : SingletonObject<StrategicMap>
             respawnDecals[i].DrawRespawnPoint(respawnPointSprite, SingletonObject<RespawnManager>.Instance.points[i].transform.position);
         }
         // Reapplies the highlight, since redrawing may reset the icon colors.
-        SelectRespawnPoint(currentSpawnPointIntex);
+        SelectRespawnPoint(currentSpawnPointIndex);
     }
 
     protected virtual void ShowPlayersDecalsOnStart()
@@ -351,16 +351,16 @@ public class StrategicMap : SingletonObject<StrategicMap>
                 {
                     playerDecals[i].gameObject.SwitchActive(true);
 
-                    Color tmpColorMarker = Color.black;
+                    Color markerColor = Color.black;
                     if (SingletonObject<RespawnManager>.Instance.StartMatchSpawnPoint == SingletonObject<RespawnManager>.Instance.points[i])
                     {
-                        tmpColorMarker = Color.white;
+                        markerColor = Color.white;
                     }
                     else
                     {
-                        tmpColorMarker = NetworkManager.Instance.LocalPlayer.isEnemy(SingletonObject<RespawnManager>.Instance.points[i].team) ? SingletonObject<HudManager>.Instance.enemyColor : SingletonObject<HudManager>.Instance.alliesColor;
+                        markerColor = NetworkManager.Instance.LocalPlayer.isEnemy(SingletonObject<RespawnManager>.Instance.points[i].team) ? SingletonObject<HudManager>.Instance.enemyColor : SingletonObject<HudManager>.Instance.alliesColor;
                     }
-                    playerDecals[i].DrawPlayerDecalOnRespawnPoint(SingletonObject<RespawnManager>.Instance.points[i], tmpColorMarker);
+                    playerDecals[i].DrawPlayerDecalOnRespawnPoint(SingletonObject<RespawnManager>.Instance.points[i], markerColor);
 
                 }
             }
@@ -390,8 +390,8 @@ public class StrategicMap : SingletonObject<StrategicMap>
                         }
                         else
                         {
-                            Color tmpColorMarker = NetworkManager.Instance.Players[i].isEnemy(NetworkManager.Instance.LocalPlayer.Team) ? SingletonObject<HudManager>.Instance.enemyColor : SingletonObject<HudManager>.Instance.alliesColor;
-                            playerDecals[i].DrawPlayer(NetworkManager.Instance.Players[i], tmpColorMarker);
+                            Color markerColor = NetworkManager.Instance.Players[i].isEnemy(NetworkManager.Instance.LocalPlayer.Team) ? SingletonObject<HudManager>.Instance.enemyColor : SingletonObject<HudManager>.Instance.alliesColor;
+                            playerDecals[i].DrawPlayer(NetworkManager.Instance.Players[i], markerColor);
                         }
                     }
                 }
