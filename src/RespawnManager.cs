@@ -252,25 +252,25 @@ public  class RespawnManager : SingletonObject<RespawnManager>
         // players present at the moment of respawn rather than at match start.
         startPlayers = NetworkManager.Instance.Players.ToArray();
 		// When considerTeam is true, only the points whose team matches are considered. If none
-		// match, res is null and the log line below dereferences it.
+		// match, farthestPoint is null and the log line below dereferences it.
 		var currentPoints = considerTeam ? points.Where(p => p.team == team) : points;
         // обновляем дистанцию для всех точек
         foreach (SpawnPoint point in currentPoints)
         {
             //  выбираем ближайшего игрока
-            BaseNetworkPlayer dest = startPlayers
+            BaseNetworkPlayer nearestPlayer = startPlayers
 			.OrderBy(a => Vector3.Distance(a.transform.position, point.transform.position)).FirstOrDefault();
             // проверяем на null. если на карте никого нет то записываем огромное значение
-            if (dest == null)
+            if (nearestPlayer == null)
                 point.distance = int.MaxValue;
             else
-                point.distance = Vector3.Distance(dest.transform.position, point.transform.position);
+                point.distance = Vector3.Distance(nearestPlayer.transform.position, point.transform.position);
         }
 
         // выбираем наиболее удалённую точку от игроков
-        SpawnPoint res = currentPoints.OrderByDescending(o => o.distance).FirstOrDefault();
-        Debug.Log("Point Name = " + res.name);
-        return res;
+        SpawnPoint farthestPoint = currentPoints.OrderByDescending(o => o.distance).FirstOrDefault();
+        Debug.Log("Point Name = " + farthestPoint.name);
+        return farthestPoint;
     }
 
     /// <summary>
@@ -395,10 +395,10 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 		return bot;
 	}
 	
-	public void RespawnBot(BaseBotNetWork BaseBotNetWork_scr)
+	public void RespawnBot(BaseBotNetWork bot)
     {
-        SpawnPoint point = BaseBotNetWork_scr.CurrentSpawnPoint;
-        BaseBotNetWork_scr.Respawn(point);
+        SpawnPoint point = bot.CurrentSpawnPoint;
+        bot.Respawn(point);
     }
 	
 	public GameObject SpawnBot(TeamEnum team, GameObject BotPref, int Elo)
@@ -478,8 +478,8 @@ public  class RespawnManager : SingletonObject<RespawnManager>
 
         // A dead player, or one who was spectating, is not respawned and goes to the map view
         // instead.
-        bool needToToMap = myPlayerSaveData.currentHp <= 0 || myPlayerSaveData.isSpectator;
-        if (!needToToMap)
+        bool needToGoToMap = myPlayerSaveData.currentHp <= 0 || myPlayerSaveData.isSpectator;
+        if (!needToGoToMap)
         {
             // Respawn runs before the stats are applied, and it uses the saved position with no
             // random offset.
@@ -500,7 +500,7 @@ public  class RespawnManager : SingletonObject<RespawnManager>
             player.PlayerCachedLink.GGcount = myPlayerSaveData.GGcount;
         }, true);
 
-        if (needToToMap)
+        if (needToGoToMap)
         {
             KillCamUIManager.Instance.ToMap();
         }
