@@ -29,7 +29,7 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
     /// Player property keys that affect the scoreboard. A change to any of them triggers a redraw.
     /// </summary>
     protected string[] followersProperty = { PlayerProperty.PlayerShipInfo, PlayerProperty.Kills, PlayerProperty.Deaths, PlayerProperty.Assists, PlayerProperty.GG};
-	private BattleHudTypeEnum PreviewMode;
+	private BattleHudTypeEnum previousHudMode;
 
 	/*
 	 * Switch HudManager to scores mode, initialize first(dead or activity) page of score window
@@ -37,7 +37,7 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
 	public virtual void OpenScores()
 	{
 		// Stores the current mode before switching so CloseScores can go back to it.
-		PreviewMode = HudManager.Instance.CurrentHudMode;
+		previousHudMode = HudManager.Instance.CurrentHudMode;
 		HudManager.Instance.SwitchHudMode(BattleHudTypeEnum.Scores);
 		Debug.Log ("HudManager.Instance.CurrentHudMode = " + HudManager.Instance.CurrentHudMode);
 		// Mode layout has to be set before DrawScores, and DrawScores only draws while the HUD is
@@ -63,14 +63,14 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
         }
         else
         {
-            Debug.Log("PreviewMode = " + PreviewMode);
+            Debug.Log("previousHudMode = " + previousHudMode);
             // Never returns to PreStart. Closing the scoreboard drops to the default HUD.
-            if (PreviewMode == BattleHudTypeEnum.PreStart)
+            if (previousHudMode == BattleHudTypeEnum.PreStart)
             {
-                PreviewMode = BattleHudTypeEnum.Default;
+                previousHudMode = BattleHudTypeEnum.Default;
             }
 
-            HudManager.Instance.SwitchHudMode(PreviewMode);
+            HudManager.Instance.SwitchHudMode(previousHudMode);
         }
 	}
 
@@ -79,15 +79,15 @@ public class GameScoresManager : SingletonObject<GameScoresManager>
 	 */
     protected virtual void OpenScores(GameModeEnum mode)
     {
-        foreach (var drwable in deatmatchObjects)
+        foreach (var scoreObject in deatmatchObjects)
         {
-            drwable.SwitchActive(mode == GameModeEnum.Deathmatch);   
+            scoreObject.SwitchActive(mode == GameModeEnum.Deathmatch);   
         }
 
-        foreach (var drwable in teamDeatmatchObjects)
+        foreach (var scoreObject in teamDeatmatchObjects)
         {
             // Epicenter uses the same two-team layout as TeamDeathmatch.
-            drwable.SwitchActive(mode == GameModeEnum.TeamDeathmatch || mode == GameModeEnum.Epicenter);
+            scoreObject.SwitchActive(mode == GameModeEnum.TeamDeathmatch || mode == GameModeEnum.Epicenter);
         }
 
         // Overwrites the inspector value on every open. For example, on a 1200 px screen the
@@ -206,12 +206,12 @@ public class PlayerScoreRow : MonoBehaviour
     public Sprite defaultSprite;
     public Sprite localPlayerSprite;
 
-    private Color32 deafultColor;
+    private Color32 defaultNameColor;
 
     void Awake()
     {
         // Saves the designer's name color so it can be restored after a player reconnects.
-        deafultColor = playerNameText.color;
+        defaultNameColor = playerNameText.color;
     }
 
     public virtual void DrawPlayerScores(int number, PlayerCachedInfo player)
@@ -235,7 +235,7 @@ public class PlayerScoreRow : MonoBehaviour
         }
         else
         {
-            playerNameText.color = deafultColor;
+            playerNameText.color = defaultNameColor;
         }
     }
 }
