@@ -436,11 +436,11 @@ public class CheckPointManager : Photon.MonoBehaviour
 
         // Final music starts at 80% of the limit. With 1000, the value at 800 is 1 - 200/201 ≈
         // 0.005 and reaches 1 at 1000.
-        int res2 = (max_value*4)/5;
+        int finalMusicThreshold = (max_value*4)/5;
         
         
-        if(BluePointCount >= res2 || RedPointCount >=res2 )
-            SoundManager.Instance.StartFinalMusic(1 - (max_value - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + max_value - res2));
+        if(BluePointCount >= finalMusicThreshold || RedPointCount >=finalMusicThreshold )
+            SoundManager.Instance.StartFinalMusic(1 - (max_value - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + max_value - finalMusicThreshold));
 	    
             // Only the master decides a score win; tutorial matches never end on score.
             if (!PhotonNetwork.isMasterClient) return;
@@ -468,18 +468,18 @@ public class CheckPointManager : Photon.MonoBehaviour
 		BaseNetworkPlayer localPlayer = NetworkManager.Instance.LocalPlayer;
 		Vector2 offsetForIcon = new Vector2 (20, 66);
 		foreach (var checkPoint in PointList) {
-			Vector3 point_change = checkPoint.transform.position;
+			Vector3 markPosition = checkPoint.transform.position;
 
 			if (NetworkManager.Instance.CurrentMode == GameModeEnum.Epicenter)
 			{
 				// For very wide Epicenter points the mark is moved right along the world x axis so
 				// it is not drawn at the far centre.
 				if (checkPoint.transform.localScale.x > 1000) //поправка для эпицентра
-					point_change = point_change + Vector3.right * (checkPoint.transform.localScale.x - 200);
+					markPosition = markPosition + Vector3.right * (checkPoint.transform.localScale.x - 200);
 			}
 
 			// Marks behind the camera plane, or in strategic HUD mode, are hidden.
-			if (!frustumPlane.GetSide (point_change) ||  HudManager.Instance.CurrentHudMode ==BattleHudTypeEnum.StrategicMode  ) {
+			if (!frustumPlane.GetSide (markPosition) ||  HudManager.Instance.CurrentHudMode ==BattleHudTypeEnum.StrategicMode  ) {
 				checkPoint.CheckPointMark.SwitchActive(false);							//Точка позади камеры
 				continue;
 			} else
@@ -497,9 +497,9 @@ public class CheckPointManager : Photon.MonoBehaviour
 				checkPoint.ChangePointMarkColor (MarkAlliesColor);
 			else
 				checkPoint.ChangePointMarkColor (MarkEnemyColor);
-		  	Vector3 dir = Camera.main.WorldToViewportPoint (point_change);
-			Vector2 temp = new Vector2 (dir.x * Screen.width, Screen.height * dir.y);
-		    checkPoint.CheckPointMark.transform.position = new Vector3 (temp.x, temp.y+offsetForIcon.y, 0);
+		  	Vector3 viewportPosition = Camera.main.WorldToViewportPoint (markPosition);
+			Vector2 screenPosition = new Vector2 (viewportPosition.x * Screen.width, Screen.height * viewportPosition.y);
+		    checkPoint.CheckPointMark.transform.position = new Vector3 (screenPosition.x, screenPosition.y+offsetForIcon.y, 0);
 		}
 	}
 
