@@ -15,7 +15,7 @@ public class EndMatch : MonoBehaviour
 
     public bool CloseFlag;
     private const float CLOSE_TIMER = 2f;
-    private bool HardFlag;
+    private bool endGameSent;
 
 	public int BlueTeamElo;
 	public int RedTeamElo;
@@ -52,10 +52,10 @@ public class EndMatch : MonoBehaviour
 	{
 	    if (Matchmaking.Instance.TestMode)
 	        return;
-		// HardFlag stops a second EndGame on the master before the buffered RPC sets isEndMatch.
-		if (PhotonNetwork.isMasterClient && !isEndMatch && !HardFlag) 
+		// endGameSent stops a second EndGame on the master before the buffered RPC sets isEndMatch.
+		if (PhotonNetwork.isMasterClient && !isEndMatch && !endGameSent) 
 		{
-            HardFlag = true;
+            endGameSent = true;
             if(ShipIconManager.Instance != null)
                 AnalyticsHelper.AddEvent("MatchEnd", "time", (int)ShipIconManager.Instance.Timer);
 

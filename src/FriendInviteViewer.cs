@@ -156,8 +156,8 @@ public class FriendInviteViewer : MonoBehaviour {
 
     void LoadFriendList() {
         Debug.Log("LoadFriendList!");
-        string[] numbers = SingletonObject<PlayerInfo>.Instance.FriendList.Split(',');
-        foreach(string Friend in numbers) {
+        string[] friends = SingletonObject<PlayerInfo>.Instance.FriendList.Split(',');
+        foreach(string Friend in friends) {
             if(Friend != string.Empty) {
                 InitNewStringName(Friend);
             }

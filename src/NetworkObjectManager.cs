@@ -49,10 +49,10 @@ public class NetworkObjectManager : MonoBehaviour
     public void VSbotTeamBalanser()
     {
         Debug.Log("VSbotTeamBalanser");
-        var r = (TeamEnum)(Random.value > 0.5f ? 0 : 1);
+        var team = (TeamEnum)(Random.value > 0.5f ? 0 : 1);
         foreach (var player in PhotonNetwork.playerList)
         {
-            player.SetProperty(PlayerProperty.Team, (int)r);
+            player.SetProperty(PlayerProperty.Team, (int)team);
         }
     }
 

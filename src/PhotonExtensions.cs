@@ -42,9 +42,9 @@ public static class PhotonExtensions
             Debug.LogError(string.Format("Error. Attempting to write a value in the Property another player: {0}:{1}", key, value.ToString()));
             return;
         }
-        var pHash2 = new Hashtable(); // use Hashtable to custom values: int, float, bool... etc..
-        pHash2.Add(key, value);
-        player.SetCustomProperties(pHash2);
+        var properties = new Hashtable(); // use Hashtable to custom values: int, float, bool... etc..
+        properties.Add(key, value);
+        player.SetCustomProperties(properties);
     }
 
     /// <summary>
@@ -79,9 +79,9 @@ public static class PhotonExtensions
                 Debug.LogError(string.Format("Error. Attempting to write a value in the Property another player: {0}:{1}", key, value.ToString()));
                 return;
             }
-            var pHash2 = new Hashtable(); // use Hashtable to custom values: int, float, bool... etc..
-            pHash2.Add(key, value);
-            behavior.photonView.owner.SetCustomProperties(pHash2);
+            var properties = new Hashtable(); // use Hashtable to custom values: int, float, bool... etc..
+            properties.Add(key, value);
+            behavior.photonView.owner.SetCustomProperties(properties);
         }
     }
 

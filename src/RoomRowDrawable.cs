@@ -22,8 +22,8 @@ public class RoomRowDrawable : MonoBehaviour
 
 		ExtensionMethods.UpdateText(numberText,number.ToString());
 		roomNameText.text = room.Name;
-		string gt = string.Format("common/{0}", (GameModeEnum)room.CustomProperties.GetValue(RoomProperty.Mode, 0));
-		gameTypeText.text = ScriptLocalization.Get(gt);
+		string modeTerm = string.Format("common/{0}", (GameModeEnum)room.CustomProperties.GetValue(RoomProperty.Mode, 0));
+		gameTypeText.text = ScriptLocalization.Get(modeTerm);
 		mapText.text = room.CustomProperties.GetValue(RoomProperty.Map, string.Empty);
 		playersText.text = string.Format("{0}/{1}", room.PlayerCount, room.MaxPlayers);
 		ExtensionMethods.SwitchActive(passwordIcon.gameObject, needPassword);
