@@ -170,9 +170,9 @@ public class FriendInviteViewer : MonoBehaviour {
         }
     }
     void InitNewStringName(string Friend) {
-        GameObject StringName = Instantiate(FriendListStringPref, FriendPanel);
-        FriendListString Script = StringName.GetComponent<FriendListString>();
-        Script.Init(Friend);
+        GameObject row = Instantiate(FriendListStringPref, FriendPanel);
+        FriendListString friendRow = row.GetComponent<FriendListString>();
+        friendRow.Init(Friend);
     }
     void AddFriendToList(string Friend) {
         //Если дружок с таким именем уже есть в нашем списке
