@@ -110,14 +110,13 @@ public class CheckPointManager : Photon.MonoBehaviour
 	    }
 
 	    // The room setting "P2" overrides the win score; without it the limit is MAX_VALUE.
-	    max_value = PhotonNetwork.room.CustomProperties.GetValue<int>("P2",MAX_VALUE); // CheckPointManager MAX point
+	    max_value = PhotonNetwork.room.CustomProperties.GetValue<int>(RoomProperty.WinScoreLimit,MAX_VALUE); // CheckPointManager MAX point
 	    PointList = new List<CheckPoint>();
 		PointFlagsList = new List<UICheckPoint>();
 	}
 
 	void Start ()
 	{
-        RectTransform BlueRectTransform = BlueBar.transform.GetComponent<RectTransform>();
         // Fixed bar width used by UpdateValue to keep each bar anchored at one edge while it
         // scales.
         BackGroundWidth = 256;
@@ -313,7 +312,7 @@ public class CheckPointManager : Photon.MonoBehaviour
 			count = CAPTURE_POINT_LIMIT;
 		}
 		// Fill = |count| / 10. For example, count -4 gives a red-side colour filled to 0.4.
-		float t = (float)count / (float)10;
+		float t = (float)count / CAPTURE_POINT_LIMIT;
 		uiFlagIcon.color = color;
 		uiFlagIcon.fillAmount = t;
 
@@ -435,14 +434,13 @@ public class CheckPointManager : Photon.MonoBehaviour
         BlueText.text = localTeampoints.ToString();
         RedText.text = enemyTeampoints.ToString();
 
-	    int res = max_value;
         // Final music starts at 80% of the limit. With 1000, the value at 800 is 1 - 200/201 ≈
         // 0.005 and reaches 1 at 1000.
-        int res2 = (max_value*4)/5;
+        int finalMusicThreshold = (max_value*4)/5;
         
         
-        if(BluePointCount >= res2 || RedPointCount >=res2 )
-            SoundManager.Instance.StartFinalMusic(1 - (res - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + res - res2));
+        if(BluePointCount >= finalMusicThreshold || RedPointCount >=finalMusicThreshold )
+            SoundManager.Instance.StartFinalMusic(1 - (max_value - Mathf.Max(BluePointCount, RedPointCount))/ (float)(1 + max_value - finalMusicThreshold));
 	    
             // Only the master decides a score win; tutorial matches never end on score.
             if (!PhotonNetwork.isMasterClient) return;
@@ -469,20 +467,19 @@ public class CheckPointManager : Photon.MonoBehaviour
 		Plane frustumPlane = new Plane (Camera.main.transform.forward, Camera.main.transform.position);
 		BaseNetworkPlayer localPlayer = NetworkManager.Instance.LocalPlayer;
 		Vector2 offsetForIcon = new Vector2 (20, 66);
-		Vector2 offsetForCheck = new Vector2 (1, 100);
 		foreach (var checkPoint in PointList) {
-			Vector3 point_change = checkPoint.transform.position;
+			Vector3 markPosition = checkPoint.transform.position;
 
 			if (NetworkManager.Instance.CurrentMode == GameModeEnum.Epicenter)
 			{
 				// For very wide Epicenter points the mark is moved right along the world x axis so
 				// it is not drawn at the far centre.
 				if (checkPoint.transform.localScale.x > 1000) //поправка для эпицентра
-					point_change = point_change + Vector3.right * (checkPoint.transform.localScale.x - 200);
+					markPosition = markPosition + Vector3.right * (checkPoint.transform.localScale.x - 200);
 			}
 
 			// Marks behind the camera plane, or in strategic HUD mode, are hidden.
-			if (!frustumPlane.GetSide (point_change) ||  HudManager.Instance.CurrentHudMode ==BattleHudTypeEnum.StrategicMode  ) {
+			if (!frustumPlane.GetSide (markPosition) ||  HudManager.Instance.CurrentHudMode ==BattleHudTypeEnum.StrategicMode  ) {
 				checkPoint.CheckPointMark.SwitchActive(false);							//Точка позади камеры
 				continue;
 			} else
@@ -500,9 +497,9 @@ public class CheckPointManager : Photon.MonoBehaviour
 				checkPoint.ChangePointMarkColor (MarkAlliesColor);
 			else
 				checkPoint.ChangePointMarkColor (MarkEnemyColor);
-		  	Vector3 dir = Camera.main.WorldToViewportPoint (point_change);
-			Vector2 temp = new Vector2 (dir.x * Screen.width, Screen.height * dir.y);
-		    checkPoint.CheckPointMark.transform.position = new Vector3 (temp.x, temp.y+offsetForIcon.y, 0);
+		  	Vector3 viewportPosition = Camera.main.WorldToViewportPoint (markPosition);
+			Vector2 screenPosition = new Vector2 (viewportPosition.x * Screen.width, Screen.height * viewportPosition.y);
+		    checkPoint.CheckPointMark.transform.position = new Vector3 (screenPosition.x, screenPosition.y+offsetForIcon.y, 0);
 		}
 	}
 
@@ -579,8 +576,8 @@ public class CheckPointManager : Photon.MonoBehaviour
 
 		// Converts steps into panel units: 10 steps fill CAPTURE_MAX_VALUE (300). For example, 4
 		// gives 120.
-		float RightValueInUnits = RightValue * CAPTURE_MAX_VALUE / 10f;
-		float LeftValueInUnits = LeftValue * CAPTURE_MAX_VALUE / 10f;
+		float RightValueInUnits = RightValue * CAPTURE_MAX_VALUE / CAPTURE_POINT_LIMIT;
+		float LeftValueInUnits = LeftValue * CAPTURE_MAX_VALUE / CAPTURE_POINT_LIMIT;
 
 		RightFill.transform.localScale = new Vector3(LeftValueInUnits, 1, 1); // потому что синий захватывает от разделителя к правому краю панели
 		LeftFill.transform.localScale = new Vector3(RightValueInUnits, 1, 1);

@@ -15,7 +15,7 @@ public class EndMatch : MonoBehaviour
 
     public bool CloseFlag;
     private const float CLOSE_TIMER = 2f;
-    private bool HardFlag;
+    private bool endGameSent;
 
 	public int BlueTeamElo;
 	public int RedTeamElo;
@@ -52,10 +52,10 @@ public class EndMatch : MonoBehaviour
 	{
 	    if (Matchmaking.Instance.TestMode)
 	        return;
-		// HardFlag stops a second EndGame on the master before the buffered RPC sets isEndMatch.
-		if (PhotonNetwork.isMasterClient && !isEndMatch && !HardFlag) 
+		// endGameSent stops a second EndGame on the master before the buffered RPC sets isEndMatch.
+		if (PhotonNetwork.isMasterClient && !isEndMatch && !endGameSent) 
 		{
-            HardFlag = true;
+            endGameSent = true;
             if(ShipIconManager.Instance != null)
                 AnalyticsHelper.AddEvent("MatchEnd", "time", (int)ShipIconManager.Instance.Timer);
 
@@ -171,10 +171,10 @@ public class EndMatch : MonoBehaviour
 
 
 		if (BlueShipCount <=0)
-			CheckPointManager.instance.RedPointCount = 1000;
+			CheckPointManager.instance.RedPointCount = CheckPointManager.MAX_VALUE;
 
 		if (RedShipCount<=0)
-			CheckPointManager.instance.BluePointCount = 1000;
+			CheckPointManager.instance.BluePointCount = CheckPointManager.MAX_VALUE;
 	}
 		
 
@@ -189,18 +189,18 @@ public class EndMatch : MonoBehaviour
 		// player needs an "ELo" property.
 		foreach (var player in PhotonNetwork.playerList) 
 		{
-			if(player.CustomProperties.ContainsKey("Team"))
+			if(player.CustomProperties.ContainsKey(PlayerProperty.Team))
 			{
-				if ((TeamEnum)player.CustomProperties["Team"] == TeamEnum.Blue  )
+				if ((TeamEnum)player.CustomProperties[PlayerProperty.Team] == TeamEnum.Blue  )
 				{
 					BlueTeamCount++;
-					BlueTeamElo += (int)player.CustomProperties["ELo"];
+					BlueTeamElo += (int)player.CustomProperties[PlayerProperty.Elo];
 				}
 						
 				else
 				{
 					RedTeamCount++;
-					RedTeamElo += (int)player.CustomProperties["ELo"];
+					RedTeamElo += (int)player.CustomProperties[PlayerProperty.Elo];
 				}
 						
 			}

@@ -156,8 +156,8 @@ public class FriendInviteViewer : MonoBehaviour {
 
     void LoadFriendList() {
         Debug.Log("LoadFriendList!");
-        string[] numbers = SingletonObject<PlayerInfo>.Instance.FriendList.Split(',');
-        foreach(string Friend in numbers) {
+        string[] friends = SingletonObject<PlayerInfo>.Instance.FriendList.Split(',');
+        foreach(string Friend in friends) {
             if(Friend != string.Empty) {
                 InitNewStringName(Friend);
             }
@@ -170,9 +170,9 @@ public class FriendInviteViewer : MonoBehaviour {
         }
     }
     void InitNewStringName(string Friend) {
-        GameObject StringName = Instantiate(FriendListStringPref, FriendPanel);
-        FriendListString Script = StringName.GetComponent<FriendListString>();
-        Script.Init(Friend);
+        GameObject row = Instantiate(FriendListStringPref, FriendPanel);
+        FriendListString friendRow = row.GetComponent<FriendListString>();
+        friendRow.Init(Friend);
     }
     void AddFriendToList(string Friend) {
         //Если дружок с таким именем уже есть в нашем списке
