@@ -40,36 +40,36 @@ public class AchievementUIItem : MonoBehaviour
             }
             if (Achievement != null)
             {
-                AchievementBase achievement0 = AchievementsManager.Instance.GetOrCreateAchievement(Achievement);
+                AchievementBase achievement = AchievementsManager.Instance.GetOrCreateAchievement(Achievement);
                 CaptionName.text = Achievement.GetNameText();
                 CaptionDesc.text = Achievement.GetDescriptionText();
-                if (achievement0 != null)
+                if (achievement != null)
                 {
-                    AchievementTemplate.ProgressionConfig config = achievement0.GetCurrentLevel();
+                    AchievementTemplate.ProgressionConfig config = achievement.GetCurrentLevel();
                     
                     // A threshold of 1 shows no counter text, only multi-step goals do.
-                    CaptionCount.text = achievement0.GetMaxCounter() > 1
-                        ? string.Format("{0}", achievement0.GetShortStatus())
+                    CaptionCount.text = achievement.GetMaxCounter() > 1
+                        ? string.Format("{0}", achievement.GetShortStatus())
                         : string.Empty;
 
-                    if (!achievement0.IsUnlocked() && !achievement0.template.hideProgressInUI)
+                    if (!achievement.IsUnlocked() && !achievement.template.hideProgressInUI)
                     {
                         progressUnderlay.SetActive(true);
                         // The float casts avoid integer division, so 3 of 10 gives 0.3. A
                         // threshold of 0 shows a full bar.
-                        progressOverlay.fillAmount = achievement0.GetMaxCounter() != 0 ? (float)achievement0.GetCounter() / (float)achievement0.GetMaxCounter() : 1f;
+                        progressOverlay.fillAmount = achievement.GetMaxCounter() != 0 ? (float)achievement.GetCounter() / (float)achievement.GetMaxCounter() : 1f;
                     }
                     else
                     {
                         progressUnderlay.SetActive(false);
                         // Reached and already claimed shows the unlocked label.
-                        if (achievement0.IsUnlocked() && !achievement0.CanTakeReward())
+                        if (achievement.IsUnlocked() && !achievement.CanTakeReward())
                         {
                             unlockedLabel.SetActive(true);
                         }
                     }
                     
-                    if (achievement0.CanTakeReward())
+                    if (achievement.CanTakeReward())
                     {
                         // Each state's icon falls back to the overlay's default when the level
                         // leaves it unset.
@@ -80,7 +80,7 @@ public class AchievementUIItem : MonoBehaviour
                             effect.enabled = true;
                         }
                     }
-                    else if (achievement0.IsCompleted())
+                    else if (achievement.IsCompleted())
                     {
                         Icon.sprite = config.claimedIcon != null ? config.claimedIcon : SingletonObject<AchievementsOverlay>.Instance.defaultClaimedIcon;
                     }
@@ -91,9 +91,9 @@ public class AchievementUIItem : MonoBehaviour
 
                     // At most two rewards of the current level are drawn. A group with no matching
                     // entry is hidden.
-                    if (!achievement0.IsCompleted())
+                    if (!achievement.IsCompleted())
                     {
-                        CurrencyCost[] rewards = achievement0.GetCurrentLevel().rewards;
+                        CurrencyCost[] rewards = achievement.GetCurrentLevel().rewards;
                         if (rewards.Length > 0 && RewardGroup1)
                         {
                             RewardGroup1.Draw(rewards[0]);
@@ -125,7 +125,7 @@ public class AchievementUIItem : MonoBehaviour
                         }
                     }
 
-                    if (Achievement.autoClaim && achievement0.CanTakeReward())
+                    if (Achievement.autoClaim && achievement.CanTakeReward())
                     {
                         StartCoroutine(AutoClaim());
                     }
