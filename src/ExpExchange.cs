@@ -50,13 +50,13 @@ public class ExpExchange : MonoBehaviour
     {
         if(SingletonObject<CurrencyManager>.Instance.HaveMoneyForCost(CurrencyType.Hard, hardCost))
         {
-            InventoryInfoItem iii = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
-            if (iii.exp < Exp)
+            InventoryInfoItem shipInfo = SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(currentShip);
+            if (shipInfo.exp < Exp)
             {
                 CloseWindow();
                 return;
             }
-            iii.exp -= Exp;
+            shipInfo.exp -= Exp;
             SingletonObject<CurrencyManager>.Instance.SpendCurrencyValue(CurrencyType.Hard, hardCost);
             SingletonObject<CurrencyManager>.Instance.AddCurrencyValue(CurrencyType.FreeExp, FreeExp);
             SingletonObject<SoundManager>.Instance.PlayOneSound(accept); //успешный обмен
