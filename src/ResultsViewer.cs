@@ -70,8 +70,8 @@ public class ResultsViewer : BaseViewer
                     {
                         // Roughly half the time this picks VIP, so a ready ad does not guarantee
                         // the video offer.
-                        var randomAds = UnityEngine.Random.value > 0.5f;
-                        offer = randomAds ? OfferType.VIP : OfferType.ADS;
+                        var offerVip = UnityEngine.Random.value > 0.5f;
+                        offer = offerVip ? OfferType.VIP : OfferType.ADS;
                     }
                     else
                     {
