@@ -152,20 +152,20 @@ public class AchievementUI : SingletonObject<AchievementUI>
 
 	public void PageForward()
 	{
-		int tmp = Mathf.Min(pageCurrent + 1, pagesMax);
-		if (tmp != pageCurrent)
+		int nextPage = Mathf.Min(pageCurrent + 1, pagesMax);
+		if (nextPage != pageCurrent)
 		{
-			pageCurrent = tmp;
+			pageCurrent = nextPage;
 			FillAchievementsList();
 		}
 	}
 
 	public void PageBackward()
 	{
-		int tmp = Mathf.Max(pageCurrent - 1, 1);
-		if (tmp != pageCurrent)
+		int previousPage = Mathf.Max(pageCurrent - 1, 1);
+		if (previousPage != pageCurrent)
 		{
-			pageCurrent = tmp;
+			pageCurrent = previousPage;
 			FillAchievementsList();
 		}
 	}
