@@ -27,7 +27,7 @@ public class FreeChestTimer : MonoBehaviour
     public void SetGetChestTime()
     {
         // The main page button stays clickable during the cooldown, and other pages disable it.
-        FreeChestButton.interactable = ForMain ? true : false ;
+        FreeChestButton.interactable = ForMain ;
         SingletonObject<PlayerInfo>.Instance.FreeChestTime = ServerTiming.Instance.dateTime;
 
     }
@@ -67,7 +67,7 @@ public class FreeChestTimer : MonoBehaviour
             }
             else
             {
-                FreeChestButton.interactable = ForMain ? true : false;
+                FreeChestButton.interactable = ForMain;
                 if (ForMain)
                 {
                     UIAnimationScaleScript.enabled = false;
