@@ -27,17 +27,17 @@ public class DailyRewardViewer : BaseViewer
 	{
 		for (var i = 0; i < rewardDrawables.Length; i++)
 		{
-			DailyRewardDrawable rd = rewardDrawables[i];
-			DailyRewardBase dr = DailyManager.Instance.rewards[i];
+			DailyRewardDrawable drawable = rewardDrawables[i];
+			DailyRewardBase reward = DailyManager.Instance.rewards[i];
 			
 			// enable rew day
-			rd.SetDay(i + 1, DailyManager.Instance.CurrentDay <= i);	
+			drawable.SetDay(i + 1, DailyManager.Instance.CurrentDay <= i);	
 			
 			// set reward
-			rd.SetReward(dr);
+			drawable.SetReward(reward);
 			
 			// set background sprite
-			rd.panel.sprite = i == DailyManager.Instance.CurrentDay ? selectSprite : defaultSprite;
+			drawable.panel.sprite = i == DailyManager.Instance.CurrentDay ? selectSprite : defaultSprite;
 		}
 	}
 
