@@ -43,13 +43,13 @@ public class RewardShipUI : MonoBehaviour
         // Events of the same type share one ribbon that shows their count, e.g. three kills of one
         // type make a single ribbon with 3.
         var groups = events.GroupBy(x => x.type);
-        foreach (var groupPair in groups)
+        foreach (var group in groups)
         {
-            var rw = Instantiate(baseRibbon, ribbonPanel.transform, true);
-            rw.transform.localScale = Vector3.one;
-            rw.gameObject.SwitchActive(true);
-            rw.Create(SingletonDontDestroy<RewardManager>.Instance.GetRewardType(groupPair.Key), groupPair.Count() );
-            spawnedRibbons.Add(rw.gameObject);
+            var ribbon = Instantiate(baseRibbon, ribbonPanel.transform, true);
+            ribbon.transform.localScale = Vector3.one;
+            ribbon.gameObject.SwitchActive(true);
+            ribbon.Create(SingletonDontDestroy<RewardManager>.Instance.GetRewardType(group.Key), group.Count() );
+            spawnedRibbons.Add(ribbon.gameObject);
         }
     }
 
@@ -59,10 +59,10 @@ public class RewardShipUI : MonoBehaviour
         shipNameText.text = item.DisplayName;
         xpText.text = exp.ToString();
 
-        var fullyUpgradedItem =  SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(item);
-        var shipItem = (ShipInventoryItem) fullyUpgradedItem.item;
-        var initialExp = fullyUpgradedItem.exp;
-        var finalExp = fullyUpgradedItem.exp + exp;
+        var playerItem =  SingletonObject<InventoryManager>.Instance.GetPlayerInfoItem(item);
+        var shipItem = (ShipInventoryItem) playerItem.item;
+        var initialExp = playerItem.exp;
+        var finalExp = playerItem.exp + exp;
 
         // The mark appears only when adding this reward's XP to the current XP crosses a level.
         levelup.gameObject.SwitchActive(shipItem.baseUpgrade.IsLevelUp(initialExp, finalExp));
