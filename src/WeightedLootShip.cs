@@ -41,11 +41,11 @@ public class WeightedLootShip : WeightedLootBase
         {
             foreach (var itemInShip in shopShip.GetDefaultItems())
             {
-                var forship = inventory.AddItemToShip(ship, itemInShip.item, 1);
-                forship.isUsed = true;
+                var addedItem = inventory.AddItemToShip(ship, itemInShip.item, 1);
+                addedItem.isUsed = true;
                 if (itemInShip.item is Weapon)
                 {
-                    forship.Slot = itemInShip.slot;
+                    addedItem.Slot = itemInShip.slot;
                 }
             }
         }
