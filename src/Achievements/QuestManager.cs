@@ -178,28 +178,27 @@ namespace Achievements {
         /// </summary>
         private AchievementTemplate GenerateQuest() {
             List<AchievementTemplate> questTemplates = AchievementsManager.Instance.achievementsBank;
-            List<AchievementTemplate> random = new List<AchievementTemplate>();
+            List<AchievementTemplate> candidates = new List<AchievementTemplate>();
 
-            foreach (AchievementTemplate key in questTemplates) {
-                if (!key.isEnabled || key.type != AchievementTemplate.AchType.challenge) {
+            foreach (AchievementTemplate template in questTemplates) {
+                if (!template.isEnabled || template.type != AchievementTemplate.AchType.challenge) {
                     continue;
                 }
 
                 bool alreadyInList = false;
                 foreach (TimedQuestSlot quest in this.questSlots) {
-                    if (quest != null && quest.IsActive() && key.id == quest.achId) {
+                    if (quest != null && quest.IsActive() && template.id == quest.achId) {
                         alreadyInList = true;
                         break;
                     }
                 }
 
                 if (!alreadyInList) {
-                    random.Add(key);
+                    candidates.Add(template);
                 }
             }
 
-            var achTemplate = random[UnityEngine.Random.Range(0, random.Count)];
-            return achTemplate;
+            return candidates[UnityEngine.Random.Range(0, candidates.Count)];
         }
 
         private void AddNewQuest(AchievementTemplate newQuest) {
