@@ -143,7 +143,7 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
             var vipMult = ads || CurrencyManager.Instance.PremiumIsActive ? VIPMult : 1f;
             // Premium or ad replaces the base 1 with VIPMult, and the bonus is added on top: 1.5 +
             // bonus instead of 1 + bonus.
-            var bonusMult = ads || CurrencyManager.Instance.PremiumIsActive ? VIPMult + GetBonusMult : 1f + GetBonusMult;
+            var rewardMult = ads || CurrencyManager.Instance.PremiumIsActive ? VIPMult + GetBonusMult : 1f + GetBonusMult;
 
             // Hard currency only gets the premium multiplier, not the GG or win bonus.
             CurrencyManager.Instance.AddCurrencyValue(
@@ -152,11 +152,11 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
             );
 
             CurrencyManager.Instance.AddCurrencyValue(
-                CurrencyType.Soft, (int) (lastRewardResults.Sum(lrr => (int) lrr.summSoftReward)*bonusMult)
+                CurrencyType.Soft, (int) (lastRewardResults.Sum(lrr => (int) lrr.summSoftReward)*rewardMult)
             );
 
             CurrencyManager.Instance.AddCurrencyValue(
-                CurrencyType.Expirience, (int) (lastRewardResults.Sum(lrr => (int) lrr.summExpReward)*bonusMult)
+                CurrencyType.Expirience, (int) (lastRewardResults.Sum(lrr => (int) lrr.summExpReward)*rewardMult)
             );
 
             // Free experience is a share of the raw experience sum, with no bonus multipliers
@@ -179,7 +179,7 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
                     var playerItem = InventoryManager.Instance.GetPlayerInfoItem(slot.Item);
                     // Each ship in a slot gets only the experience earned by that ship, with the
                     // same multiplier as player experience.
-                    playerItem.exp += (int)(lastRewardResults.Where(x => x.shipId == slot.Item.id).Sum(lrr => (int)lrr.summExpReward) * bonusMult);
+                    playerItem.exp += (int)(lastRewardResults.Where(x => x.shipId == slot.Item.id).Sum(lrr => (int)lrr.summExpReward) * rewardMult);
                 }
             }
 
@@ -251,16 +251,16 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
             float decreaseMult = 1f;
             if (curRR.type.decreaseStep != 0)
             {
-                string str = $"{reward.shipId}{reward.type}";
-                if (!decreaseSteps.ContainsKey(str))
+                string stepKey = $"{reward.shipId}{reward.type}";
+                if (!decreaseSteps.ContainsKey(stepKey))
                 {
-                    decreaseSteps.Add(str, 0f);
+                    decreaseSteps.Add(stepKey, 0f);
                 }
                 // With coef 0.5, step 100 and 200 already earned, 1 - 0.5 * 2 = 0, clamped to 0.1.
-                decreaseMult = 1f - decreaseStepCoef * (decreaseSteps[str] / curRR.type.decreaseStep);
+                decreaseMult = 1f - decreaseStepCoef * (decreaseSteps[stepKey] / curRR.type.decreaseStep);
                 decreaseMult = Mathf.Max(0.1f, decreaseMult);
 
-                decreaseSteps[str] += exp;
+                decreaseSteps[stepKey] += exp;
             }
 
             exp *= decreaseMult;
@@ -410,10 +410,10 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
             var par = (SignalHitParams)parameters;
             var weaponType = par.weaponType;
             var criticalPart = par.isCritical;
-            var enemyKill = par.isEnemy;
+            var enemyHit = par.isEnemy;
 
             // Only hits on enemies earn rewards.
-            if (!enemyKill)
+            if (!enemyHit)
             {
                 return;
             }
@@ -455,15 +455,15 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
         GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerKill, (par) =>
         {
             RewardEvent reward = null;
-            var par2 = (SignalKillParams)par;
+            var kill = (SignalKillParams)par;
             // Revenge is checked before the enemy flag, so a revenge kill is never also counted as
             // a plain kill.
-            if (par2.isRevenge)
+            if (kill.isRevenge)
             {
                 reward = new RewardEvent { type = RewardTypeEnum.Revange };
             }
             else
-            if (par2.isEnemy)
+            if (kill.isEnemy)
             {
                 reward = new RewardEvent { type = RewardTypeEnum.Kill };
             }else
@@ -471,8 +471,8 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
                 return;
             }
 
-            reward.targetLvl = par2.targetLvl;
-            reward.shipId = par2.shipId;
+            reward.targetLvl = kill.targetLvl;
+            reward.shipId = kill.shipId;
 
 
 
@@ -482,8 +482,8 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
 
         GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerCapture, (par) =>
         {
-            var par2 = (SignalCaptureParams)par;
-            var reward = new RewardEvent { type = RewardTypeEnum.CaptureSolo, shipId = par2.shipId};
+            var capture = (SignalCaptureParams)par;
+            var reward = new RewardEvent { type = RewardTypeEnum.CaptureSolo, shipId = capture.shipId};
 
             lastRewards.Add(reward);
         });
@@ -495,25 +495,24 @@ public class RewardManager : SingletonDontDestroy<RewardManager>
 
         GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerDie, (par) =>
         {
-            var par2 = (SignalDieParams)par;
-            var reward = new RewardEvent { type = RewardTypeEnum.Death, shipId = par2.shipId};
+            var death = (SignalDieParams)par;
+            var reward = new RewardEvent { type = RewardTypeEnum.Death, shipId = death.shipId};
 
             lastRewards.Add(reward);
         });
 
         GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerSpawn, (par) =>
         {
-            var par2 = (SignalSpawnParams)par;
-            var reward = new RewardEvent { type = RewardTypeEnum.Spawn, shipId = par2.shipId};
+            var spawn = (SignalSpawnParams)par;
+            var reward = new RewardEvent { type = RewardTypeEnum.Spawn, shipId = spawn.shipId};
 
             lastRewards.Add(reward);
         });
 
         GameEventManager.Instance.AddListener(GameEventTypeEnum.LocalPlayerGetGG, (par) =>
         {
-            var par2 = (SignalGetGGParams)par;
-            var isMe = par2.isMe;
-            if (isMe)
+            var gg = (SignalGetGGParams)par;
+            if (gg.isMe)
             {
                 GGLocal++;
             }
