@@ -79,7 +79,7 @@ public class SniperZoom : SingletonObject<SniperZoom>
                     // This is the horizontal distance to the point where the view ray reaches sea
                     // level: tan(90 - pitch) * height. For example, a pitch of 45 at height 10
                     // gives 10.
-                    var dist = Mathf.Tan(0.017453292f * (90 - cam.transform.rotation.eulerAngles.x)) * cam.transform.position.y;
+                    var dist = Mathf.Tan(Mathf.Deg2Rad * (90 - cam.transform.rotation.eulerAngles.x)) * cam.transform.position.y;
 
                     Vector3 euler = cam.transform.localRotation.eulerAngles;
 

@@ -70,9 +70,9 @@ public class TouchCamera : MonoBehaviour
                     // order must stay.
                     transform.position += transform.TransformDirection((Vector3)((oldTouchPositions[0] + oldTouchPositions[1] - screen) * camera.orthographicSize / screen.y));
                     // The 2D cross product over both lengths is sin of the turn angle; clamping
-                    // keeps Asin defined under float error, and dividing by 0.017453292 converts
+                    // keeps Asin defined under float error, and dividing by Deg2Rad converts
                     // radians to degrees.
-                    transform.localRotation *= Quaternion.Euler(new Vector3(0, 0, Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance, -1f, 1f)) / 0.017453292f));
+                    transform.localRotation *= Quaternion.Euler(new Vector3(0, 0, Mathf.Asin(Mathf.Clamp((oldTouchVector.y * newTouchVector.x - oldTouchVector.x * newTouchVector.y) / oldTouchDistance / newTouchDistance, -1f, 1f)) / Mathf.Deg2Rad));
                     // Fingers spreading apart shrink orthographicSize and so zoom in, e.g. a
                     // distance going from 100 to 200 halves it.
                     camera.orthographicSize *= oldTouchDistance / newTouchDistance;
