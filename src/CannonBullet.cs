@@ -45,15 +45,13 @@ public class CannonBullet : BaseBullet, IPoolObject
 
         Vector3 tmpRot = transform.localRotation.eulerAngles;
 
-        double fl = tmpRot.x;
+        double pitch = tmpRot.x;
 
-        float a = Speed;
-
-        // Each frame the pitch drops by atan(30 * dt / Speed) degrees, bending the path down;
+        // Each frame the pitch drops by atan(SHELL_DROP * dt / Speed) degrees, bending the path down;
         // faster shells drop less. Speed 300 at dt 0.02 gives about 0.115 degrees.
-        fl += Math.Atan(30 * Time.deltaTime/ a) / Math.PI * 180;
+        pitch += Math.Atan(MainCannon.SHELL_DROP * Time.deltaTime/ Speed) / Math.PI * 180;
 
-        transform.SetPositionAndRotation(transform.position + transform.forward * (Speed * Time.deltaTime),  Quaternion.Euler((float)fl, tmpRot.y, tmpRot.z));
+        transform.SetPositionAndRotation(transform.position + transform.forward * (Speed * Time.deltaTime),  Quaternion.Euler((float)pitch, tmpRot.y, tmpRot.z));
     }
 
     public void OnSpawn()
