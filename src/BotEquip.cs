@@ -66,30 +66,30 @@ public class BotEquip : MonoBehaviour
 
        
         int i = 0;
-        foreach (ClassWeaponItem Weap in ShipSlots[slotNumber].ClassWeaponItemList)
+        foreach (ClassWeaponItem weaponItem in ShipSlots[slotNumber].ClassWeaponItemList)
         {
             // создаем Слот
-            InventoryInfoItem _slItem = new InventoryInfoItem(Weap.Item, 1, 1, null);
-            _slItem.isUsed = true;
+            InventoryInfoItem slotItem = new InventoryInfoItem(weaponItem.Item, 1, 1, null);
+            slotItem.isUsed = true;
             // The slot index is the position in ClassWeaponItemList, so list order decides which
             // slot each weapon takes.
-            _slItem.slot = i;
+            slotItem.slot = i;
             // создаем обвес
-            UpgradeItem up = Weap.ItemUpgrade;
+            UpgradeItem up = weaponItem.ItemUpgrade;
             if (up != null)
             {
                 // Rounded up: max 10 at 0.25 gives level 3. Any fraction above 0 gives at least
                 // level 1.
-                int CurLevel_1 = Mathf.CeilToInt(MaxShipLevel * Weap.ItemUpgradePercent); // округляем в большую сторону
-                InventoryInfoItem _up = new InventoryInfoItem(up, CurLevel_1, MaxShipLevel, null);
+                int upgradeLevel = Mathf.CeilToInt(MaxShipLevel * weaponItem.ItemUpgradePercent); // округляем в большую сторону
+                InventoryInfoItem upgradeItem = new InventoryInfoItem(up, upgradeLevel, MaxShipLevel, null);
 
-                _slItem.containsItems.Add(_up); // добавляем в слот
+                slotItem.containsItems.Add(upgradeItem); // добавляем в слот
             }
 
             // добавляем слот в шип
             i++;
 
-            item.containsItems.Add(_slItem);            
+            item.containsItems.Add(slotItem);            
         }
 
         // All four subsystem upgrades share one level, from SubSystemUpgradePersent.
@@ -99,11 +99,11 @@ public class BotEquip : MonoBehaviour
         item.containsItems.Add(new InventoryInfoItem(SingletonObject<RespawnManager>.Instance.up_Control.GetComponent<UpgradeItem>(), CurLevel, MaxShipLevel, null));
         item.containsItems.Add(new InventoryInfoItem(SingletonObject<RespawnManager>.Instance.up_Radar.GetComponent<UpgradeItem>(), CurLevel, MaxShipLevel, null));
 
-        int StartLvl = (item.item as ShipInventoryItem).baseUpgrade.levels.Length;
+        int baseUpgradeLevels = (item.item as ShipInventoryItem).baseUpgrade.levels.Length;
         // Base upgrade levels come from the ship's own level table. For example, 5 levels at 0.5
         // gives 3.
-        int PersentBaseUpgrade = Mathf.CeilToInt(StartLvl * ShipSlots[slotNumber].SubSystemUpgradePersent);
-        item.containsItems.Add(new InventoryInfoItem(SingletonObject<RespawnManager>.Instance.BaseUpgrade.GetComponent<UpgradeItem>(), PersentBaseUpgrade, StartLvl, null));
+        int baseUpgradeLevel = Mathf.CeilToInt(baseUpgradeLevels * ShipSlots[slotNumber].SubSystemUpgradePersent);
+        item.containsItems.Add(new InventoryInfoItem(SingletonObject<RespawnManager>.Instance.BaseUpgrade.GetComponent<UpgradeItem>(), baseUpgradeLevel, baseUpgradeLevels, null));
 
         
 
