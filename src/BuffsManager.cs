@@ -42,9 +42,8 @@ public class BuffsManager : MonoBehaviour
             var newButton = Instantiate(ButtonPref, Vector3.zero, Quaternion.identity, transform);
             newButton.gameObject.SwitchActive(true);
             newButton.ability = ability;
-            var b = newButton.buyButton;
             ButtonList.Add(newButton);
-            b.SetOnClickListener(() =>
+            newButton.buyButton.SetOnClickListener(() =>
             {
                 TryBuy(index);
             });
@@ -135,21 +134,21 @@ public class BuffsManager : MonoBehaviour
     /// </summary>
     public string GetBuffInJson()
     {
-        List<string> ammouInString = new List<string>();
+        List<string> buffIds = new List<string>();
         foreach (var ability in buyedBufs)
         {
-            ammouInString.Add(ability.id);
+            buffIds.Add(ability.id);
         }
-        var json = Json.Serialize(ammouInString);
+        var json = Json.Serialize(buffIds);
         return json;
     }
 
     public void AddBuffIcon(Ability ability)
     {
         var newPref = Instantiate(BuffIconPref, Vector3.zero, Quaternion.identity, BuffIconPanel.transform);
-        var buffiIIconScript = newPref.GetComponent<BuffIcon>();
-        buffiIIconScript.Init(ability);
-        BuffIconList.Add(buffiIIconScript);
+        var buffIcon = newPref.GetComponent<BuffIcon>();
+        buffIcon.Init(ability);
+        BuffIconList.Add(buffIcon);
     }
 
     public bool RemoveIcon(Ability ability)
@@ -172,23 +171,23 @@ public class BuffsManager : MonoBehaviour
     {
         var newPref = Instantiate(BuffIconPref, Vector3.zero, Quaternion.identity, BuffIconPanel.transform);
 
-        var buffiIIconScript = newPref.GetComponent<BuffIcon>();
+        var buffIcon = newPref.GetComponent<BuffIcon>();
 
-        DotItem DotClass = null;
+        DotItem dotItem = null;
         switch (dotstatus)
         {
             case BaseNetworkPlayer.DotStatus.fire:
-                DotClass = FireDotPref.GetComponent<DotItem>();
+                dotItem = FireDotPref.GetComponent<DotItem>();
                 break;
             case BaseNetworkPlayer.DotStatus.submersion:
-                DotClass = SubmDotPref.GetComponent<DotItem>();
+                dotItem = SubmDotPref.GetComponent<DotItem>();
                 break;
             default:
                 break;
         }
 
-        buffiIIconScript.Init(DotClass);
-        BuffIconList.Add(buffiIIconScript);
+        buffIcon.Init(dotItem);
+        BuffIconList.Add(buffIcon);
 
     }
 
