@@ -313,7 +313,7 @@ public abstract class Weapon : Equipment, IСharacteristicsItem
         }
     }
 
-    public virtual void Launch(Quaternion rotation, float angle, float maxDispersion, BaseNetworkPlayer getPlayerFromPhoton) { }
+    public virtual void Launch(Quaternion rotation, float angle, float maxDispersion, BaseNetworkPlayer owner) { }
 
     /// <summary>
     /// Uses unupgraded values; a zero ReloadTime divides by zero and gives infinity.
