@@ -86,13 +86,12 @@ public class MountPoint : MonoBehaviour
         if (!deadZone)
             deadZone = GetInDeadZoneForAngle(newAngle);
         
-        bool ob =false;
         // The weapon's current angle is checked separately so it knows whether it is in a dead
         // zone right now.
-        ob = GetInDeadZoneForAngle2(curAngle);
+        bool currentInDeadZone = GetInDeadZoneForAngle2(curAngle);
         
        
-        equipment.RotateTo(newAngle, direct, deadZone,ob, targetAngle);
+        equipment.RotateTo(newAngle, direct, deadZone, currentInDeadZone, targetAngle);
     }
 
     public bool GetInDeadZoneForAngle(float CurAngle)
