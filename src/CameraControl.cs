@@ -85,11 +85,10 @@ public class CameraControl : SingletonObject<CameraControl>
 
         newCameraOffset = cameraOffset;
         BaseCameraOffset = cameraOffset;
-        float b = 1000f;
             // ZoomSizeConstant is the width seen at 1000 m through the base sniper FOV,
             // 2·1000·tan(FOV/2). For example, a FOV of 60° gives 2000·tan30° ≈ 1154.7.
-            ZoomSizeConstant = Mathf.Tan(SingletonObject<SniperZoom>.Instance.SniperBaseFOV * Mathf.Deg2Rad / 2) * 2 * b;
-            ZoomSizeConstant2 = Mathf.Tan(SingletonObject<SniperZoom>.Instance.SniperBaseFOV * Mathf.Deg2Rad) * b;
+            ZoomSizeConstant = Mathf.Tan(SingletonObject<SniperZoom>.Instance.SniperBaseFOV * Mathf.Deg2Rad / 2) * 2 * 1000f;
+            ZoomSizeConstant2 = Mathf.Tan(SingletonObject<SniperZoom>.Instance.SniperBaseFOV * Mathf.Deg2Rad) * 1000f;
     }
 
     private float ZoomSizeConstant;
@@ -262,8 +261,8 @@ public class CameraControl : SingletonObject<CameraControl>
             }
             // The lock height grows with distance to the target in the same way, distance·tan(5°).
             // For a target 4000 away this is about 350, plus whatever offset the player has made.
-            float ret = Vector3.Distance(transform.position, lockTarget.position) / Mathf.Tan((90f - SniperModDefaultAngle) * Mathf.Deg2Rad);
-            NewYOffset = ret + PlayerMadeOffset;
+            float lockHeight = Vector3.Distance(transform.position, lockTarget.position) / Mathf.Tan((90f - SniperModDefaultAngle) * Mathf.Deg2Rad);
+            NewYOffset = lockHeight + PlayerMadeOffset;
             // On the first frame of a lock, PlayerMadeOffset absorbs the difference so the camera
             // keeps its previous height instead of jumping. It is skipped when no earlier offset
             // was stored.
@@ -410,7 +409,7 @@ public class CameraControl : SingletonObject<CameraControl>
     private BaseNetworkPlayer checkForwardShipHorizontal()
     {
         float ResultHorOffset = Mathf.Infinity;
-        BaseNetworkPlayer retility = null;
+        BaseNetworkPlayer closest = null;
         foreach (var player in SingletonObject<NetworkManager>.Instance.Players)
         {
             if (!player.isEnemy(SingletonObject<NetworkManager>.Instance.LocalPlayer.Team))
@@ -424,10 +423,10 @@ public class CameraControl : SingletonObject<CameraControl>
             if (AngleOffset < ResultHorOffset && AngleOffset > 0)
             {
                 ResultHorOffset = AngleOffset;
-                retility = player;
+                closest = player;
             }
         }
-        return retility;
+        return closest;
     }
 
 
@@ -591,8 +590,7 @@ public class CameraControl : SingletonObject<CameraControl>
                 FirstNormalModeFrame = false;
                 // This rescales the sniper pitch by the ratio of the normal offset height to the
                 // current height, so the return from zoom starts near the same look-down angle.
-                float req = y = SniperModDefaultAngle * cameraOffset.y  * shipSize / transform.position.y;
-                y =  req;
+                y = SniperModDefaultAngle * cameraOffset.y  * shipSize / transform.position.y;
             }
             ZoomAngleChangeMod = false;
             y = ClampAngle(y, VerticalAngleClamp.x, VerticalAngleClamp.y);
