@@ -637,14 +637,13 @@ public class BotBoatAvatar : BoatAvatar
         float theScalePosition =
         (-targetSpeed * TargetObject.transform.forward).x;
 
-        float b = bulletSpeed;
 
 
         float tangleBetween = Mathf.Tan(Mathf.Deg2Rad * Vector3.Angle(TargetObject.transform.forward, tempVector));
 
         float a = -targetSpeed * tangleBetween;
         float tangle = tangleBetween * tangleBetween;
-        float v_power = b * b;
+        float v_power = bulletSpeed * bulletSpeed;
 
         // If the value under the root is negative, Sqrt returns NaN and the result becomes NaN.
         float sqrt = Mathf.Sqrt(v_power + (tangle * v_power) - (a * a));
@@ -653,13 +652,13 @@ public class BotBoatAvatar : BoatAvatar
         // direction = (r1, r1 * Math.Tan(b)
         float tanr1 = tangleBetween * r1 + a;
         float tanr2 = tangleBetween * r2 + a;
-        Vector3 chstoRetard = TargetObject.transform.forward * targetSpeed;
+        Vector3 targetVelocity = TargetObject.transform.forward * targetSpeed;
 
         Vector3 directionVector = new Vector3(r1, 0, tanr1);
         Vector3 directionVector2 = new Vector3(r2, 0, tanr2);
 
-        Vector3 newDirectionVector = directionVector + chstoRetard;
-        Vector3 newDirectionVector2 = directionVector2 + chstoRetard;
+        Vector3 newDirectionVector = directionVector + targetVelocity;
+        Vector3 newDirectionVector2 = directionVector2 + targetVelocity;
 
         float tempSpeed = newDirectionVector.magnitude > newDirectionVector2.magnitude ? newDirectionVector.magnitude : newDirectionVector2.magnitude;
         float angleCoeff = tempVector.magnitude / tempSpeed;
