@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class ShipCamoApplier : MonoBehaviour
 {
-    private static Shader BLINK_SHADER_Shader = null;
+    private static Shader draftShader = null;
 
     public const string WEAPON_SHADER_NAME = "Vehicle Multilayer";
     public const string WEAPON_LAYER = "Player";
@@ -252,27 +252,27 @@ public class ShipCamoApplier : MonoBehaviour
         {
             if (cur.tag == "DamageFirePoint")
             {
-                var go = new DamagePoint();
-                go.pos = cur;
+                var point = new DamagePoint();
+                point.pos = cur;
                 // Relative position along the hull, e.g. size 100, z 30 gives 0.8, which is
                 // section 1 (bow).
-                var rp = (size / 2f + cur.localPosition.z) / size;
+                var relativePosition = (size / 2f + cur.localPosition.z) / size;
 
-                if (rp > 0.66)
+                if (relativePosition > 0.66)
                 {
                     //три сектора: 1 - нос, 2 - центр 3 - задница
-                    go.section = 1;
+                    point.section = 1;
                 }
-                else if (rp > 0.33)
+                else if (relativePosition > 0.33)
                 {
-                    go.section = 2;
+                    point.section = 2;
                 }
                 else
                 {
-                    go.section = 3;
+                    point.section = 3;
                 }
 
-                damageFirePoints.Add(go);
+                damageFirePoints.Add(point);
             }
         }
     }
@@ -306,15 +306,15 @@ public class ShipCamoApplier : MonoBehaviour
 
     public void Highlight(bool on)
     {
-        if (BLINK_SHADER_Shader == null) BLINK_SHADER_Shader = Shader.Find(DRAFT_SHADER);
+        if (draftShader == null) draftShader = Shader.Find(DRAFT_SHADER);
 
         if (on)
         {
             foreach (var m in Materials)
             {
                 // Each material's own shader is remembered once, so turning on twice keeps it.
-                if (m.Value.shader != BLINK_SHADER_Shader) defaultShaders[m.Key] = m.Value.shader;
-                m.Value.shader = BLINK_SHADER_Shader;
+                if (m.Value.shader != draftShader) defaultShaders[m.Key] = m.Value.shader;
+                m.Value.shader = draftShader;
                 m.Value.SetFloat("_BlinkSpeed", SingletonObject<ShopManager>.Instance.draftBlinkSpeed);
                 m.Value.SetVector("_BlinkColor", SingletonObject<ShopManager>.Instance.draftColor);
             }
