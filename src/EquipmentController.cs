@@ -97,7 +97,7 @@ public class EquipmentController : BaseEquipmentController
 
     private void Init(InventoryItem item)
     {
-        currentShip = (ShipInventoryItem)Instantiate((InventoryItem)item, transform, false);
+        currentShip = (ShipInventoryItem)Instantiate(item, transform, false);
         currentShip.transform.localPosition = Vector3.zero;
 
         mountController = currentShip.gameObject.AddComponent<MountController>();
@@ -280,7 +280,7 @@ public class EquipmentController : BaseEquipmentController
         this.MaxRange = 0;
         foreach (WeaponEquipmentSlot slot in this.slots)
         {
-            if (slot != null && slot.weapons is object && slot.weapons.Count > 0 && slot.weapons[0].CachedCharacteristics.ContainsKey(CharacteristicsEnum.FiringRange))
+            if (slot != null && slot.weapons != null && slot.weapons.Count > 0 && slot.weapons[0].CachedCharacteristics.ContainsKey(CharacteristicsEnum.FiringRange))
             {
                 if (this.MaxRange < slot.weapons[0].CachedCharacteristics[CharacteristicsEnum.FiringRange])
                 {
