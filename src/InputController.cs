@@ -18,16 +18,16 @@ public class InputController : SingletonObject<InputController>
   {
     this.InputEnabled = true;
     // invertY is copied once at start, so later Settings changes are not picked up here.
-    if ((UnityEngine.Object) SingletonObject<Settings>.Instance != (UnityEngine.Object) null)
+    if (SingletonObject<Settings>.Instance != null)
       this.aimController.invertY = SingletonObject<Settings>.Instance.InvertY;
   }
 
   protected virtual void Update()
   {
     // Debug text is written only while input is enabled and a Text is assigned.
-    if (!this.InputEnabled || !((UnityEngine.Object) this.debugText != (UnityEngine.Object) null))
+    if (!this.InputEnabled || this.debugText == null)
       return;
-    this.debugText.text = string.Format("Move: {0}, {1}\nAim: {2}, {3}", (object) Math.Round((double) this.MoveValue.x, 2), (object) Math.Round((double) this.MoveValue.y, 2), (object) Math.Round((double) this.AimValue.x, 2), (object) Math.Round((double) this.AimValue.y, 2));
+    this.debugText.text = string.Format("Move: {0}, {1}\nAim: {2}, {3}", Math.Round(this.MoveValue.x, 2), Math.Round(this.MoveValue.y, 2), Math.Round(this.AimValue.x, 2), Math.Round(this.AimValue.y, 2));
   }
 
   public virtual void Reset()

@@ -14,7 +14,7 @@ public class TouchControl : BaseAxisControl
   public float screenHeightRelativeMaxTravel;
   private float dpiSensivityModifier;
   protected Vector2 touchOrigin;
-  private TouchControl.TouchOrigin TouchInfo;
+  private TouchOrigin TouchInfo;
   private Coroutine resetPositionCoroutine;
   public float deadZone = 3f;
   protected int touchId = -1;
@@ -26,11 +26,11 @@ public class TouchControl : BaseAxisControl
   private void Start()
   {
     // Stick travel in pixels, e.g. 0.1 of a 1080-pixel screen gives 108.
-    this.absoluteMaxStickTravel = (float) Screen.height * this.screenHeightRelativeMaxTravel;
+    this.absoluteMaxStickTravel = Screen.height * this.screenHeightRelativeMaxTravel;
     // Scales relative to a 150 dpi baseline; Screen.dpi reports 0 when unknown, which falls back
     // to a modifier of 1 instead of dividing by zero.
     this.dpiSensivityModifier = 150f / (Screen.dpi == 0.0 ? 150f : Screen.dpi);
-    this.TouchInfo = new TouchControl.TouchOrigin();
+    this.TouchInfo = new TouchOrigin();
   }
 
   private void OnDisable() => this.ResetJoysticPositionImplementation();
@@ -44,7 +44,7 @@ public class TouchControl : BaseAxisControl
       Touch[] touches = UnityEngine.Input.touches;
       RectTransform transform = (RectTransform) this.transform;
       // Rect takes x, y, width, height; the area runs from the anchorMin corner to the anchorMax one.
-      Rect touchArea = new Rect(transform.anchorMin.x * (float) Screen.width, transform.anchorMin.y * (float) Screen.height, (transform.anchorMax.x - transform.anchorMin.x) * (float) Screen.width, (transform.anchorMax.y - transform.anchorMin.y) * (float) Screen.height);
+      Rect touchArea = new Rect(transform.anchorMin.x * Screen.width, transform.anchorMin.y * Screen.height, (transform.anchorMax.x - transform.anchorMin.x) * Screen.width, (transform.anchorMax.y - transform.anchorMin.y) * Screen.height);
       foreach (Touch touch in touches)
       {
         // Only one finger is tracked; other fingers' touches are ignored while touchId is set, and
@@ -53,7 +53,7 @@ public class TouchControl : BaseAxisControl
         {
           // Leaves this frame's scan when the first touch has just started over a selected UI
           // object, so taps on UI do not grab the stick.
-          if (UnityEngine.Input.GetTouch(0).phase == TouchPhase.Began && UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(UnityEngine.Input.GetTouch(0).fingerId) && (Object) UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject != (Object) null)
+          if (UnityEngine.Input.GetTouch(0).phase == TouchPhase.Began && UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(UnityEngine.Input.GetTouch(0).fingerId) && UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject != null)
             break;
           this.RegisterTouch(touch);
         }
@@ -120,7 +120,7 @@ public class TouchControl : BaseAxisControl
       this.TouchInfo.position = touch.position;
     }
     this.touchOrigin = touch.position;
-    Vector2 relativeDelta = delta / (float) Screen.height;
+    Vector2 relativeDelta = delta / Screen.height;
     // Divides by frame time to give screen heights per second, independent of frame rate.
     return relativeDelta / Time.deltaTime;
   }
@@ -130,21 +130,21 @@ public class TouchControl : BaseAxisControl
     Vector2 offset = touch.position - this.touchOrigin;
     float distance = offset.magnitude;
     // Offsets under deadZone pixels read as zero to absorb finger jitter.
-    if ((double) distance < (double) this.deadZone)
+    if (distance < this.deadZone)
       return Vector2.zero;
     Vector2 clampedOffset = Vector2.ClampMagnitude(offset, this.absoluteMaxStickTravel);
     // Normalised to the unit circle, so each axis is in [-1, 1].
     Vector2 result = clampedOffset / this.absoluteMaxStickTravel;
     // Snaps the minor axis: below 0.2 it becomes 0, above it is rescaled so 0.2..1 maps to 0..1,
     // e.g. 0.6 becomes 0.5.
-    if ((double) Mathf.Abs(result.x) < (double) Mathf.Abs(result.y))
+    if (Mathf.Abs(result.x) < Mathf.Abs(result.y))
     {
-      if ((double) Mathf.Abs(result.x) < 0.20000000298023224)
+      if (Mathf.Abs(result.x) < 0.2f)
         result.x = 0.0f;
       else
         result.x = (float) (((double) result.x - 0.20000000298023224 * (double) Mathf.Sign(result.x)) / 0.800000011920929);
     }
-    else if ((double) Mathf.Abs(result.y) < 0.20000000298023224)
+    else if (Mathf.Abs(result.y) < 0.2f)
       result.y = 0.0f;
     else
       result.y = (float) (((double) result.y - 0.20000000298023224 * (double) Mathf.Sign(result.y)) / 0.800000011920929);
@@ -160,7 +160,7 @@ public class TouchControl : BaseAxisControl
   private void DrawStick()
   {
     bool isTouching = this.touchId != -1;
-    if ((Object) this._socle == (Object) null || (Object) this._stick == (Object) null)
+    if (this._socle == null || this._stick == null)
       return;
     this._socle.SetActive(isTouching);
     this._stick.SetActive(isTouching);
@@ -168,15 +168,15 @@ public class TouchControl : BaseAxisControl
       return;
     RectTransform socleTransform = this._socle.GetComponent<RectTransform>();
     RectTransform stickTransform = this._stick.GetComponent<RectTransform>();
-    socleTransform.position = (Vector3) this.touchOrigin;
+    socleTransform.position = this.touchOrigin;
     // The knob follows the finger but stays within absoluteMaxStickTravel of the base.
-    this.ForTouchById(this.touchId, (UnityAction<Touch>) (touch =>
+    this.ForTouchById(this.touchId, touch =>
     {
       Vector2 position = touch.position;
       Vector2 offset = position - this.touchOrigin;
       offset = Vector2.ClampMagnitude(offset, this.absoluteMaxStickTravel);
-      stickTransform.position = (Vector3) (this.touchOrigin + offset);
-    }));
+      stickTransform.position = this.touchOrigin + offset;
+    });
   }
 
   private void ForTouchById(int touchId, UnityAction<Touch> callback)
