@@ -82,7 +82,7 @@ public class PlayerDecal : MonoBehaviour
         if (Damage < 0)
         {
             DamageDecal.SetActive(true);
-            damageDecalText.text = ((int)(-Damage)).ToString();
+            damageDecalText.text = (-Damage).ToString();
         }
     }
 
@@ -187,8 +187,8 @@ public class PlayerDecal : MonoBehaviour
         // Plane through the camera facing forward; ships behind the camera would project to
         // mirrored screen points, so their marker is hidden.
         Plane plane = new Plane(Camera.main.transform.forward, Camera.main.transform.position);
-        var dot = plane.GetSide(worldPos);
-        if (!dot)
+        var inFront = plane.GetSide(worldPos);
+        if (!inFront)
         {
             gameObject.SwitchActive(false);
             return;
