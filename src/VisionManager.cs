@@ -53,10 +53,10 @@ public class VisionManager : SingletonObject<VisionManager> {
         RaycastHit hit;
         // The ray starts a fifth of the ship's Size above the observer, so the water line does not
         // block it. Any terrain hit within the distance hides the target.
-        Vector3 TransformLocalPlayerPosition = ObserverPlayer.transform.position + (Vector3.up * ObserverPlayer.CurrentShip.CachedCharacteristics[CharacteristicsEnum.Size] / 5);
-        Vector3 Direction = TargetPlayer.transform.position - TransformLocalPlayerPosition;
+        Vector3 rayStart = ObserverPlayer.transform.position + (Vector3.up * ObserverPlayer.CurrentShip.CachedCharacteristics[CharacteristicsEnum.Size] / 5);
+        Vector3 Direction = TargetPlayer.transform.position - rayStart;
         float Distance = Vector3.Distance(TargetPlayer.transform.position, ObserverPlayer.transform.position);
-        if (Physics.Raycast(TransformLocalPlayerPosition, Direction, out hit, Distance, TerrainLayer))
+        if (Physics.Raycast(rayStart, Direction, out hit, Distance, TerrainLayer))
         {
             return false;
         }
