@@ -147,9 +147,6 @@ public class KillCamUIManager : MonoBehaviour {
 		// timer stops counting.
 		if (timePass > SingletonDontDestroy<Constants>.Instance.killCamCooldown && timePass != -1f) {
 			
-			var lifeCount = SingletonObject<NetworkManager>.Instance.LocalPlayer.Deaths;
-			var shipCount = SingletonObject<ShipSlotManager>.Instance.GetShipCount();
-
 			if (!CanRespawn()) {
 				toMapButton.GetComponentInChildren<Text>(true).text = I2.Loc.ScriptLocalization.Get("common/OBSERVE").ToUpper();
 			}
