@@ -173,8 +173,6 @@ public class CameraControl : SingletonObject<CameraControl>
     {
         if (SingletonObject<SniperZoom>.Instance.ActiveState)
         {
-            Vector3 forward = transform.TransformDirection(Vector3.forward);
-
             float AimingAngle = 6f;
 
             float AimingDistance = this.AimingDistance;
@@ -182,7 +180,7 @@ public class CameraControl : SingletonObject<CameraControl>
             // 1000 m reference width fills the view at the aim distance. With a constant of 1154.7
             // and an aim distance of 1000 m, the FOV is atan(1.1547) ≈ 49.1°. Farther targets give
             // a narrower FOV.
-            float ValueDegree = SingletonObject<SniperZoom>.Instance.SniperBaseFOV / (Mathf.Rad2Deg * Mathf.Atan(ZoomSizeConstant / (AimingDistance * 1f)));
+            float ValueDegree = SingletonObject<SniperZoom>.Instance.SniperBaseFOV / (Mathf.Rad2Deg * Mathf.Atan(ZoomSizeConstant / AimingDistance));
             AimingAngle = Mathf.Rad2Deg * Mathf.Atan(ZoomSizeConstant / AimingDistance);
             // Horizontal turn speed scales with the zoom ratio, so narrower FOVs turn slower on
             // screen.
@@ -385,7 +383,6 @@ public class CameraControl : SingletonObject<CameraControl>
 
         lockTarget = TargetPlayer.transform;
 
-        Vector3 forward = transform.TransformDirection(Vector3.forward);
         Vector3 lockVector = lockTarget.position - transform.position;
         Vector3 lockVectorPlane = Vector3.ProjectOnPlane(lockVector, transform.right);
 
