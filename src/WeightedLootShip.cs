@@ -41,11 +41,11 @@ public class WeightedLootShip : WeightedLootBase
         {
             foreach (var itemInShip in shopShip.GetDefaultItems())
             {
-                var addedItem = inventory.AddItemToShip(ship, itemInShip.item, 1);
-                addedItem.isUsed = true;
+                var fittedItem = inventory.AddItemToShip(ship, itemInShip.item, 1);
+                fittedItem.isUsed = true;
                 if (itemInShip.item is Weapon)
                 {
-                    addedItem.Slot = itemInShip.slot;
+                    fittedItem.Slot = itemInShip.slot;
                 }
             }
         }
